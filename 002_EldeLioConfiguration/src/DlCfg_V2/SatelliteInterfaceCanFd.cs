@@ -1,0 +1,5 @@
+namespace EldeLio
+{
+    public class SatelliteInterfaceCanFd : SatelliteInterfaceBase
+    { }
+}

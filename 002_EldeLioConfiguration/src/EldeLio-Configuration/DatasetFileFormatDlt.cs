@@ -1,0 +1,13 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace EldeLio
+{
+    public class DatasetFileFormatDlt : DatasetFileFormatBase
+    {
+        [ExcludeFromCodeCoverage]
+        public override FileFormatClass Class => FileFormatClass.Dlt;
+
+        [ExcludeFromCodeCoverage]
+        public override FileFormatType Type => FileFormatType.Dlt;
+    }
+}

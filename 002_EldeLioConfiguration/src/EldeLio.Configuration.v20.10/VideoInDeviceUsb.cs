@@ -1,0 +1,6 @@
+namespace EldeLio
+{
+    public class VideoInDeviceUsb : VideoInDevice
+    {
+    }
+}

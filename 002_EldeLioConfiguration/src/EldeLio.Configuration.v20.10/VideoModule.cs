@@ -1,0 +1,11 @@
+namespace EldeLio
+{
+    public class VideoModule : LoggerObject
+    {
+        public override void InitAfterUserCreate()
+        {
+            base.InitAfterUserCreate();
+            this.InitAfterUserCreateForChildren();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace EldeLio
+{
+    public enum FormulaWorkspaceType
+    {
+        Formula,
+        TriggerFormula
+    }
+}

@@ -1,0 +1,7 @@
+namespace EldeLio
+{
+    public interface INamespace
+    {
+        string NamespacePath { get; }
+    }
+}

@@ -1,0 +1,52 @@
+using CALVETIX;
+
+namespace EldeLio
+{
+    /// <summary class="UE">
+    /// UE
+    /// </summary>
+    public class DisplayEvents : LoggerObject
+    {
+        #region Methods
+
+        public override void InitAfterUserCreate()
+        {
+            InitAfterUserCreateForChildren();
+        }
+
+        public override void CleanupBeforeUserDelete()
+        {
+            CleanupBeforeUserDeleteForChildren();
+        }
+
+        #endregion
+    }
+
+    /// <summary class="UE">
+    /// UE
+    /// </summary>
+    public class DisplayEvent : LoggerObject
+    {
+        #region Methods
+
+        public override void InitAfterUserCreate()
+        {
+            var display = GetTriggerDisplay();
+            if (display != null)
+            {
+                display.Active = true;
+            }
+        }
+
+        public override void CleanupBeforeUserDelete()
+        {
+            var display = GetTriggerDisplay();
+            if (display != null)
+            {
+                display.Active = false;
+            }
+        }
+
+        #endregion
+    }
+}

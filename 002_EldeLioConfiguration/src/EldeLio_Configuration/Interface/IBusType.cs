@@ -1,0 +1,7 @@
+namespace EldeLio
+{
+    public interface IBusType
+    {
+        string BusType { get; }
+    }
+}

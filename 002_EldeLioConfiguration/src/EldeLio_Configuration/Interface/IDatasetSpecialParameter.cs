@@ -1,0 +1,8 @@
+namespace EldeLio
+{
+    public interface IDatasetSpecialParameter
+    {
+        bool Selected { set; get; }
+        void ExportParameters(DatalogConfigurationWriter iw);
+    }
+}

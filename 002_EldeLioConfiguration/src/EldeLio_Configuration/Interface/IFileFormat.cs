@@ -1,0 +1,8 @@
+namespace EldeLio
+{
+    public interface IFileFormat
+    {
+        DatasetFileFormatBase.FileFormatClass Class { get; }
+        DatasetFileFormatBase.FileFormatType Type { get; }
+    }
+}

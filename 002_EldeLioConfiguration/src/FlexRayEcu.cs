@@ -1,0 +1,15 @@
+using System.Diagnostics.CodeAnalysis;
+using CALVETIX.IPEmotion.Acquisition.MalApi;
+using CALVETIX.IPEmotion.Acquisition.MalApiEx;
+
+namespace EldeLio
+{
+    public class FlexRayEcu : LoggerObject
+    {
+        [ExcludeFromCodeCoverage]
+        public override void CleanupBeforeUserDelete()
+        {
+            this.CleanupBeforeUserDeleteForChildren();
+        }
+    }
+}

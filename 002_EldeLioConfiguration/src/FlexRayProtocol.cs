@@ -1,0 +1,18 @@
+using System.Diagnostics.CodeAnalysis;
+using CALVETIX.IPEmotion.Acquisition.MalApi;
+using CALVETIX.IPEmotion.Acquisition.MalApiEx;
+using EldeLio.Configuration.HelperClasses;
+using ErrorHandling = CALVETIX.IPEmotion.Acquisition.MalApiEx.ErrorHandling;
+
+
+namespace EldeLio
+{
+    public class FlexRayProtocol : LoggerObject, ISupportSubConfig
+    {
+        [ExcludeFromCodeCoverage]
+        public override void CleanupBeforeUserDelete()
+        {
+            this.CleanupBeforeUserDeleteForChildren();
+        }
+    }
+}

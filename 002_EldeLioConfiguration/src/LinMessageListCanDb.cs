@@ -1,0 +1,16 @@
+using System.Diagnostics.CodeAnalysis;
+using CALVETIX.IPEmotion.Acquisition.MalApi;
+using CALVETIX.IPEmotion.Acquisition.MalApiEx;
+using EldeLio.Configuration.Properties;
+
+namespace EldeLio
+{
+    public class LinMessageListCanDb : LoggerObject
+    {
+        [ExcludeFromCodeCoverage]
+        public override void CleanupBeforeUserDelete()
+        {
+            this.CleanupBeforeUserDeleteForChildren();
+        }
+    }
+}

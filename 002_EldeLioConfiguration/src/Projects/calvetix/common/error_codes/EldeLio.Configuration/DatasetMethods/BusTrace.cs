@@ -1,0 +1,14 @@
+using CALVETIX.IPEmotion.Acquisition.MalApi;
+
+namespace EldeLio
+{
+    public class BusTrace : BusTraceBase, IConnectorBusLinkContainer, ICustomLinkContainer, IConnectorEthLinkContainer, ISupportSubConfig
+    {
+        #region " Properties "
+
+        private bool IsDatafileMethod => (this.GetAncestorWithExtensionType(typeof(DatasetDatafile)) != null);
+
+        public override bool CreateSubConfigSupported => IsDatafileMethod;
+    	#endregion " Properties "
+    }
+}

@@ -1,0 +1,8 @@
+using CALVETIX.IPEmotion.Acquisition.MalApi;
+
+namespace EldeLio
+{
+    public class SignalDigitalInArcos : SignalDigitalIn, ISupportSubConfig
+    {
+    }
+}
