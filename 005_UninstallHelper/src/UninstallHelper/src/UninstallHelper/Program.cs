@@ -192,7 +192,7 @@ namespace UninstallHelper
                                     {
                                         ClearRegistry(subKey, string.Empty);
                                     }
-                                    string[] valueNames = subKey.GetSubKeyNames();
+                                    string[] valueNames = subKey.GetValueNames();
                                     if (valueNames.Length < 1)
                                     {
                                         subKey.Close();
