@@ -215,6 +215,12 @@ namespace EldeLio.Configuration.Properties {
             }
         }
         
+        internal static string CurrentOperationExportingAzureServer {
+            get {
+                return ResourceManager.GetString("CurrentOperationExportingAzureServer", resourceCulture);
+            }
+        }
+        
         internal static string CurrentOperationExportingCan {
             get {
                 return ResourceManager.GetString("CurrentOperationExportingCan", resourceCulture);
@@ -851,6 +857,30 @@ namespace EldeLio.Configuration.Properties {
             }
         }
         
+        internal static string ErrorIpv6ValidationFieldCountMax {
+            get {
+                return ResourceManager.GetString("ErrorIpv6ValidationFieldCountMax", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorIpv6ValidationFieldCountNotShortened {
+            get {
+                return ResourceManager.GetString("ErrorIpv6ValidationFieldCountNotShortened", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorIpv6ValidationFieldLength {
+            get {
+                return ResourceManager.GetString("ErrorIpv6ValidationFieldLength", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorIpv6ValidationUsedCharacters {
+            get {
+                return ResourceManager.GetString("ErrorIpv6ValidationUsedCharacters", resourceCulture);
+            }
+        }
+        
         internal static string ErrorKeyFileNotFound {
             get {
                 return ResourceManager.GetString("ErrorKeyFileNotFound", resourceCulture);
@@ -986,6 +1016,12 @@ namespace EldeLio.Configuration.Properties {
         internal static string ErrorPlpIpMustBeActivatedAndSelected {
             get {
                 return ResourceManager.GetString("ErrorPlpIpMustBeActivatedAndSelected", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorPlpTecmpIpMustBeActivatedAndSelected {
+            get {
+                return ResourceManager.GetString("ErrorPlpTecmpIpMustBeActivatedAndSelected", resourceCulture);
             }
         }
         
@@ -1472,6 +1508,12 @@ namespace EldeLio.Configuration.Properties {
         internal static string InformationPatchedDisplayParameters {
             get {
                 return ResourceManager.GetString("InformationPatchedDisplayParameters", resourceCulture);
+            }
+        }
+        
+        internal static string InformationPlpTecmpBothActive {
+            get {
+                return ResourceManager.GetString("InformationPlpTecmpBothActive", resourceCulture);
             }
         }
         
@@ -2429,6 +2471,12 @@ namespace EldeLio.Configuration.Properties {
             }
         }
         
+        internal static string WarningAtLeastOneJobMustBeSetActive {
+            get {
+                return ResourceManager.GetString("WarningAtLeastOneJobMustBeSetActive", resourceCulture);
+            }
+        }
+        
         internal static string WarningAtLeastOneLanTranferMustBeSetActive {
             get {
                 return ResourceManager.GetString("WarningAtLeastOneLanTranferMustBeSetActive", resourceCulture);
@@ -2468,6 +2516,12 @@ namespace EldeLio.Configuration.Properties {
         internal static string WarningConfigurationCannotBeExported {
             get {
                 return ResourceManager.GetString("WarningConfigurationCannotBeExported", resourceCulture);
+            }
+        }
+        
+        internal static string WarningContainerUrlEmpty {
+            get {
+                return ResourceManager.GetString("WarningContainerUrlEmpty", resourceCulture);
             }
         }
         
@@ -2873,6 +2927,18 @@ namespace EldeLio.Configuration.Properties {
             }
         }
         
+        internal static string WarningPlpTecmpBusSpecIdMustBeUniqe {
+            get {
+                return ResourceManager.GetString("WarningPlpTecmpBusSpecIdMustBeUniqe", resourceCulture);
+            }
+        }
+        
+        internal static string WarningPlpTecmpPassiveMustBeSetForChildNodes {
+            get {
+                return ResourceManager.GetString("WarningPlpTecmpPassiveMustBeSetForChildNodes", resourceCulture);
+            }
+        }
+        
         internal static string WarningPppWakeOnCallNumberEmpty {
             get {
                 return ResourceManager.GetString("WarningPppWakeOnCallNumberEmpty", resourceCulture);
@@ -2900,6 +2966,12 @@ namespace EldeLio.Configuration.Properties {
         internal static string WarningRunstateCanIdInvalid {
             get {
                 return ResourceManager.GetString("WarningRunstateCanIdInvalid", resourceCulture);
+            }
+        }
+        
+        internal static string WarningSasTokenEmpty {
+            get {
+                return ResourceManager.GetString("WarningSasTokenEmpty", resourceCulture);
             }
         }
         
@@ -2963,6 +3035,12 @@ namespace EldeLio.Configuration.Properties {
             }
         }
         
+        internal static string WarningStringEncodingNotSupported {
+            get {
+                return ResourceManager.GetString("WarningStringEncodingNotSupported", resourceCulture);
+            }
+        }
+        
         internal static string WarningThreadReferenceInvalid {
             get {
                 return ResourceManager.GetString("WarningThreadReferenceInvalid", resourceCulture);
@@ -2972,6 +3050,12 @@ namespace EldeLio.Configuration.Properties {
         internal static string WarningTracedChannelInactive {
             get {
                 return ResourceManager.GetString("WarningTracedChannelInactive", resourceCulture);
+            }
+        }
+        
+        internal static string WarningTracedJobInactive {
+            get {
+                return ResourceManager.GetString("WarningTracedJobInactive", resourceCulture);
             }
         }
         
