@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace EldeLio.Configuration.HelperClasses
 {
-    [ExcludeFromCodeCoverage]
     partial class XetkSelectionDeviceWidget
     {
         /// <summary> 
