@@ -9,6 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using EldeLio;
 using EldeLio.Configuration.Properties;
+using EldeLio.Configuration.WebInterface;
 using Newtonsoft.Json;
 
 namespace WebInterface
