@@ -134,8 +134,8 @@ namespace EldeLio
             MalNode.SetCurrentOperation(Configuration.Properties.Resources.CurrentOperationExportingEthernet);
             iw.WriteOpenTag("ethernetch");
 
-            iw.WriteParameter("num", MalNode, DatalogConfigurationWriter.DatalogParameterType.Integer);
-            iw.WriteParameter("alias", MalNode.Name, DatalogConfigurationWriter.DatalogParameterType.String);
+            iw.WriteParameter("num", MalNode, DatalogParameterType.Integer);
+            iw.WriteParameter("alias", MalNode.Name, DatalogParameterType.String);
             iw.WriteCloseTag("ethernetch");
             return string.Empty;
         }
@@ -255,11 +255,11 @@ namespace EldeLio
 
             iw.WriteOpenTag("ethernetchvlan");
 
-            iw.WriteParameter("num", MalNode, DatalogConfigurationWriter.DatalogParameterType.Integer);
-            iw.WriteParameter("alias", MalNode.Name, DatalogConfigurationWriter.DatalogParameterType.String);
+            iw.WriteParameter("num", MalNode, DatalogParameterType.Integer);
+            iw.WriteParameter("alias", MalNode.Name, DatalogParameterType.String);
 
             WriteParentConnectorParameters(iw);
-            iw.WriteParameter("vlan_id", MalNode, DatalogConfigurationWriter.DatalogParameterType.Integer);
+            iw.WriteParameter("vlan_id", MalNode, DatalogParameterType.Integer);
 
             if (!((bool)MalNode.GetParameter("dhcpc")))
             {
@@ -275,12 +275,12 @@ namespace EldeLio
                     }
                 }
 
-                iw.WriteParameter("gw", MalNode, DatalogConfigurationWriter.DatalogParameterType.IpV4AddrNoNull);
-                iw.WriteParameter("dns", MalNode, DatalogConfigurationWriter.DatalogParameterType.IpV4AddrNoNull);
+                iw.WriteParameter("gw", MalNode, DatalogParameterType.IpV4AddrNoNull);
+                iw.WriteParameter("dns", MalNode, DatalogParameterType.IpV4AddrNoNull);
             }
 
-            iw.WriteParameter("dhcpc", MalNode, DatalogConfigurationWriter.DatalogParameterType.Bool);
-            iw.WriteParameter("lan_transfer", MalNode, DatalogConfigurationWriter.DatalogParameterType.Bool);
+            iw.WriteParameter("dhcpc", MalNode, DatalogParameterType.Bool);
+            iw.WriteParameter("lan_transfer", MalNode, DatalogParameterType.Bool);
 
             iw.WriteCloseTag("ethernetchvlan");
 
@@ -294,9 +294,9 @@ namespace EldeLio
             object parentChNum = parentNode.GetParameter("num");
             string parentAlias = parentNode.Name;
             if (this.GetSystem().ReferenceViaAlias)
-                iw.WriteParameter("parent_alias", parentAlias, DatalogConfigurationWriter.DatalogParameterType.String);
+                iw.WriteParameter("parent_alias", parentAlias, DatalogParameterType.String);
             else
-                iw.WriteParameter("parent_chnum", parentChNum, DatalogConfigurationWriter.DatalogParameterType.Integer);
+                iw.WriteParameter("parent_chnum", parentChNum, DatalogParameterType.Integer);
         }
 
         public override ConfigurationState CheckConfiguration()

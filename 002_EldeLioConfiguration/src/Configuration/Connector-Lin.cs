@@ -28,14 +28,14 @@ namespace EldeLio
 				return string.Empty;
 			MalNode.SetCurrentOperation(Configuration.Properties.Resources.CurrentOperationExportingLin);
 			iw.WriteOpenTag("linch");
-			iw.WriteParameter("num", MalNode, DatalogConfigurationWriter.DatalogParameterType.Ushort); // 65535 is max. (from system)
-			iw.WriteParameter("alias", MalNode.Name, DatalogConfigurationWriter.DatalogParameterType.String); // user alias
-			iw.WriteParameter("timeout", MalNode, DatalogConfigurationWriter.DatalogParameterType.Milliseconds); // 65535ms ~ 65s
-			iw.WriteParameter("wol", ((WakeOnLinTypes)(byte)MalNode.GetParameter("wol")).ToString(), DatalogConfigurationWriter.DatalogParameterType.StringWithoutInvComma); // string, ignoring "
-			iw.WriteParameter("wolid", MalNode, DatalogConfigurationWriter.DatalogParameterType.Integer);
-			iw.WriteParameter("wolidmask", MalNode, DatalogConfigurationWriter.DatalogParameterType.Integer);
-			iw.WriteParameter("woldata", MalNode, DatalogConfigurationWriter.DatalogParameterType.Integer);
-			iw.WriteParameter("woldatamask", MalNode, DatalogConfigurationWriter.DatalogParameterType.Integer);
+			iw.WriteParameter("num", MalNode, DatalogParameterType.Ushort); // 65535 is max. (from system)
+			iw.WriteParameter("alias", MalNode.Name, DatalogParameterType.String); // user alias
+			iw.WriteParameter("timeout", MalNode, DatalogParameterType.Milliseconds); // 65535ms ~ 65s
+			iw.WriteParameter("wol", ((WakeOnLinTypes)(byte)MalNode.GetParameter("wol")).ToString(), DatalogParameterType.StringWithoutInvComma); // string, ignoring "
+			iw.WriteParameter("wolid", MalNode, DatalogParameterType.Integer);
+			iw.WriteParameter("wolidmask", MalNode, DatalogParameterType.Integer);
+			iw.WriteParameter("woldata", MalNode, DatalogParameterType.Integer);
+			iw.WriteParameter("woldatamask", MalNode, DatalogParameterType.Integer);
 			DoExportBusCheckSettings(iw);
 			iw.WriteCloseTag("linch");
 			return string.Empty;

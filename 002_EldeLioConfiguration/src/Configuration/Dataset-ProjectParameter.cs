@@ -93,7 +93,7 @@ namespace EldeLio
             if (!CanExport())
                 return string.Empty;
 
-            var paramType = this.HiddenOption_CommentsWithoutApostrophe ? DatalogConfigurationWriter.DatalogParameterType.StringWithoutInvComma : DatalogConfigurationWriter.DatalogParameterType.String;
+            var paramType = this.HiddenOption_CommentsWithoutApostrophe ? DatalogParameterType.StringWithoutInvComma : DatalogParameterType.String;
             iw.WriteOpenTag("comment");
             iw.WriteParameter("key", Key, paramType);
             iw.WriteParameter("value", DatasetProjectSettings.ReplaceParameterPlaceholders(MalNode, Value), paramType);

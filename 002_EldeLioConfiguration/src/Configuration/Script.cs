@@ -1,14 +1,13 @@
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Linq;
-using EldeLio_Configuration;
-using EldeLio.Configuration.Editors;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using CALVETIX.Shared;
 using CALVETIX.Visual.Dialogs;
 using ScriptEngine;
+using SyntaxCheck = ScriptEngine.SyntaxCheck;
 
 namespace EldeLio
 {
@@ -71,7 +70,7 @@ namespace EldeLio
                 // Import all available file name ALIASES for datasets
                 var importedDataFiles = new System.Collections.Generic.List<SyntaxCheck.ImportedDataFiles>();
                 foreach (var dataFile in Datasets.GetAllFileFormatNodesOfDatasets(malNodeDatasets)
-                    .Where(file => file.Extension is DatasetDatafile && ((LoggerObject)file.Extension).IsActive()))
+                    .Where(file => file.Extension is DatasetFileFormatBase && ((LoggerObject)file.Extension).IsActive()))
                 {
                     importedDataFiles.Add(new SyntaxCheck.ImportedDataFiles(dataFile.Name, true));
                     importedDataFiles.Add(new SyntaxCheck.ImportedDataFiles("'" + dataFile.Name + "'", true));

@@ -8,6 +8,7 @@ namespace EldeLio
     using System.Globalization;
     using System.IO;
     using System.Linq;
+    using Properties = EldeLio.Configuration.Properties;
 
     /// <summary>
     /// Class to handle signal nodes.

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace EldeLio
 {
-    public class DatasetFileFormatRaw : DatasetDatafile
+    public class DatasetFileFormatRaw : DatasetFileFormatBase
     {
         [ExcludeFromCodeCoverage]
         public override FileFormatClass Class => FileFormatClass.Raw;

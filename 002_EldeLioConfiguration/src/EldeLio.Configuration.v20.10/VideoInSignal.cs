@@ -249,15 +249,15 @@ namespace EldeLio
             this._checkFramerate = false;
         }
 
-        public LoggerObject.ConfigurationState CheckUrlEmpty()
+        public ConfigurationState CheckUrlEmpty()
         {
-            return !(this.DeviceNode.Extension is VideoInDeviceEthCustom) ? LoggerObject.ConfigurationState.Ok : this.ManageWarningStatus(LoggerObject.UniqueStatusId.WarningUrlMustNotBeEmpty, EldeLio.Configuration.Properties.Resources.WarningUrlMustNotBeEmpty, string.IsNullOrEmpty(this.Url));
+            return !(this.DeviceNode.Extension is VideoInDeviceEthCustom) ? ConfigurationState.Ok : this.ManageWarningStatus(LoggerObject.UniqueStatusId.WarningUrlMustNotBeEmpty, EldeLio.Configuration.Properties.Resources.WarningUrlMustNotBeEmpty, string.IsNullOrEmpty(this.Url));
         }
 
-        public LoggerObject.ConfigurationState CheckUrlUnique()
+        public ConfigurationState CheckUrlUnique()
         {
             if (!(this.DeviceNode.Extension is VideoInDeviceEthCustom))
-                return LoggerObject.ConfigurationState.Ok;
+                return ConfigurationState.Ok;
             bool flag = !string.IsNullOrEmpty(this.Url) && this.MalNode.ParentMalNode.ChildExtensionList.Any<IMalNodeExtension>((Func<IMalNodeExtension, bool>) (x =>
             {
                 if (x != this)
@@ -267,9 +267,9 @@ namespace EldeLio
             return this.ManageWarningStatus(LoggerObject.UniqueStatusId.WarningUrlMustBeUnique, EldeLio.Configuration.Properties.Resources.WarningUrlMustBeUnique, flag);
         }
 
-        public override LoggerObject.ConfigurationState CheckConfiguration()
+        public override ConfigurationState CheckConfiguration()
         {
-            return LoggerObject.ConfigurationState.Ok | base.CheckConfiguration() | this.CheckUrlEmpty() | this.CheckUrlUnique();
+            return ConfigurationState.Ok | base.CheckConfiguration() | this.CheckUrlEmpty() | this.CheckUrlUnique();
         }
 
         public override bool CanExport()

@@ -66,15 +66,15 @@ namespace EldeLio
             }
         }
 
-        public LoggerObject.ConfigurationState CheckChannelNumberUnique()
+        public ConfigurationState CheckChannelNumberUnique()
         {
             int num = this.MalNode.ParentMalNode.ChildMalNodeList.Count<IMalNode>((Func<IMalNode, bool>) (x => ((VideoModuleUsb) x.Extension).ChannelNumber == this.ChannelNumber)) <= 1 ? (int) this.ManageWarningStatus(LoggerObject.UniqueStatusId.ErrorChannelNumberAlreadyAssigned, EldeLio.Configuration.Properties.Resources.ErrorChannelNumberAlreadyAssigned, false) : (int) this.ManageWarningStatus(LoggerObject.UniqueStatusId.ErrorChannelNumberAlreadyAssigned, EldeLio.Configuration.Properties.Resources.ErrorChannelNumberAlreadyAssigned, true);
-            return (LoggerObject.ConfigurationState) num;
+            return (ConfigurationState) num;
         }
 
-        public override LoggerObject.ConfigurationState CheckConfiguration()
+        public override ConfigurationState CheckConfiguration()
         {
-            return LoggerObject.ConfigurationState.Ok | this.CheckChannelNumberUnique();
+            return ConfigurationState.Ok | this.CheckChannelNumberUnique();
         }
     }
 }

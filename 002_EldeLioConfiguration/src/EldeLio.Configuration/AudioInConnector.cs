@@ -1,5 +1,4 @@
 using EldeLio.Configuration.HelperClasses;
-using EldeLio.Configuration.Types;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 
 namespace EldeLio

@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using EldeLio.Configuration.HelperClasses;
 using EldeLio.Configuration.Properties;
-using EldeLio.Configuration.Types;
 
 namespace EldeLio
 {

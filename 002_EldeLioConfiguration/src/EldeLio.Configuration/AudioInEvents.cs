@@ -1,6 +1,5 @@
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using EldeLio.Configuration.HelperClasses;
-using EldeLio.Configuration.Types;
 
 namespace EldeLio
 {

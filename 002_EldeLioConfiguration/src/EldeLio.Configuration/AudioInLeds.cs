@@ -1,6 +1,6 @@
 using EldeLio.Configuration.HelperClasses;
-using EldeLio.Configuration.Types;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
+using Properties = EldeLio.Configuration.Properties;
 
 namespace EldeLio
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using EldeLio.Configuration.HelperClasses;
-using EldeLio.Configuration.Types;
 
 namespace EldeLio
 {

@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using EldeLio.Configuration.Helpers;
 
 namespace EldeLio {
     public class ConnectorCustom : LoggerObject {

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using EldeLio.Configuration.FormulaEditor;
 using EldeLio.Configuration.HelperClasses;
 using EldeLio.Configuration.Properties;
-using EldeLio.Configuration.UserControls;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 
 namespace EldeLio

@@ -1,4 +1,3 @@
-using EldeLio.Configuration.FormulaEditor;
 using EldeLio.Configuration.HelperClasses;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EldeLio.Configuration.Helpers;
 using CALVETIX.Import.Interfaces;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using CALVETIX.IPEmotion.Acquisition.MalApiEx;

@@ -1,17 +1,13 @@
-using EldeLio.Configuration.ScriptEngine.SyntaxCheck;
 using EldeLio.Configuration.Properties;
-using EldeLio.Configuration.ScriptEngine;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using LantavioUtilities;
 using ScriptEngine;
 using CALVETIX.Visual.Dialogs;
-using IPE.Emotion.Acquisition.MalApi.Helper;
 using ScriptEngine.Handler;
 using CALVETIX.Applications;
 using LantavioLicensingWrapper;
 using System.Windows.Forms;
 using CALVETIX.Acquisition;
-using EldeLio.Configuration.ScriptEngine.Handler;
 using CALVETIX.Import;
 using DataImport.Utilities;
 using ResourceManager = EldeLio.Configuration.Properties.Resources;

@@ -15,7 +15,6 @@ namespace EldeLio
 {
     public partial class Script : LoggerObject, ILicensedFeature, ISupportSubConfig, IPatchAfterLoad
     {
-        public bool RemoveOldScriptItems = true;
 
         #region Functionality
 

@@ -1,6 +1,4 @@
 using System.Linq;
-using EldeLio.Configuration.ScriptEngine;
-using EldeLio.Configuration.ScriptEngine.Handler;
 
 namespace EldeLio
 {

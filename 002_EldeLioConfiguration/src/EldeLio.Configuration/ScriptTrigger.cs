@@ -1,4 +1,3 @@
-using EldeLio.Configuration.ScriptEngine;
 using EldeLio.Configuration.Properties;
 using CALVETIX.Acquisition;
 using System;

@@ -1,4 +1,3 @@
-using EldeLio.Configuration.ScriptEngine.Handler;
 using System;
 using EldeLio.Configuration.Properties;
 using CALVETIX.Acquisition;

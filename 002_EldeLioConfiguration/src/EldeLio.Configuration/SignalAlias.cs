@@ -1,4 +1,3 @@
-using EldeLio.Configuration.Interfaces;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using CALVETIX.IPEmotion.Acquisition.MalApiEx;
 using CALVETIX.IPEmotion.Acquisition.Model.Extensions;

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using CALVETIX.IPEmotion.Acquisition.MalApiEx;
-using EldeLio.Configuration.Interfaces;
 
 namespace EldeLio {
     public class SignalAliasGroup : LoggerObject {

@@ -19,7 +19,7 @@ namespace EldeLio
 		{
 			get 
 			{
-				if (MalNode.ParentExtension is DatasetDatafile)
+				if (MalNode.ParentExtension is DatasetFileFormatBase)
 				{
 					return MalNode;
 				}
@@ -81,7 +81,7 @@ namespace EldeLio
 		{
 			get
 			{
-				return this.GetAncestorWithExtensionType(typeof (DatasetDatafile)) != null;
+				return this.GetAncestorWithExtensionType(typeof (DatasetFileFormatBase)) != null;
 			}
 		}
 

@@ -70,3 +70,13 @@ namespace CALVETIX.IPEformulaCtc.Wrapper
 {
     internal static class NamespaceMarker { }
 }
+
+namespace CALVETIX.Applications
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace CALVETIX.Common
+{
+    internal static class NamespaceMarker { }
+}

@@ -24,12 +24,6 @@ namespace CALVETIX.Shared.Types
         XCP_ON_IXXAT_FLEXRAY = 1 << 14
     }
 
-    public enum DaqType
-    {
-        DT_Undefined = 0,
-        Polling
-    }
-
     public enum DaqConsistency
     {
         Odt = 0

@@ -16,7 +16,8 @@ using CALVETIX.Visual.Controls.FileOperations.Export;
 using ScriptEngine.FormulaCreator;
 using ScriptEngine.Parser;
 using ScriptEngine.Scanner;
-using ScriptEngine.SyntaxCheck;
+using static ScriptEngine.SyntaxCheck;
+using SyntaxCheck = ScriptEngine.SyntaxCheck;
 using SimpleScriptEditorLib;
 
 namespace EldeLio

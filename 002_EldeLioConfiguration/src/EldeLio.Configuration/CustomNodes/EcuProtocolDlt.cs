@@ -60,6 +60,8 @@ namespace EldeLio
 
         public uint Ipv4Address { get { return IpAddress(); } }
 
+        public uint Address => Ipv4Address;
+
         public string Ipv6Address { get { return IpAddressV6(); } }
 
         public IEthernetNetworkProvider NetworkProvider { get { return Connector; } }

@@ -353,7 +353,7 @@ namespace EldeLio
         public static void DoExportDatafiles(DatalogConfigurationWriter iw, IMalNode datasetNode, List<IMalNode> nodes)
         {
             iw.WriteOpenTag("datafiles");
-            foreach (IMalNode dfNode in nodes.Where(x => x.Extension is DatasetDatafile && x.ParentMalNode == datasetNode).ToList())
+            foreach (IMalNode dfNode in nodes.Where(x => x.Extension is DatasetFileFormatBase && x.ParentMalNode == datasetNode).ToList())
             {
                 if (!(dfNode.Extension is DatasetFileFormatRaw) && dfNode.ChildMalNodeList.Count != 0)
                 {

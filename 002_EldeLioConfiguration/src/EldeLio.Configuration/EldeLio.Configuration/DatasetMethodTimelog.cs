@@ -27,7 +27,7 @@ namespace EldeLio
                 MalNode.ParentMalNode.SetParameter("headerprofile", (byte)Timelog.Headerprofiles.edr);
             }
 
-            if(major < 17 && MalNode.ParentExtension is DatasetDatafile)
+            if(major < 17 && MalNode.ParentExtension is DatasetFileFormatBase)
             {
                 // Since variables were adjusted for Datafiles, only the name needs to be changed
                 string tempname = MalNode.Name;
@@ -42,7 +42,7 @@ namespace EldeLio
         {
             get
             {
-                return (MalNode.ParentExtension is DatasetDatafile) ? MalNode : MalNode.ParentMalNode;
+                return (MalNode.ParentExtension is DatasetFileFormatBase) ? MalNode : MalNode.ParentMalNode;
             }
         }
 
@@ -105,7 +105,7 @@ namespace EldeLio
 
         private bool IsDatafileMethod
         {
-            get { return GetAncestorWithExtensionType(typeof(DatasetDatafile)) != null; }
+            get { return GetAncestorWithExtensionType(typeof(DatasetFileFormatBase)) != null; }
         }
 
         public override bool CreateSubConfigSupported
@@ -235,7 +235,7 @@ namespace EldeLio
             iw.WriteParameter("alias", ExportAlias, DatalogParameterType.String);
             iw.WriteParameter("source", MalNode, DatalogParameterType.String);
 
-            if (MalNode.ParentExtension is DatasetDatafile)
+            if (MalNode.ParentExtension is DatasetFileFormatBase)
             {
                 iw.WriteParameter("datafile", DatasetProjectSettings.ReplaceParameterPlaceholders(MalNode.ParentMalNode, MalNode.ParentMalNode.Name), DatalogParameterType.String);
             }
@@ -274,7 +274,7 @@ namespace EldeLio
 
             DoExportTriggerConfig(iw);
 
-            if (MalNode.ParentExtension is DatasetDatafile)
+            if (MalNode.ParentExtension is DatasetFileFormatBase)
             {
                 if ((Mode == TriggerConfigMode.StartAndStopTrigger) || (Mode == TriggerConfigMode.StartIsInvertedStop) || (Mode == TriggerConfigMode.Master))
                 {
@@ -284,7 +284,7 @@ namespace EldeLio
 
             iw.WriteParameter("useridentifier", MalNode, DatalogParameterType.String);
 
-            if (!(MalNode.ParentExtension is DatasetDatafile))
+            if (!(MalNode.ParentExtension is DatasetFileFormatBase))
             {
                 iw.WriteParameter("discardifempty", MalNode.ParentMalNode, DatalogParameterType.Bool);
 

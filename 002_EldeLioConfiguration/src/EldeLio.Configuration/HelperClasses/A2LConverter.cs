@@ -5,8 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using EldeLio.Configuration.Controls;
-using EldeLio.Configuration.Controls.DataLog;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using CALVETIX.IPEmotion.Acquisition.MalApiEx;
 using CALVETIX.Shared;

@@ -48,7 +48,7 @@ namespace EldeLio
                 masterInactive = !masterEmpty && !masterMissing && master == null;
                 if (master != null)
                 {
-                    if (master.ParentExtension is DatasetDatafile)
+                    if (master.ParentExtension is DatasetFileFormatBase)
                     {
                         masterInactive |= !master.ParentMalNode.Active;
                     }
@@ -118,7 +118,7 @@ namespace EldeLio
             {
                 return;
             }
-            if (masterNode.Extension is DatasetDatafile)
+            if (masterNode.Extension is DatasetFileFormatBase)
             {
                 return;
             }

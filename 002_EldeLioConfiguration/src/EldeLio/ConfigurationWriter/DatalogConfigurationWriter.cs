@@ -94,6 +94,14 @@ namespace EldeLio
                     }
                     _writer.WriteLine("{0}={1}", name, ((string)value).Replace("\r", string.Empty).Replace("\n", string.Empty));
                     break;
+                case DatalogParameterType.Any:
+                case DatalogParameterType.AnythingWithoutApostrophe:
+                    if (string.IsNullOrEmpty(value?.ToString()))
+                    {
+                        return;
+                    }
+                    _writer.WriteLine(type == DatalogParameterType.Any ? "{0}='{1}'" : "{0}={1}", name, value.ToString().Replace("\r", string.Empty).Replace("\n", string.Empty));
+                    break;
                 case DatalogParameterType.IpV4AddrNoNull:
                     if (Convert.ToUInt32(value) == 0)
                     {

@@ -6,6 +6,7 @@ using System.Linq;
 using CALVETIX.Acquisition.Model;
 using CALVETIX.Shared.Base;
 using EldeLio.Configuration.Properties;
+using CALVETIX.IPEmotion.Acquisition.MalApi;
 
 namespace EldeLio
 {

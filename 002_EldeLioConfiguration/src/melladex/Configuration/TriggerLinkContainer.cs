@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CALVETIX.Acquisition.Model;
 using Properties = EldeLio.Configuration.Properties;
+using CALVETIX.IPEmotion.Acquisition.MalApi;
 
 namespace EldeLio
 {

@@ -4,6 +4,7 @@ using System;
 using CALVETIX.Acquisition.Model;
 using CALVETIX.Shared.Base;
 using Properties = EldeLio.Configuration.Properties;
+using CALVETIX.IPEmotion.Acquisition.MalApi;
 
 namespace EldeLio
 {

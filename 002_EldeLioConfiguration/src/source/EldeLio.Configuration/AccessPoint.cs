@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using EldeLio.Configuration.HelperClasses;
-using EldeLio.Configuration.Types;
+using Properties = EldeLio.Configuration.Properties;
 
 namespace EldeLio
 {

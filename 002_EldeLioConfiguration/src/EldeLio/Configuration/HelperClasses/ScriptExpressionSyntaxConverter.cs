@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
-using EldeLio.Configuration.Dialogs;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using CALVETIX.Visual.Dialogs;
 

@@ -25,6 +25,8 @@ namespace EldeLio
         YesNo,
         String,
         StringWithoutInvComma,
+        Any,
+        AnythingWithoutApostrophe,
         IpV4Addr,
         IpV4AddrNoNull,
         IpV4AddrNetMask,

@@ -702,7 +702,7 @@ namespace EldeLio
             iw.WriteOpenTag("datafiles");
 
             // Export all FRFs and all FRFGs
-            foreach (var datafileNode in nodes.Where(x => x.Extension is DatasetDatafile && x.ParentMalNode == datasetNode).ToList())
+            foreach (var datafileNode in nodes.Where(x => x.Extension is DatasetFileFormatBase && x.ParentMalNode == datasetNode).ToList())
             {
                 if (datafileNode.Extension is DatasetFileFormatRaw || datafileNode.ChildMalNodeList.Count == 0 || 
                     datafileNode.ChildMalNodeList.Any(x => x.Extension is IMethod && ((LoggerObject)x.Extension).CanExport()))

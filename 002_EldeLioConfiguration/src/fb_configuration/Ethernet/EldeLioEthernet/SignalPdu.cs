@@ -3,7 +3,6 @@ using System;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 
 using EldeLio.Configuration.Properties;
-using EldeLio.PersistenceConfiguration;
 
 namespace EldeLio
 {

@@ -5,7 +5,6 @@ using CALVETIX.Shared.Base;
 using CALVETIX.Visual.Dialogs.ExceptionDialog;
 
 using EldeLio.Configuration.Properties;
-using EldeLio.PersistenceConfiguration;
 namespace EldeLio
 {
     /// <summary>

@@ -1,13 +1,11 @@
 using EldeLio.Configuration;
 using EldeLio.Configuration.HelperClasses;
-using EldeLio.Configuration.HelperClasses.CommandPipeline;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace EldeLio
 {
-    using Interfaces;
 
     /// <summary>
     /// Configuration of the data transfer. This is doen in the software that is used on site.

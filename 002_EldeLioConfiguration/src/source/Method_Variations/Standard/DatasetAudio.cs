@@ -3,6 +3,7 @@ namespace EldeLio
     using CALVETIX.IPEmotion.Acquisition.MalApi;
     using System.Linq;
     using System;
+    using Properties = EldeLio.Configuration.Properties;
 
     /// <summary>
     /// DatasetAudio class

@@ -216,7 +216,7 @@ namespace EldeLio
                                                                     .SelectMany(signalGroup => signalGroup.ChildMalNodeList)
                                                                     .Where(x => x is IMalChannelLink && x.Extension is TimelogSignalGroupChannelLink)
                                                                     .Where(x => ((IMalChannelLink)x).LinkedChannel == this.MalNode
-                                                                            && (TimelogTriggerMode)x.ParentMalNode.GetParameter("StorageMode") == TimelogTriggerMode.PRE);
+                                                                            && (TimelogSignalGroup.TimelogStorageMode)(int)x.ParentMalNode.GetParameter("StorageMode") == TimelogSignalGroup.TimelogStorageMode.FromChannel);
 
             foreach (var timeContainer in methodBasedTimelogs)
             {

@@ -4,6 +4,7 @@ namespace EldeLio
     using System;
     using System.Diagnostics.CodeAnalysis;
     using System.Windows.Forms;
+    using Properties = EldeLio.Configuration.Properties;
 
     /// <summary>
     /// DisplayChannelBase class

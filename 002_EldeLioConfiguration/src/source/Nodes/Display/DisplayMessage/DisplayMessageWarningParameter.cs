@@ -4,6 +4,7 @@ namespace EldeLio
     using System.Collections.Generic;
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
+    using Properties = EldeLio.Configuration.Properties;
 
     /// <summary>
     /// DisplayMessageWarningParameter class

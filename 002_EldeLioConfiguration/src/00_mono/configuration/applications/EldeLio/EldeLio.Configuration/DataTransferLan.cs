@@ -9,6 +9,8 @@ namespace EldeLio
     /// </summary>
     public class Lan : DataTransferConnection
     {
+        public override string Type => "lan";
+
         public ConfigurationState CheckLanTransfer()
         {
             // Note: This flag is defined as PhysicalConnector

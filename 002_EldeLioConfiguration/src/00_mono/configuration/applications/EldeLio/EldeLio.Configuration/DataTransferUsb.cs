@@ -7,6 +7,8 @@ namespace EldeLio
     /// </summary>
     public class Usb : DataTransferConnection
     {
+        public override string Type => "usb";
+
         private string DataDir
         {
             get { return DatasetProjectSettings.ReplaceParameterPlaceholders(MalNode, MalNode.GetParameter(@"datadir").ToString()); }

@@ -11,6 +11,8 @@ namespace EldeLio
     /// </summary>
     public class Wlan : DataTransferConnection, ILicensedFeature
     {
+        public override string Type => "wlan";
+
         #region ILicensedFeature Memebers
         public string LicenceIdentifier {
             get { return @"DT_WLAN"; }

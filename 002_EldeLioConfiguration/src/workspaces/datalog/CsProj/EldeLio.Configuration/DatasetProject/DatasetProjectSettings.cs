@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EldeLio.Configuration.Handler;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using CALVETIX.Shared.Base.Log;
 using CALVETIX.Shared.Types;

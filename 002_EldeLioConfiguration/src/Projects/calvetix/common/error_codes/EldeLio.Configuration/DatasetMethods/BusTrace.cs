@@ -6,7 +6,7 @@ namespace EldeLio
     {
         #region " Properties "
 
-        private bool IsDatafileMethod => (this.GetAncestorWithExtensionType(typeof(DatasetDatafile)) != null);
+        private bool IsDatafileMethod => (this.GetAncestorWithExtensionType(typeof(DatasetFileFormatBase)) != null);
 
         public override bool CreateSubConfigSupported => IsDatafileMethod;
     	#endregion " Properties "

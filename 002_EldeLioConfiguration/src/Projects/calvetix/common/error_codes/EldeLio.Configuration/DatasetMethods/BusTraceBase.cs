@@ -149,7 +149,7 @@ namespace EldeLio
             get
             {
                 //Spezifikum Logger: Unter dem Datafile noch ein Method-Knoten fuer etwaige Channel-Links im RecordModeNode
-                if (this.MalNode.ParentExtension is DatasetDatafile)
+                if (this.MalNode.ParentExtension is DatasetFileFormatBase)
                 {
                     return this.MalNode;
                 }
@@ -371,7 +371,7 @@ namespace EldeLio
             iw.WriteParameter("alias", ExportAlias, DatalogParameterType.String);
             iw.WriteParameter("source", MalNode, DatalogParameterType.String);
 
-            if (MalNode.ParentExtension is DatasetDatafile)
+            if (MalNode.ParentExtension is DatasetFileFormatBase)
             {
                 iw.WriteParameter("datafile", DatasetProjectSettings.ReplaceParameterPlaceholders(MalNode.ParentMalNode, MalNode.ParentMalNode.Name), DatalogParameterType.String);
             }
@@ -388,7 +388,7 @@ namespace EldeLio
             }
             DoExportTriggerConfig(iw);
 
-            if (MalNode.ParentExtension is DatasetDatafile)
+            if (MalNode.ParentExtension is DatasetFileFormatBase)
             {
                 if (Mode == TriggerConfigMode.StartAndStopTrigger || Mode == TriggerConfigMode.StartIsInvertedStop || Mode == TriggerConfigMode.Master)
                     iw.WriteParameter("start_stop_triggerevents", MalNode, DatalogParameterType.Bool);
@@ -413,7 +413,7 @@ namespace EldeLio
 
             iw.WriteParameter("useridentifier", MalNode, DatalogParameterType.String);
 
-            if (!(MalNode.ParentExtension is DatasetDatafile))
+            if (!(MalNode.ParentExtension is DatasetFileFormatBase))
             {
                 iw.WriteParameter("discardifempty", MalNode.ParentMalNode, DatalogParameterType.Bool);
                 fileFormat.DoExportFileTrigger(iw);
