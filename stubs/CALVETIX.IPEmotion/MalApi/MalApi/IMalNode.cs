@@ -56,6 +56,8 @@ namespace CALVETIX.IPEmotion.Acquisition.MalApi
 
         void AddStatusInformation(string text);
         void AddStatusExclamation(string text);
+        /// <summary>Shows a status message kept by id (replaced by a later one with the id, removed by RemoveStatus).</summary>
+        void AddStatus(ushort id, StatusType type, string text);
         void RemoveStatus(ushort id);
         void AddPopupMessage(StatusType type, string text);
         void AddLoggingError(DateTime time, string text);

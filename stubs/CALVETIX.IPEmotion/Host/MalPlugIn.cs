@@ -1,0 +1,165 @@
+// Host stand-in: loads a plug-in assembly and its node description, creates nodes with their extensions and calls hooks.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Xml.Linq;
+using CALVETIX.IPEmotion.Acquisition.MalApi;
+
+namespace CALVETIX.IPEmotion.Host
+{
+    /// <summary>What the plug-in's node description says about one TypeName.</summary>
+    public class MalNodeDescription
+    {
+        public string TypeName { get; set; }
+        /// <summary>The host node class (MalNode or one of its kinds).</summary>
+        public Type Kind { get; set; }
+        /// <summary>The plug-in class of the node's extension; null for none.</summary>
+        public Type Extension { get; set; }
+        public string TypeId { get; set; } = string.Empty;
+        public List<KeyValuePair<string, object>> Parameters { get; } = new List<KeyValuePair<string, object>>();
+    }
+
+    /// <summary>
+    /// A loaded plug-in: its assembly and its node description, the data file "&lt;assembly name&gt;.mal.xml" next to the dll:
+    /// &lt;description&gt;&lt;node typeName="..." kind="MalChannel" extension="EldeLio.TimeSignal" typeId="..."&gt;
+    /// &lt;parameter name="..." type="double" value="..."/&gt;&lt;/node&gt;...&lt;/description&gt;.
+    /// A TypeName without an entry is a plain MalNode whose extension is the class EldeLio.&lt;TypeName&gt;, if there is one.
+    /// </summary>
+    public class MalPlugIn
+    {
+        private readonly Dictionary<string, MalNodeDescription> descriptions = new Dictionary<string, MalNodeDescription>();
+
+        public MalPlugIn(string assemblyPath)
+        {
+            Assembly = Assembly.LoadFrom(assemblyPath);
+            string descriptionPath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(assemblyPath)), Assembly.GetName().Name + ".mal.xml");
+            foreach (XElement element in XDocument.Load(descriptionPath).Root.Elements("node"))
+            {
+                var description = new MalNodeDescription
+                {
+                    TypeName = (string)element.Attribute("typeName"),
+                    Kind = KindType((string)element.Attribute("kind") ?? nameof(MalNode)),
+                    TypeId = (string)element.Attribute("typeId") ?? string.Empty
+                };
+                string extension = (string)element.Attribute("extension");
+                description.Extension = string.IsNullOrEmpty(extension)
+                    ? Assembly.GetType("EldeLio." + description.TypeName)
+                    : Assembly.GetType(extension) ?? throw new TypeLoadException($"{descriptionPath}: no class {extension} in {Assembly.GetName().Name}.");
+                foreach (XElement parameter in element.Elements("parameter"))
+                {
+                    description.Parameters.Add(new KeyValuePair<string, object>((string)parameter.Attribute("name"),
+                        MalValues.Parse((string)parameter.Attribute("type"), (string)parameter.Attribute("value"))));
+                }
+                descriptions.Add(description.TypeName, description);
+            }
+        }
+
+        public Assembly Assembly { get; }
+
+        /// <summary>The description of the TypeName (the default one when the file has no entry).</summary>
+        public MalNodeDescription Describe(string typeName)
+        {
+            if (descriptions.TryGetValue(typeName, out MalNodeDescription description))
+            {
+                return description;
+            }
+            return new MalNodeDescription { TypeName = typeName, Kind = typeof(MalNode), Extension = Assembly.GetType("EldeLio." + typeName) };
+        }
+
+        /// <summary>A new node of the TypeName with its extension (not in a tree; no hook called).</summary>
+        public MalNode CreateNode(string typeName, string name)
+        {
+            MalNode node = NewNode(typeName, name);
+            CreateExtension(node);
+            return node;
+        }
+
+        /// <summary>A new node of the described kind with the described default parameters, still without extension.</summary>
+        internal MalNode NewNode(string typeName, string name)
+        {
+            MalNodeDescription description = Describe(typeName);
+            var node = (MalNode)Activator.CreateInstance(description.Kind);
+            node.PlugIn = this;
+            node.TypeName = typeName;
+            node.TypeId = description.TypeId;
+            node.Name = name;
+            foreach (KeyValuePair<string, object> parameter in description.Parameters)
+            {
+                node.SetParameter(parameter.Key, parameter.Value);
+            }
+            return node;
+        }
+
+        /// <summary>Creates the node's extension and hands it the node (its non-public SetMalNode).</summary>
+        internal void CreateExtension(MalNode node)
+        {
+            Type type = Describe(node.TypeName).Extension;
+            if (type == null)
+            {
+                return;
+            }
+            var extension = (IMalNodeExtension)Activator.CreateInstance(type, true);
+            node.Extension = extension;
+            MethodInfo setMalNode = type.GetMethod("SetMalNode", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                null, new[] { typeof(IMalNode) }, null) ?? throw new MissingMethodException(type.FullName, "SetMalNode");
+            Invoke(setMalNode, extension, new object[] { node });
+        }
+
+        /// <summary>
+        /// Calls the public or protected instance method of the node's extension with the name (and as many arguments)
+        /// if there is one, and returns its result; null when there is no extension or no such method.
+        /// </summary>
+        public static object CallHook(IMalNode node, string hookName, params object[] args)
+        {
+            MethodInfo method = FindHook(node.Extension, hookName, args.Length);
+            if (method == null)
+            {
+                return null;
+            }
+            ParameterInfo[] parameters = method.GetParameters();
+            object[] values = args.Select((a, i) => MalValues.Convert(a, parameters[i].ParameterType)).ToArray();
+            return Invoke(method, node.Extension, values);
+        }
+
+        private static MethodInfo FindHook(object extension, string hookName, int argumentCount)
+        {
+            for (Type type = extension?.GetType(); type != null; type = type.BaseType)
+            {
+                MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == hookName && m.GetParameters().Length == argumentCount
+                        && (m.IsPublic || m.IsFamily || m.IsFamilyOrAssembly));
+                if (method != null)
+                {
+                    return method;
+                }
+            }
+            return null;
+        }
+
+        private static object Invoke(MethodInfo method, object target, object[] args)
+        {
+            try
+            {
+                return method.Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+
+        private static Type KindType(string kind)
+        {
+            Type type = typeof(MalNode).Assembly.GetType(typeof(MalNode).Namespace + "." + kind);
+            if (type == null || !typeof(MalNode).IsAssignableFrom(type))
+            {
+                throw new ArgumentException($"No host node kind '{kind}'.", nameof(kind));
+            }
+            return type;
+        }
+    }
+}
