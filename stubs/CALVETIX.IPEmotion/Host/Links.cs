@@ -1,17 +1,26 @@
 // Host stand-in: the link, alias, service and other node kinds (typed properties backed by the node parameter of the same name).
 using System;
+using System.Collections.Generic;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using CALVETIX.IPEmotion.Acquisition.MalApiEx;
 
 namespace CALVETIX.IPEmotion.Host
 {
-    /// <summary>Refers to the channel whose Reference is in parameter "LinkedChannel".</summary>
+    /// <summary>Refers to the channel whose Reference is in parameter "LinkedChannel" (kept up to date on renames).</summary>
     public class MalChannelLink : MalNode, IMalChannelLink
     {
         public IMalNode LinkedChannel
         {
             get => NodeByReference(Get(nameof(LinkedChannel), string.Empty));
             set => Set(nameof(LinkedChannel), value?.Reference ?? string.Empty);
+        }
+
+        internal override void UpdateReferences(Dictionary<string, string> renamed)
+        {
+            if (renamed.TryGetValue(Get(nameof(LinkedChannel), string.Empty), out string reference))
+            {
+                Set(nameof(LinkedChannel), reference);
+            }
         }
     }
 
@@ -20,10 +29,18 @@ namespace CALVETIX.IPEmotion.Host
         public event EventHandler<ChannelLinkSelectionEventArgs> ChannelLinkSelection;
     }
 
-    /// <summary>Stands for the channel whose Reference is in parameter "SourceChannel".</summary>
+    /// <summary>Stands for the channel whose Reference is in parameter "SourceChannel" (kept up to date on renames).</summary>
     public class MalChannelAlias : MalNode, IMalChannelAlias
     {
         public IMalNode SourceChannel => NodeByReference(Get(nameof(SourceChannel), string.Empty));
+
+        internal override void UpdateReferences(Dictionary<string, string> renamed)
+        {
+            if (renamed.TryGetValue(Get(nameof(SourceChannel), string.Empty), out string reference))
+            {
+                Set(nameof(SourceChannel), reference);
+            }
+        }
     }
 
     public class MalChannelAliasContainer : MalNode, IMalChannelAliasContainer

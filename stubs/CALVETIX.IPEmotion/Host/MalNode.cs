@@ -43,15 +43,26 @@ namespace CALVETIX.IPEmotion.Host
                 {
                     return;
                 }
-                var channels = Subtree().OfType<MalChannel>().ToList();
-                var oldReferences = channels.Select(c => c.Reference).ToList();
+                List<IMalNode> subtree = Subtree().ToList();
+                List<string> oldReferences = subtree.Select(n => n.Reference).ToList();
                 string oldName = name;
                 name = value;
-                for (int i = 0; i < channels.Count; i++)
+                var renamed = new Dictionary<string, string>();
+                for (int i = 0; i < subtree.Count; i++)
                 {
-                    channels[i].RaiseReferenceChanged(new ReferenceChangedEventArgs(channels[i].Reference, oldReferences[i], value, oldName));
+                    renamed[oldReferences[i]] = subtree[i].Reference;
+                    (subtree[i] as MalChannel)?.RaiseReferenceChanged(new ReferenceChangedEventArgs(subtree[i].Reference, oldReferences[i], value, oldName));
+                }
+                foreach (MalNode node in Root.Subtree())
+                {
+                    node.UpdateReferences(renamed);
                 }
             }
+        }
+
+        /// <summary>Follows renamed nodes (old reference to new) in parameters that hold a reference.</summary>
+        internal virtual void UpdateReferences(Dictionary<string, string> renamed)
+        {
         }
 
         public string Comment { get; set; } = string.Empty;
@@ -70,8 +81,8 @@ namespace CALVETIX.IPEmotion.Host
         {
             get
             {
-                var names = new List<string>();
-                for (IMalNode node = this; node != null && (node == this || !(node is IMalSystem)); node = node.ParentMalNode)
+                var names = new List<string> { Name };
+                for (IMalNode node = this is IMalSystem ? null : ParentMalNode; node != null && !(node is IMalSystem); node = node.ParentMalNode)
                 {
                     names.Insert(0, node.Name);
                 }
@@ -218,13 +229,10 @@ namespace CALVETIX.IPEmotion.Host
         /// <summary>The node of the tree with the reference, or null.</summary>
         protected IMalNode NodeByReference(string reference)
         {
-            MalNode root = this;
-            while (root.ParentMalNode != null)
-            {
-                root = (MalNode)root.ParentMalNode;
-            }
-            return string.IsNullOrEmpty(reference) ? null : root.Subtree().FirstOrDefault(n => n.Reference == reference);
+            return string.IsNullOrEmpty(reference) ? null : Root.Subtree().FirstOrDefault(n => n.Reference == reference);
         }
+
+        private MalNode Root => ParentMalNode == null ? this : ((MalNode)ParentMalNode).Root;
 
         private T AncestorOrSelf<T>() where T : class
         {
