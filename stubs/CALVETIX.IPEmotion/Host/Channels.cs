@@ -87,15 +87,16 @@ namespace CALVETIX.IPEmotion.Host
         public int SPN => Get(nameof(SPN), 0);
     }
 
-    public class MalSignalJ1939DiagnosticStatus : MalSignal, IMalSignalJ1939DiagnosticStatus
+    // The diagnostic signals are J1939 signals too (the plug-in reads their SPN through IMalSignalJ1939).
+    public class MalSignalJ1939DiagnosticStatus : MalSignalJ1939, IMalSignalJ1939DiagnosticStatus
     {
     }
 
-    public class MalSignalJ1939DiagnosticFmi : MalSignal, IMalSignalJ1939DiagnosticFmi
+    public class MalSignalJ1939DiagnosticFmi : MalSignalJ1939, IMalSignalJ1939DiagnosticFmi
     {
     }
 
-    public class MalSignalJ1939DiagnosticOc : MalSignal, IMalSignalJ1939DiagnosticOc
+    public class MalSignalJ1939DiagnosticOc : MalSignalJ1939, IMalSignalJ1939DiagnosticOc
     {
     }
 

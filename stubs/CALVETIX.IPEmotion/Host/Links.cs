@@ -29,8 +29,11 @@ namespace CALVETIX.IPEmotion.Host
         public event EventHandler<ChannelLinkSelectionEventArgs> ChannelLinkSelection;
     }
 
-    /// <summary>Stands for the channel whose Reference is in parameter "SourceChannel" (kept up to date on renames).</summary>
-    public class MalChannelAlias : MalNode, IMalChannelAlias
+    /// <summary>
+    /// Stands for the channel whose Reference is in parameter "SourceChannel" (kept up to date on renames);
+    /// a channel itself, since the plug-in treats its aliases as channels (SignalAlias is a Signal).
+    /// </summary>
+    public class MalChannelAlias : MalChannel, IMalChannelAlias
     {
         public IMalNode SourceChannel => NodeByReference(Get(nameof(SourceChannel), string.Empty));
 

@@ -27,6 +27,7 @@ namespace CALVETIX.IPEmotion.Host
     /// &lt;description&gt;&lt;node typeName="..." kind="MalChannel" extension="EldeLio.TimeSignal" typeId="..."&gt;
     /// &lt;parameter name="..." type="double" value="..."/&gt;&lt;/node&gt;...&lt;/description&gt;.
     /// A TypeName without an entry is a plain MalNode whose extension is the class EldeLio.&lt;TypeName&gt;, if there is one.
+    /// A class the assembly does not have (yet) gives nodes without extension.
     /// </summary>
     public class MalPlugIn
     {
@@ -44,10 +45,7 @@ namespace CALVETIX.IPEmotion.Host
                     Kind = KindType((string)element.Attribute("kind") ?? nameof(MalNode)),
                     TypeId = (string)element.Attribute("typeId") ?? string.Empty
                 };
-                string extension = (string)element.Attribute("extension");
-                description.Extension = string.IsNullOrEmpty(extension)
-                    ? Assembly.GetType("EldeLio." + description.TypeName)
-                    : Assembly.GetType(extension) ?? throw new TypeLoadException($"{descriptionPath}: no class {extension} in {Assembly.GetName().Name}.");
+                description.Extension = ExtensionType((string)element.Attribute("extension") ?? "EldeLio." + description.TypeName);
                 foreach (XElement parameter in element.Elements("parameter"))
                 {
                     description.Parameters.Add(new KeyValuePair<string, object>((string)parameter.Attribute("name"),
@@ -66,7 +64,14 @@ namespace CALVETIX.IPEmotion.Host
             {
                 return description;
             }
-            return new MalNodeDescription { TypeName = typeName, Kind = typeof(MalNode), Extension = Assembly.GetType("EldeLio." + typeName) };
+            return new MalNodeDescription { TypeName = typeName, Kind = typeof(MalNode), Extension = ExtensionType("EldeLio." + typeName) };
+        }
+
+        /// <summary>The plug-in class of that name if the assembly has it and it can be created (null otherwise).</summary>
+        private Type ExtensionType(string className)
+        {
+            Type type = Assembly.GetType(className);
+            return type != null && !type.IsAbstract ? type : null;
         }
 
         /// <summary>A new node of the TypeName with its extension (not in a tree; no hook called).</summary>
