@@ -281,8 +281,8 @@ namespace EldeLio
 
             iw.WriteOpenTag("filterrule");
 
-            BusTraceChannel.DefaultAction action = ((int)MalNode.ParentMalNode.GetParameter("defaultaction") == 0) ? BusTraceChannel.DefaultAction.Block : 
-                                                                                                                      BusTraceChannel.DefaultAction.Accept;
+            BusTraceChannel.DefaultAction action = ((int)MalNode.ParentMalNode.GetParameter("defaultaction") == 0) ? BusTraceChannel.DefaultAction.exclude : 
+                                                                                                                      BusTraceChannel.DefaultAction.include;
             
             iw.WriteParameter("action", action.ToString(), DatalogParameterType.StringWithoutInvComma);
 

@@ -9,7 +9,7 @@ namespace EldeLio
 	{
 		#region types
 
-		enum WakeOnLinTypes
+		protected enum WakeOnLinTypes
 		{
 			off,
 			wol,

@@ -430,6 +430,36 @@ namespace EldeLio
             return signalList;
         }
 
+        /// <summary>Kind of value a signal carries: numbers, text or bytes.</summary>
+        public enum SignalDataTypes
+        {
+            Numeric,
+            String,
+            ByteArray
+        }
+
+        protected SignalDataTypes GetDataTypeEnum()
+        {
+            switch (((IMalChannel)MalNode).DataType)
+            {
+                case CALVETIX.Shared.Types.DataType.AsciiString:
+                    return SignalDataTypes.String;
+                case CALVETIX.Shared.Types.DataType.ByteArray:
+                    return SignalDataTypes.ByteArray;
+                default:
+                    return SignalDataTypes.Numeric;
+            }
+        }
+
+        /// <summary>
+        /// A signal without bits of its own carries a constant value (parameter "ConstantValue"), written with its text encoding.
+        /// </summary>
+        public static void DoExportConstantValue(IMalSignal signal, DatalogConfigurationWriter iw, CALVETIX.Shared.Types.StringEncodingType encoding)
+        {
+            iw.WriteParameter("constant", signal.ReadParameterValue("ConstantValue", string.Empty).ToString(), DatalogParameterType.String);
+            iw.WriteParameter("encoding", encoding.ToString().ToLowerInvariant(), DatalogParameterType.StringWithoutInvComma);
+        }
+
         protected enum DatatypeTypes // do not change order of items as it is part of the Datalog configuration
         {
             @double = 0,

@@ -69,7 +69,7 @@ namespace EldeLio
         private void InitVideoInSignalChildNodes()
         {
             List<IMalNode> list1 = ((IMalNode) this.MalNode.MalSystem).GetChildListOfType("VideoInSignal", true).Where<IMalNode>((Func<IMalNode, bool>) (x => x.ParentExtension != this)).ToList<IMalNode>();
-            int num = ((IEnumerable<int>) ((IEnumerable<Match>) list1.Select<IMalNode, Match>((Func<IMalNode, Match>) (o => Regex.Match(o.Name, "(\\d+)$"))).Where<Match>((Func<Match, bool>) (match => match.Success)).Select<Match, int>((Func<Match, int>) (match => int.Parse(match.ToString()))).Concat<int>((IEnumerable<int>) new int[1] { 0 }).ToArray<int>())).Max();
+            int num = ((IEnumerable<int>) (list1.Select<IMalNode, Match>((Func<IMalNode, Match>) (o => Regex.Match(o.Name, "(\\d+)$"))).Where<Match>((Func<Match, bool>) (match => match.Success)).Select<Match, int>((Func<Match, int>) (match => int.Parse(match.ToString()))).Concat<int>((IEnumerable<int>) new int[1] { 0 }).ToArray<int>())).Max();
             List<IMalNode> list2 = this.MalNode.GetChildListOfType("VideoInSignal", true);
             for (int index = 0; index < list2.Count; ++index)
             {

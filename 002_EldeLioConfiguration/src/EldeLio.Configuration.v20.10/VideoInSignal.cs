@@ -140,7 +140,7 @@ namespace EldeLio
 
         public void NotificationPropertyName(string newName)
         {
-            this.Signal.VideoSignalNameChanged(this.MalNode.MalSystem, this.PreviousName, newName);
+            Signal.VideoSignalNameChanged(this.MalNode.MalSystem, this.PreviousName, newName);
         }
 
         public string UrlFramerateText

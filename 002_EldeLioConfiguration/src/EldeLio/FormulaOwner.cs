@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using EldeLio.Configuration.HelperClasses;
@@ -92,6 +93,16 @@ namespace EldeLio
         public virtual string ValidateFormula(string newValue)
         {
             return FormulaHandler.ValidateFormula(newValue, true);
+        }
+
+        /// <summary>The last valid export stands in when the formula can't be exported at save time.</summary>
+        public void OnPreSaveEvent(object sender, EventArgs e)
+        {
+            var exportedFormula = string.IsNullOrEmpty(FormulaHandler.ValidateFormula(Formula, false)) ? FormulaHandler.DoExport() : string.Empty;
+            if (!string.IsNullOrEmpty(exportedFormula) && BackupFormula != exportedFormula)
+            {
+                BackupFormula = exportedFormula;
+            }
         }
 
         public void ShowFormulaEditor(IMalNode[] nodes)

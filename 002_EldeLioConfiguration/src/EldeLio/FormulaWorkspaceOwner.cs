@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using EldeLio.Configuration.HelperClasses;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
+using CALVETIX.Visual.Dialogs;
 
 namespace EldeLio
 {
@@ -65,7 +66,7 @@ namespace EldeLio
                     if (operand == null)
                     {
                         retCode = ErrorReferenceNotFound;
-                        error = string.Format(Configuration.Properties.Resources.ErrorFormulaOperandNotFound, name);
+                        error = string.Format(Configuration.Properties.Resources.ErrorFormulaContainsUnknownElement, name);
                         break;
                     }
                     if (!operands.Contains(operand))
@@ -88,6 +89,12 @@ namespace EldeLio
                     handler.ValidateFormula(true);
                 }
             }
+        }
+
+        /// <summary>The operands as the formula editor lists them.</summary>
+        public List<FormulaOperand> GetOperands()
+        {
+            return _variables.Where(x => !x.Key.DeletionRequested).Select(x => new FormulaOperand(x.Value[0], x.Key.MalNode.Comment)).ToList();
         }
 
         public static List<string> GetVariableNames(string formula)

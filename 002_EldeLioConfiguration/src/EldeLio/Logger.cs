@@ -143,13 +143,14 @@ namespace EldeLio
             DoExportSettingsSections(iw, nodes);
             iw.WriteCloseTag("settings");
 
-            Includes.DoExportSystemIncludes(iw, nodes);
+            Includes.DoExportSystemIncludes(iw, nodes, false);
             DoExportCalcdefines(iw, nodes);
             Signal.DoExportSignals(iw, nodes);
             Message.DoExportMessages(iw, nodes);
             Triggers.DoExportEvents(iw, nodes);
             Triggers.DoExportTriggers(iw, nodes);
             DoExportScripts(iw, nodes);
+            Includes.DoExportSystemIncludes(iw, nodes, true);
             Datasets.DoExportDatasets(iw, nodes);
             Datasets.DoExportDatasetExtensions(iw, nodes);
             Displays.DoExportDisplays(iw, nodes);
@@ -167,13 +168,14 @@ namespace EldeLio
 
             WriteSection(iw, "settings", section => DoExportSettingsSections(section, nodes));
 
-            Includes.DoExportSystemIncludes(iw, nodes);
+            Includes.DoExportSystemIncludes(iw, nodes, false);
             DoExportCalcdefines(iw, nodes);
             Signal.DoSubConfigExportSignals(iw, nodes);
             Message.DoExportMessages(iw, nodes);
-            NotificationBase.DoExportSubConfigNotification(iw, nodes);
+            Triggers.DoExportEvents(iw, nodes);
             Triggers.DoExportTriggers(iw, nodes);
             DoExportScripts(iw, nodes);
+            Includes.DoExportSystemIncludes(iw, nodes, true);
             Datasets.DoExportDatasets(iw, nodes);
             Datasets.DoExportDatasetExtensions(iw, nodes);
             DisplayPageBase.DoSubConfigExport(iw, nodes);

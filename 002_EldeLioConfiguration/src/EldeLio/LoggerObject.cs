@@ -245,7 +245,18 @@ namespace EldeLio
 
         protected bool DeletionAllowed { get; set; } = true;
 
-        public List<string> AssignedTriggerGroups { get; set; } = new List<string>();
+        /// <summary>The trigger groups the node is assigned to, kept in the node as a list separated by ';'.</summary>
+        public string AssignedTriggerGroupsList
+        {
+            get { return MalNode.ReadParameterValue("assignedTriggerGroups", string.Empty).ToString(); }
+            set { MalNode.SetParameter("assignedTriggerGroups", value); }
+        }
+
+        public List<string> AssignedTriggerGroups
+        {
+            get { return AssignedTriggerGroupsList.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList(); }
+            set { AssignedTriggerGroupsList = string.Join(";", value); }
+        }
 
         #region host hooks
 
@@ -292,19 +303,11 @@ namespace EldeLio
             return string.Empty;
         }
 
+        /// <summary>
+        /// Takes the node's section of an imported datalog configuration back; nodes that can be imported override it.
+        /// </summary>
         public virtual void DoImport(DatalogConfigurationReader reader, CfgNode cfgSection)
         {
-            if (cfgSection == null)
-            {
-                return;
-            }
-            foreach (var parameter in cfgSection.ParameterList)
-            {
-                if (MalNode.HasParameterValue(parameter.Key) && parameter.Value.Count > 0)
-                {
-                    cfgSection.SetMalNodeParameter(MalNode, parameter.Key, parameter.Key);
-                }
-            }
         }
 
         public virtual string ValidationPropertyName(string newName)
@@ -567,9 +570,9 @@ namespace EldeLio
             return null;
         }
 
-        public IEnumerable<IMalNode> GetChildNodesByInterfaceType(Type interfaceType)
+        public List<IMalNode> GetChildNodesByInterfaceType(Type interfaceType)
         {
-            return GetAllChildNodesFlat(MalNode).Where(x => x.Extension != null && interfaceType.IsInstanceOfType(x.Extension));
+            return GetAllChildNodesFlat(MalNode).Where(x => x.Extension != null && interfaceType.IsInstanceOfType(x.Extension)).ToList();
         }
 
         public IEnumerable<IMalNode> GetChildNodesByExtensionType(Type extensionType)
@@ -630,13 +633,13 @@ namespace EldeLio
         {
             if (!AssignedTriggerGroups.Contains(name))
             {
-                AssignedTriggerGroups.Add(name);
+                AssignedTriggerGroups = AssignedTriggerGroups.Concat(new[] { name }).ToList();
             }
         }
 
         public void RemoveNameFromAssignedTriggerGroups(string name)
         {
-            AssignedTriggerGroups.Remove(name);
+            AssignedTriggerGroups = AssignedTriggerGroups.Where(x => x != name).ToList();
         }
 
         protected void ShowTriggerSelection(IMalNode[] nodes, string parameterName, TriggerSelectionOptions options, List<IMalNode> selectableTriggers = null)
@@ -653,10 +656,10 @@ namespace EldeLio
         /// <summary>
         /// Lets the user pick one of the selectable nodes; its name is written into the parameter of every given node.
         /// </summary>
-        protected IMalNode ShowSelectionDialog(IMalNode[] nodes, string parameterName, List<IMalNode> selectable, string dialogTitle)
+        protected IMalNode ShowSelectionDialog(IMalNode[] nodes, string parameterName, IEnumerable<IMalNode> selectable, string dialogTitle)
         {
             var poolObjects = selectable.Select(x => (IPoolObject)new PoolObject { Name = x.Name, Content = x.Name, Description = x.TypeName, MalNode = x }).ToList();
-            using (var dialog = IPEDialogHelper.GetPoolSelectionDialog(new IPEDialogHelper.PoolSelectionParams(dialogTitle, poolObjects)))
+            using (var dialog = Configuration.HelperClasses.IPEDialogHelper.GetPoolSelectionDialog(new Configuration.HelperClasses.IPEDialogHelper.PoolSelectionParams(dialogTitle, poolObjects)))
             {
                 if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK || dialog.SelectedPoolObject == null)
                 {
@@ -666,7 +669,7 @@ namespace EldeLio
                 {
                     node.SetParameter(parameterName, dialog.SelectedPoolObject.Name);
                 }
-                return dialog.SelectedPoolObject.MalNode;
+                return ((PoolObject)dialog.SelectedPoolObject).MalNode;
             }
         }
 
@@ -676,16 +679,24 @@ namespace EldeLio
             return ShowSelectionDialog(nodes, parameterName, partitions, Resources.DialogTitle_Partition);
         }
 
-        protected void ShowFormulaEditDialog(IMalNode[] nodes, FormulaHandler handler)
+        /// <summary>
+        /// Opens the formula editor on the first node's formula; the accepted formula goes to the formula of every node.
+        /// </summary>
+        protected void ShowFormulaEditDialog(IMalNode[] nodes, FormulaHandler[] handlers)
         {
-            ShowFormulaEditDialog(nodes, new List<FormulaHandler> { handler });
-        }
-
-        protected void ShowFormulaEditDialog(IMalNode[] nodes, List<FormulaHandler> handlers)
-        {
-            foreach (var handler in handlers)
+            var workspace = GetFormulaWorkspaceOwner();
+            var parameters = new Configuration.HelperClasses.IPEDialogHelper.FormulaEditorParams(new List<FormulaElement>(), workspace.GetOperands(), null,
+                formula => handlers[0].ValidateFormula(formula), Resources.Formula, handlers[0].FormulaString);
+            using (var editor = Configuration.HelperClasses.IPEDialogHelper.GetFormulaEditor(parameters))
             {
-                handler.ShowFormulaEditor(nodes);
+                if (editor.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                {
+                    return;
+                }
+                foreach (var handler in handlers)
+                {
+                    handler.MalNode.SetParameter(handler.FormulaParameterName, editor.Formula);
+                }
             }
         }
 
@@ -782,12 +793,16 @@ namespace EldeLio
         /// <summary>
         /// Nodes of an Ethernet device need valid network settings of their connector.
         /// </summary>
+        /// <summary>
+        /// A member of an Ethernet device needs an address that its network provider (the connector) serves.
+        /// </summary>
         protected ConfigurationState CheckEthernetDeviceMember(IMalNode connector = null)
         {
-            connector = connector ?? GetAncestorWithExtensionType(typeof(ConnectorEth));
-            var invalid = connector != null && connector.Extension is IEthernetNetworkProvider provider && !provider.NetworkSettingsValid;
+            var member = (IEthernetDeviceMember)this;
+            var provider = connector?.Extension as IEthernetNetworkProvider ?? member.NetworkProvider;
+            var invalid = provider != null && (provider.CheckInvalidIpAddresses(member.Address) || !provider.CheckIpAssignedToProvider(member.Address));
             return ManageWarningStatus(UniqueStatusId.WarningIpAddressAndSubnetMustBeProperlySet,
-                Resources.WarningIpAddressAndSubnetMustBeProperlySet, invalid);
+                Resources.NetworkAddressMustBeProperlySet, invalid);
         }
 
         #endregion
@@ -838,6 +853,20 @@ namespace EldeLio
         public bool Option_RemoveOldScriptItemsOnUpdate => ReadSystemOption("optionRemoveOldScriptItemsOnUpdate", true);
 
         public bool Option_UseDeprecatedIpRange => ReadSystemOption("optionUseDeprecatedIpRange", false);
+
+        public bool Option_ExtendedConnectorNamespace => ReadSystemOption("optionExtendedConnectorNamespace", false);
+
+        public bool Option_OnlyExtendedPlpNamespace => ReadSystemOption("optionOnlyExtendedPlpNamespace", false);
+
+        public bool Option_ExtendedFlexRayNamespace => ReadSystemOption("optionExtendedFlexRayNamespace", false);
+
+        public bool Option_DeriveTimeoutFromSamplerate => ReadSystemOption("optionDeriveTimeoutFromSamplerate", false);
+
+        public double Option_SamplerateToTimeoutScale => ReadSystemOption("optionSamplerateToTimeoutScale", 3.0);
+
+        public bool Option_DisableGeneralTimeoutForXcpSignals => ReadSystemOption("optionDisableGeneralTimeoutForXcpSignals", false);
+
+        public bool Option_LetDatalogDecideDecimalPlaces => ReadSystemOption("optionLetDatalogDecideDecimalPlaces", false);
 
         public PreferredAdditionalFiles Option_PreferredDatabaseFiles => (PreferredAdditionalFiles)ReadSystemOption("optionPreferredDatabaseFiles", (byte)PreferredAdditionalFiles.Container);
 

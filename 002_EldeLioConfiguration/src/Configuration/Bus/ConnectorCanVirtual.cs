@@ -17,7 +17,7 @@ namespace EldeLio
 
 		public string ValidationBeforeCanDbExport()
 		{
-			if (!this.LoggerObject.GetAllChildNodesFlat(this.MalNode, false).Any((IMalNode x) => x is IMalChannel && x.Active))
+			if (!LoggerObject.GetAllChildNodesFlat(this.MalNode, false).Any((IMalNode x) => x is IMalChannel && x.Active))
 			{
 				return Resources.WarningAtLeastOneChannelMustBeSetActive;
 			}

@@ -2,6 +2,7 @@ using System;
 using System.IO.Compression;
 using System.Linq;
 using EldeLio.Configuration.HelperClasses;
+using static EldeLio.Configuration.HelperClasses.TemplateNames;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 
 // ReSharper disable CheckNamespace

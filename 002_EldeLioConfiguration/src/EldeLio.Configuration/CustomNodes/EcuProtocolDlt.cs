@@ -26,7 +26,7 @@ namespace EldeLio
             if (MalNode.HasParameterValue("ipv6Active") && MalNode.HasParameterValue("ipv6"))
             {
                 var ipv6Address = MalNode.ReadParameterValue("ipv6", string.Empty).ToString();
-                if (MalNode.ReadParameterValue("ipv6Active", false) && !string.IsNullOrEmpty(ipv6Address))
+                if ((bool)MalNode.ReadParameterValue("ipv6Active", false) && !string.IsNullOrEmpty(ipv6Address))
                 {
                     SetIpAddressV6(ipv6Address);
                     SetIpv6Active(true);
@@ -87,19 +87,19 @@ namespace EldeLio
 
         public bool GatewayActive
         {
-            get { return MalNode.ReadParameterValue("gatewayActive", false); }
+            get { return (bool)MalNode.ReadParameterValue("gatewayActive", false); }
             set { MalNode.WriteParameterValue("gatewayActive", value); }
         }
 
         public bool GatewayIpv6Active
         {
-            get { return MalNode.ReadParameterValue("gatewayIpvXMode", (byte)0x01) == (byte)0x02; }
+            get { return (byte)MalNode.ReadParameterValue("gatewayIpvXMode", (byte)0x01) == (byte)0x02; }
             set { MalNode.SetParameter("gatewayIpvXMode", value ? (byte)0x02 : (byte)0x01); }
         }
 
         public uint GatewayIpv4Address
         {
-            get { return MalNode.ReadParameterValue("gatewayIpv4", 0U); }
+            get { return (uint)MalNode.ReadParameterValue("gatewayIpv4", 0U); }
             set { MalNode.WriteParameterValue("gatewayIpv4", value); }
         }
 

@@ -180,7 +180,7 @@ namespace EldeLio.Configuration.HelperClasses
     public string DoExport(string formulaString)
     {
       var fsc = new FormulaSyntaxConverter(formulaString, Signals, MeanIsMovingavg, MalNode.Name);
-      if (fsc.Error.ErrorCode != FormulaSyntaxConverter.EnErrorCode.NoError)
+      if (fsc.Error.ErrorCode != SyntaxConverterErrorCode.NoError)
       {
         ConversionError = fsc.Error.ToString();
         return string.Empty;

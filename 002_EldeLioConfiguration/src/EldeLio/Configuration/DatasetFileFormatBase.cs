@@ -22,7 +22,10 @@ namespace EldeLio
             Pcap = 7,
             Raw = 8,
             J1939Dm1Log = 9,
-            Dlt = 10
+            Dlt = 10,
+            Binary = 11,
+            DiagnosisDefault = 12,
+            DiagnosisSr = 13
         }
 
         public enum FileFormatType
@@ -42,7 +45,11 @@ namespace EldeLio
             Pcap,
             Raw,
             J1939Dm1Log,
-            Dlt
+            Dlt,
+            BinaryTcp,
+            DiagnosisDefault,
+            DiagnosisSr,
+            AsamMdf42
         }
 
         private string _spantrigger = "spantrigger";

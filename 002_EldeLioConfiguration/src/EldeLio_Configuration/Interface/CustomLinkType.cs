@@ -11,6 +11,7 @@ namespace EldeLio
         J1939Station,
         DltStation,
         XcpStation,
-        FileServer
+        FileServer,
+        DiagnosticJobSequence
     }
 }

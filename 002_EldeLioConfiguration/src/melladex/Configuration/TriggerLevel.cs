@@ -2,6 +2,7 @@
 
 using System.Linq;
 using CALVETIX.Acquisition.Model;
+using CALVETIX.IPEmotion.Acquisition.MalApi;
 using Properties = EldeLio.Configuration.Properties;
 
 namespace EldeLio

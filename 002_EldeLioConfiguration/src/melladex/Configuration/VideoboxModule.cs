@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using CALVETIX.Acquisition.Model;
+using CALVETIX.IPEmotion.Acquisition.MalApi;
 
 namespace EldeLio
 {

@@ -509,6 +509,18 @@ namespace EldeLio
             }
         }
 
+        /// <summary>Gets a value indicating whether TECMP is active.</summary>
+        public bool TecmpActive => (this is ConnectorEthFront || this is ConnectorEthManual) && (bool)MalNode.ReadParameterValue("tecmpActive", false);
+
+        /// <summary>Gets a value indicating whether the PLP devices on this interface are only listened to.</summary>
+        public bool PassivePlp => (bool)MalNode.ReadParameterValue("passivePlp", false);
+
+        /// <summary>Gets a value indicating whether the TECMP devices on this interface are only listened to.</summary>
+        public bool PassiveTecmp => (bool)MalNode.ReadParameterValue("passiveTecmp", false);
+
+        /// <summary>Gets the IP address under which PLP and TECMP devices are reached (the PLP address).</summary>
+        public uint PlpTecmpIpAddress => PlpIpAddress;
+
         /// <summary>Gets the plp IP address.</summary>
         public uint PlpIpAddress
         {

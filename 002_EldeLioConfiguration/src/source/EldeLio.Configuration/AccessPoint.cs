@@ -68,6 +68,25 @@ namespace EldeLio
       }
       #endregion // Check methods
 
+      /// <summary>
+      /// Takes the access points of an imported configuration's WLAN target back into the WLAN node.
+      /// </summary>
+      public static void DoImport(IMalNode wlanNode, DatalogConfigurationReader reader)
+      {
+         var wlanSection = reader.Find("datalog_cfg.settings.datatransfer.wlan");
+         if (wlanSection == null)
+         {
+            return;
+         }
+
+         foreach (var section in wlanSection.CfgNodeChildList.Cast<CfgNode>().Where(x => x.Name == "accesspoint"))
+         {
+            var accessPoint = wlanNode.AddComponent("AccessPoint");
+            section.SetMalNodeParameter(accessPoint, "ssid", DatalogParameterType.StringWithoutInvComma);
+            section.SetMalNodeParameter(accessPoint, "key", DatalogParameterType.StringWithoutInvComma);
+         }
+      }
+
       public override string DoExport(DatalogConfigurationWriter iw)
       {
          if (!CanExport())

@@ -1,5 +1,6 @@
 // Stand-in for the IPEmotion host's importer object model (CALVETIX.Acquisition.Model): XCP, with the members the plug-in uses.
 using System.Collections.Generic;
+using CALVETIX.Shared.Types;
 
 namespace CALVETIX.Acquisition.Model
 {
@@ -90,6 +91,13 @@ namespace CALVETIX.Acquisition.Model
 
     public interface IXcpProtocolFlexRayBuffer
     {
+        byte BufferId { get; }
+        ushort LpduSlotId { get; }
+        byte LpduOffset { get; }
+        byte LpduCycleRepetition { get; }
+        byte BufferLen { get; }
+        bool BufferLenFixed { get; }
+        PacketAssignmentType XcpPacketDaq { get; }
     }
 
     public interface ICpuLoadConsumption

@@ -16,6 +16,7 @@ namespace CALVETIX.Visual.Dialogs
     public class IPESelectPoolObject : XtraForm
     {
         private readonly ListView list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, MultiSelect = false };
+        private List<IPoolObject> pool = new List<IPoolObject>();
 
         public IPESelectPoolObject()
         {
@@ -32,8 +33,12 @@ namespace CALVETIX.Visual.Dialogs
             CancelButton = cancel;
         }
 
+        /// <summary>The pool object the user chose, null if none.</summary>
+        public IPoolObject SelectedPoolObject => list.SelectedIndices.Count == 1 ? pool[list.SelectedIndices[0]] : null;
+
         public void Init(List<IPoolObject> poolObjects)
         {
+            pool = poolObjects;
             foreach (var poolObject in poolObjects)
             {
                 list.Items.Add(new ListViewItem(new[] { poolObject.Name, poolObject.Description }));

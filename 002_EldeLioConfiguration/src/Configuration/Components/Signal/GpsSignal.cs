@@ -11,7 +11,7 @@ namespace EldeLio
     /// </summary>
     public class GpsSignal : TriggerConfigForSignal, ITriggerConfiguration, ISignalCheckConfiguration, ISupportSubConfig
     {
-        public GpsSignal() : base(triggerSelectionOptions: TriggerSelectionOptions.Selectable)
+        public GpsSignal() : base(selectionOptions: TriggerSelectionOptions.Selectable)
         {
         }
 

@@ -12,7 +12,7 @@ namespace EldeLio
             get
             {
                 return DatasetProjectSettings.
-                    ReplaceParameterPlaceholders(MalNode, ((DatalogParameterValue)MalNode.GetParameter("datadir")).ToString());
+                    ReplaceParameterPlaceholders(MalNode, MalNode.GetParameter("datadir").ToString());
             }
             set
             {
@@ -25,7 +25,7 @@ namespace EldeLio
             get
             {
                 return DatasetProjectSettings.
-                ReplaceParameterPlaceholders(MalNode, ((DatalogParameterValue)MalNode.GetParameter("cfgdir")).ToString());
+                ReplaceParameterPlaceholders(MalNode, MalNode.GetParameter("cfgdir").ToString());
             }
             set
             {

@@ -35,7 +35,7 @@ namespace EldeLio
             Default = OnceByDriver,
         }
 
-        private string CountryCode => ((DatalogParameterValue)MalNode.ReadParameterValue("country", "00")).ToString();
+        private string CountryCode => MalNode.ReadParameterValue("country", "00").ToString();
 
         /**
          * see http://w1.fi/cgit/hostap/plain/wpa_supplicant/wpa_supplicant.conf

@@ -13,13 +13,12 @@ namespace EldeLio.Configuration.HelperClasses
     public class ScriptExpressionHandler
     {
         private readonly string _parameterName;
-        private readonly bool _isText;
 
+        /// <param name="isText">Whether the expression is a (notification) text; texts and other expressions are handled alike.</param>
         public ScriptExpressionHandler(IMalNode malNode, string parameterName, bool isText)
         {
             MalNode = malNode;
             _parameterName = parameterName;
-            _isText = isText;
         }
 
         public IMalNode MalNode { get; }
@@ -80,9 +79,8 @@ namespace EldeLio.Configuration.HelperClasses
         public void ShowScriptExpressionEditor(IMalNode[] nodes)
         {
             ScriptExpressionSyntaxConverter.GetScriptExpressionEditorLists(MalNode, out var variables, out var operators, out var poolElements);
-            var caption = _isText ? Properties.Resources.DialogTitle_ScriptExpressionText : Properties.Resources.DialogTitle_ScriptExpression;
             var parameters = new IPEDialogHelper.FormulaEditorParams(operators, variables, poolElements,
-                (sender, e) => e.ErrorMessage = ValidateScriptExpression(e.Formula, false), caption, ScriptExpression);
+                formula => ValidateScriptExpression(formula, false), Properties.Resources.Formula, ScriptExpression);
             using (var editor = IPEDialogHelper.GetFormulaEditor(parameters))
             {
                 if (editor.ShowDialog() != System.Windows.Forms.DialogResult.OK)
@@ -91,7 +89,7 @@ namespace EldeLio.Configuration.HelperClasses
                 }
                 foreach (var node in nodes)
                 {
-                    node.SetParameter(_parameterName, editor.FormulaString);
+                    node.SetParameter(_parameterName, editor.Formula);
                 }
             }
         }

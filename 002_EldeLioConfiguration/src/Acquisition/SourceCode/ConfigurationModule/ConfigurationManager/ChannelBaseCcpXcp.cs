@@ -47,7 +47,7 @@ namespace EldeLio
             bool results = (
                 ((IMalChannel)MalNode).SpecialTask != IMalChannel.SpecialTaskType.Invalid
             );
-            return (ConfigurationState)(state | ManageWarningStatus(LoggerObject.UniqueStatusId.WarningNoSpecialTaskAllowedForCcpXcp, Resources.WarningNoSpecialTaskAllowedForCcpXcp, results));
+            return (ConfigurationState)(state | (int)ManageWarningStatus(LoggerObject.UniqueStatusId.WarningNoSpecialTaskAllowedForCcpXcp, Resources.WarningNoSpecialTaskAllowedForCcpXcp, results));
         }
 
         public override ConfigurationState CheckConfiguration()

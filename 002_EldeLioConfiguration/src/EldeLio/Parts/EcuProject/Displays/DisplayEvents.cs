@@ -29,6 +29,11 @@ namespace EldeLio
     {
         #region Methods
 
+        private CALVETIX.IPEmotion.Acquisition.MalApi.IMalNode GetTriggerDisplay()
+        {
+            return GetTriggerList().Find(x => x.TypeName == "TriggerDisplay");
+        }
+
         public override void InitAfterUserCreate()
         {
             var display = GetTriggerDisplay();

@@ -8,7 +8,7 @@ namespace EldeLio
     {
         public bool PassiveBusSpecIdActivated
         {
-            get { return MalNode.ReadParameterValue("passiveBusSpecIdActivated", false); }
+            get { return (bool)MalNode.ReadParameterValue("passiveBusSpecIdActivated", false); }
             set { MalNode.WriteParameterValue("passiveBusSpecIdActivated", value); }
         }
 

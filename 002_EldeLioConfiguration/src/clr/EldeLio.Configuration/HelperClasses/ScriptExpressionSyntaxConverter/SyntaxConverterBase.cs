@@ -30,6 +30,7 @@ namespace EldeLio.Configuration.HelperClasses
         {
             Apostrophe,
             Quotation,
+            Unspecified,
         }
 
         public class ElementBase
@@ -266,6 +267,7 @@ namespace EldeLio.Configuration.HelperClasses
                 switch (wrapping)
                 {
                     case FunctionArgumentWrapping.Apostrophe:
+                    case FunctionArgumentWrapping.Unspecified:
                         return string.Format("{0}{1}{0}", "'", operandName);
                     case FunctionArgumentWrapping.Quotation:
                         return string.Format("{0}{1}{0}", "\"", operandName);
