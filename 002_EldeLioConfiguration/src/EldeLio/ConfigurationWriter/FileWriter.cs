@@ -20,7 +20,7 @@ namespace EldeLio
         public FileWriter(string path)
         {
             _sw = new StreamWriter(path, false, Encoding.GetEncoding("ISO-8859-1"));
-            _iw = new IndentedTextWriter(_sw, "  ");
+            _iw = new IndentedTextWriter(_sw, "  ") { NewLine = "\r\n" };
         }
 
         public void WriteText(string s)

@@ -13,7 +13,7 @@ namespace EldeLio.Configuration.Tests
     public TestWriter()
     {
       _sw = new StreamWriter(_mw, Encoding.GetEncoding("ISO-8859-1"));
-      _iw = new IndentedTextWriter(_sw, "  ");
+      _iw = new IndentedTextWriter(_sw, "  ") { NewLine = "\r\n" };
     }
     public void WriteText(string value)
     {
