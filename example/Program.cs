@@ -10,7 +10,7 @@ namespace EldeLio.Example
     /// <summary>
     /// The example host: loads the plug-in and a project file as the IPEmotion host does, then runs the user's actions.
     /// </summary>
-    public static class Program
+    public static partial class Program
     {
         private const string Usage =
             "usage: EldeLio.Example.exe <project.xml> [action...]\n" +
