@@ -16,7 +16,8 @@ namespace EldeLio.Example
             "usage: EldeLio.Example.exe <project.xml> [action...]\n" +
             "actions:\n" +
             "  export <file.cfg>   write the datalog configuration\n" +
-            "  save <file.xml>     save the project\n";
+            "  save <file.xml>     save the project\n" +
+            "  logger <address> <user> <password> <step>...   talk to the logger, steps (to the end): detect login logout heartbeat general hardware additionalhardware platform configinfo licenses putconfig <file> getconfig <dir> putinclude <path> <file> getinclude <path> <dir> firmware <file> restart unified\n";
 
         public static int Main(string[] args)
         {
@@ -77,6 +78,7 @@ namespace EldeLio.Example
                         ((IMalSystem)system).ExportSystem(actions[++i], true, false);
                         Console.WriteLine("saved " + actions[i]);
                         break;
+                    case "logger": return Logger(configuration, actions.Skip(i + 1).ToArray());
                     default:
                         Console.Error.Write("unknown action " + actions[i] + "\n" + Usage);
                         return 2;
