@@ -19,7 +19,7 @@ namespace CALVETIX.Acquisition.Model
     {
     }
 
-    public interface ICanMsgBasedProtocol
+    public interface ICanMsgBasedProtocol : IProtocol
     {
     }
 

@@ -19,7 +19,7 @@ namespace CALVETIX.Acquisition.Model
     {
     }
 
-    public interface ICcpProtocol
+    public interface ICcpProtocol : IProtocol
     {
     }
 

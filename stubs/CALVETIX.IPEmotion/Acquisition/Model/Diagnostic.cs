@@ -63,7 +63,7 @@ namespace CALVETIX.Acquisition.Model
     {
     }
 
-    public interface IUdsProtocol
+    public interface IUdsProtocol : IProtocol
     {
     }
 
@@ -79,7 +79,7 @@ namespace CALVETIX.Acquisition.Model
     {
     }
 
-    public interface IKwpOnCanProtocol
+    public interface IKwpOnCanProtocol : IProtocol
     {
     }
 }

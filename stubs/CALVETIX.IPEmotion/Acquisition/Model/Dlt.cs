@@ -19,7 +19,7 @@ namespace CALVETIX.Acquisition.Model
     {
     }
 
-    public interface IDltProtocolEthernet
+    public interface IDltProtocolEthernet : IProtocol
     {
     }
 

@@ -2,7 +2,7 @@
 
 namespace CALVETIX.Acquisition.Model
 {
-    public interface IEthernetBasedProtocol
+    public interface IEthernetBasedProtocol : IProtocol
     {
     }
 

@@ -19,7 +19,7 @@ namespace CALVETIX.Acquisition.Model
     {
     }
 
-    public interface IFlexRayProtocol
+    public interface IFlexRayProtocol : IProtocol
     {
     }
 }

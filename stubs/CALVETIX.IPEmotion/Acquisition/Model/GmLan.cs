@@ -10,7 +10,7 @@ namespace CALVETIX.Acquisition.Model
     {
     }
 
-    public interface IGmLanProtocol
+    public interface IGmLanProtocol : IProtocol
     {
     }
 

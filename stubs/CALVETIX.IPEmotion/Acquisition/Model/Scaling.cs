@@ -10,7 +10,7 @@ namespace CALVETIX.Acquisition.Model
     {
     }
 
-    public interface IVTabScaling
+    public interface IVTabScaling : IScaling
     {
     }
 
@@ -20,12 +20,12 @@ namespace CALVETIX.Acquisition.Model
 
     public interface IVTabRangeEntry
     {
-        string DisplayText { get; }
-        double SensorMin { get; }
-        double SensorMax { get; }
+        string DisplayText { get; set; }
+        double SensorMin { get; set; }
+        double SensorMax { get; set; }
     }
 
-    public interface ICompuTabScaling
+    public interface ICompuTabScaling : IScaling
     {
     }
 }

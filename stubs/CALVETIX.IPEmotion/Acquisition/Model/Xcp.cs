@@ -37,7 +37,7 @@ namespace CALVETIX.Acquisition.Model
     {
     }
 
-    public interface IXcpProtocol : IParamObject
+    public interface IXcpProtocol : IParamObject, IProtocol
     {
         bool StoreDaqSupported { get; set; }
         void AddDaqList(IXcpDaqList daqList);
