@@ -17,7 +17,8 @@ namespace EldeLio.Example
             "actions:\n" +
             "  export <file.cfg>   write the datalog configuration\n" +
             "  save <file.xml>     save the project\n" +
-            "  logger <address> <user> <password> <step>...   talk to the logger, steps (to the end): detect login logout heartbeat general hardware additionalhardware platform configinfo licenses putconfig <file> getconfig <dir> putinclude <path> <file> getinclude <path> <dir> firmware <file> restart unified\n";
+            "  logger <address> <user> <password> <step>...   talk to the logger, steps (to the end): detect login logout heartbeat general hardware additionalhardware platform configinfo licenses putconfig <file> getconfig <dir> putinclude <path> <file> getinclude <path> <dir> firmware <file> restart unified\n" +
+            "  importer            build a small ECU description in the importer object model and print it\n";
 
         public static int Main(string[] args)
         {
@@ -78,6 +79,7 @@ namespace EldeLio.Example
                         ((IMalSystem)system).ExportSystem(actions[++i], true, false);
                         Console.WriteLine("saved " + actions[i]);
                         break;
+                    case "importer": Importer(); break;
                     case "logger": return Logger(configuration, actions.Skip(i + 1).ToArray());
                     default:
                         Console.Error.Write("unknown action " + actions[i] + "\n" + Usage);
