@@ -3,9 +3,17 @@ using System;
 
 namespace muParser
 {
-    // Nothing throws it yet: the stand-in parser accepts every expression.
+    // Thrown by the stand-in parser with the error that the muparser library reports.
     public class ParserException : Exception
     {
+        public ParserException(string message, int code, string token, int position)
+            : base(message)
+        {
+            Code = code;
+            Token = token;
+            Position = position;
+        }
+
         public int Code { get; }
 
         public string Token { get; }
