@@ -63,8 +63,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(formula);
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.illegalLeftElement, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.InvalidOperand, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -92,8 +92,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(formula);
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.illegalLeftElement, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.InvalidOperand, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -106,8 +106,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(formula);
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.illegalLeftElement, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.InvalidOperand, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -176,7 +176,7 @@ namespace EldeLio.Configuration.Tests
       string expected = "calctable(\"'prefix_calctable_0'\",0)";
       
       // act
-      string actual = new FormulaSyntaxConverter(formula, prefix: "prefix").ExpressionCTC;
+      string actual = new FormulaSyntaxConverter(formula, calctablePrefix: "prefix").ExpressionCTC;
 
       // assert
       Assert.AreEqual(expected, actual);
@@ -214,8 +214,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(formula);
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.wrongArgumentCount, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.IllegalFunctionArgumentCount, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -296,8 +296,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(function[0] + "1");
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.notValidLeftElement, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.InvalidStartingElementInExpression, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -307,8 +307,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter("1" + function[0]);
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.argumentMissing, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.MissingFunctionArguments, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -318,8 +318,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(function[0] + "()");
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.argumentMissing, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.MissingFunctionArguments, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -329,8 +329,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(function[0] + "(1;2)");
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.wrongArgumentCount, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.IllegalFunctionArgumentCount, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -340,8 +340,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(function[0] + "()");
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.argumentMissing, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.MissingFunctionArguments, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -351,8 +351,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(function[0] + "(1)");
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.wrongArgumentCount, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.IllegalFunctionArgumentCount, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -369,8 +369,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(formula);
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.wrongArgumentCount, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.IllegalFunctionArgumentCount, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -380,8 +380,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(function[0] + "()");
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.argumentMissing, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.MissingFunctionArguments, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -397,8 +397,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(formula);
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.wrongArgumentCount, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.IllegalFunctionArgumentCount, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -408,8 +408,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(function[0] + "(1;2;3;4)");
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.wrongArgumentCount, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.IllegalFunctionArgumentCount, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -419,8 +419,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(function[0] + "()");
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.argumentMissing, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.MissingFunctionArguments, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -430,8 +430,8 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter(function[0] + "(1;2)");
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.wrongArgumentCount, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.IllegalFunctionArgumentCount, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -442,16 +442,16 @@ namespace EldeLio.Configuration.Tests
       FormulaSyntaxConverter converter = new FormulaSyntaxConverter("ABS((-5)");
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.illegalBracketElement, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.BracketLevelMismatch, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
 
       // test 2
       // arrange
       converter = new FormulaSyntaxConverter("ABS(-5()");
 
       // assert
-      Assert.AreEqual(SyntaxConverterErrorCode.invalidBraceSyntax, converter.Error.ErrorCode);
-      Assert.IsNullOrEmpty(converter.ExpressionCTC);
+      Assert.AreEqual(SyntaxConverterErrorCode.CannotFollow, converter.Error.ErrorCode);
+      Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
     }
 
     [Test]
@@ -460,8 +460,8 @@ namespace EldeLio.Configuration.Tests
       // arrange
       FormulaSyntaxConverter.OperatorBracketOpen operatorSyntax =
         new FormulaSyntaxConverter.OperatorBracketOpen();
-      FormulaElementStub nonOperandElement = new FormulaElementStub(isLeftElement: true, elementString: "") { isOperand = false };
-      FormulaElementStub operandElement = new FormulaElementStub(isLeftElement: false, elementString: "") { isOperand = true };
+      FormulaElementStub nonOperandElement = new FormulaElementStub(isEverything: true, text: "") { isOperand = false };
+      FormulaElementStub operandElement = new FormulaElementStub(isEverything: false, text: "") { isOperand = true };
 
       // assert
       Assert.IsTrue(operatorSyntax.CanFollow(null));

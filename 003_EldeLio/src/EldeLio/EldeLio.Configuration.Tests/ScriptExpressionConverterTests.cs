@@ -9,21 +9,21 @@ namespace EldeLio.Configuration.Tests
 		[Test]
 		public void ValidateNotificationString_InvalidOperandInMethodFunction_Error([ValueSource(nameof(MethodFunctions))] string[] function)
 		{
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.OPERAND_INACTIVE);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.OPERAND_INACTIVE);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.InactiveMethod);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.InactiveMethod);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.InvalidOperand);
 		}
 
 		[Test]
@@ -34,28 +34,28 @@ namespace EldeLio.Configuration.Tests
 
 			ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, notificationString, Signals, Triggers, Methods, ProjectParameters, Stations, DaqLists, Datasets, DataFiles, Partitions, BusConnectors);
 
-			Assert.AreEqual(SyntaxConverterErrorCode.NO_ERROR, converter.Error.ErrorCode);
+			Assert.AreEqual(SyntaxConverterErrorCode.NoError, converter.Error.ErrorCode);
 			Assert.AreEqual(convertedNotificationString, converter.ExpressionCTC);
 		}
 		[Test]
 		public void ValidateNotificationString_InvalidOperandInRingbufferMethodFunction_Error([ValueSource(nameof(RingbufferMethodFunctions))] string[] function)
 		{
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.OPERAND_INACTIVE);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.InactiveMethod);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.InvalidOperand);
 		}
 
 		[Test]
@@ -66,28 +66,28 @@ namespace EldeLio.Configuration.Tests
 
 			ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, notificationString, Signals, Triggers, Methods, ProjectParameters, Stations, DaqLists, Datasets, DataFiles, Partitions, BusConnectors);
 
-			Assert.AreEqual(SyntaxConverterErrorCode.NO_ERROR, converter.Error.ErrorCode);
+			Assert.AreEqual(SyntaxConverterErrorCode.NoError, converter.Error.ErrorCode);
 			Assert.AreEqual(convertedNotificationString, converter.ExpressionCTC);
 		}
 		[Test]
 		public void ValidateNotificationString_InvalidOperandInSignalFunction_Error([ValueSource(nameof(SignalFunctions))] string[] function)
 		{
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.SIGNAL_INACTIVE);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveRingbufferMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.InactiveSignal);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.InvalidOperand);
 		}
 
 		[Test]
@@ -98,28 +98,28 @@ namespace EldeLio.Configuration.Tests
 
 			ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, notificationString, Signals, Triggers, Methods, ProjectParameters, Stations, DaqLists, Datasets, DataFiles, Partitions, BusConnectors);
 
-			Assert.AreEqual(SyntaxConverterErrorCode.NO_ERROR, converter.Error.ErrorCode);
+			Assert.AreEqual(SyntaxConverterErrorCode.NoError, converter.Error.ErrorCode);
 			Assert.AreEqual(convertedNotificationString, converter.ExpressionCTC);
 		}
 		[Test]
 		public void ValidateNotificationString_InvalidOperandInStationFunction_Error([ValueSource(nameof(StationFunctions))] string[] function)
 		{
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveRingbufferMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.STATION_INACTIVE);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.InactiveStation);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.InvalidOperand);
 		}
 
 		[Test]
@@ -130,30 +130,30 @@ namespace EldeLio.Configuration.Tests
 
 			ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, notificationString, Signals, Triggers, Methods, ProjectParameters, Stations, DaqLists, Datasets, DataFiles, Partitions, BusConnectors);
 
-			Assert.AreEqual(SyntaxConverterErrorCode.NO_ERROR, converter.Error.ErrorCode);
+			Assert.AreEqual(SyntaxConverterErrorCode.NoError, converter.Error.ErrorCode);
 			Assert.AreEqual(convertedNotificationString, converter.ExpressionCTC);
 		}
 		[Test]
 		public void ValidateNotificationString_InvalidOperandInDaqListFunction_Error([ValueSource(nameof(DaqListFunctions))] string[] function)
 		{
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveSignalName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveSignalName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveTriggerName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveTriggerName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveMethodName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveMethodName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveRingbufferMethodName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveRingbufferMethodName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveStationName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveStationName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, DaqListName2), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveDatasetName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveDatasetName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActivePartitionName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactivePartitionName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, BusConnectorName), SyntaxConverterErrorCode.EXPECTED_DAQLIST_PATH);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName, DaqListName1), SyntaxConverterErrorCode.STATION_INACTIVE);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName, DaqListName2), SyntaxConverterErrorCode.STATION_INACTIVE);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveSignalName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveSignalName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveTriggerName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveTriggerName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveMethodName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveMethodName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveStationName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveStationName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, DaqListName2), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActiveDatasetName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactiveDatasetName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, ActivePartitionName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, InactivePartitionName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName, BusConnectorName), SyntaxConverterErrorCode.InvalidDaqList);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName, DaqListName1), SyntaxConverterErrorCode.InactiveStation);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName, DaqListName2), SyntaxConverterErrorCode.InactiveStation);
 		}
 
 		[Test]
@@ -164,28 +164,28 @@ namespace EldeLio.Configuration.Tests
 
 			ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, notificationString, Signals, Triggers, Methods, ProjectParameters, Stations, DaqLists, Datasets, DataFiles, Partitions, BusConnectors);
 
-			Assert.AreEqual(SyntaxConverterErrorCode.NO_ERROR, converter.Error.ErrorCode);
+			Assert.AreEqual(SyntaxConverterErrorCode.NoError, converter.Error.ErrorCode);
 			Assert.AreEqual(convertedNotificationString, converter.ExpressionCTC);
 		}
 		[Test]
 		public void ValidateNotificationString_InvalidOperandInDatasetFunction_Error([ValueSource(nameof(DatasetFunctions))] string[] function)
 		{
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveRingbufferMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.DATASET_INACTIVE);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.InactiveDataset);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.InvalidOperand);
 		}
 
 		[Test]
@@ -196,28 +196,28 @@ namespace EldeLio.Configuration.Tests
 
 			ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, notificationString, Signals, Triggers, Methods, ProjectParameters, Stations, DaqLists, Datasets, DataFiles, Partitions, BusConnectors);
 
-			Assert.AreEqual(SyntaxConverterErrorCode.NO_ERROR, converter.Error.ErrorCode);
+			Assert.AreEqual(SyntaxConverterErrorCode.NoError, converter.Error.ErrorCode);
 			Assert.AreEqual(convertedNotificationString, converter.ExpressionCTC);
 		}
 		[Test]
 		public void ValidateNotificationString_InvalidOperandInPartitionFunction_Error([ValueSource(nameof(PartitionFunctions))] string[] function)
 		{
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveRingbufferMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.PARTITION_INACTIVE);
-			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.EXPECTED_OPERAND);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.InactivePartition);
+			Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.InvalidOperand);
 		}
 	}
 }

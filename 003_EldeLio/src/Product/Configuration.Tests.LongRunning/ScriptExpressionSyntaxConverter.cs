@@ -21,29 +21,29 @@ namespace EldeLio.Configuration.Tests
             string expr = string.Format("CHECK_BUS({0};\"{1}\")", "1", BusConnectorName);
             string expected = string.Format("check_bus({0},'{1}')", "1", BusConnectorName);
             ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, expr, Signals, Triggers, Methods, ProjectParameters, Stations, DaqLists, Datasets, DataFiles, Partitions, BusConnectors);
-            Assert.AreEqual(SyntaxConverterErrorCode.ErrNoError, converter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, converter.Error.ErrorCode);
             Assert.AreEqual(expected, converter.ExpressionCTC);
         }
 
         [Test]
         public void ValidateNotificationString_InvalidOperandInBusAliasFunction_Error()
         {
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveSignalName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveSignalName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveTriggerName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveTriggerName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveMethodName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveMethodName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveRingbufferMethodName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveRingbufferMethodName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveStationName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveStationName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", DaqListName1), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", DaqListName2), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveDatasetName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveDatasetName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActivePartitionName), SyntaxConverterErrorCode.ErrInvalidOperand);
-            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactivePartitionName), SyntaxConverterErrorCode.ErrInvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveTriggerName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", DaqListName1), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", DaqListName2), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", ActivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format("CHECK_BUS({0};\"{1}\")", "1", InactivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
         }
 
         /// <summary>
@@ -54,8 +54,8 @@ namespace EldeLio.Configuration.Tests
         {
             string expr = "1 + 2 * (( COS(TRIGGER_STATE(\"trigger\")) + 1) / (3 - SIN((6 + 2) * SIGNAL_VALUE(\"signal\")))";
             ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, expr);
-            Assert.AreEqual(SyntaxConverterErrorCode.ErrBracketMismatch, converter.Error.ErrorCode);
-            Assert.IsNullOrEmpty(converter.ExpressionCTC);
+            Assert.AreEqual(SyntaxConverterErrorCode.BracketLevelMismatch, converter.Error.ErrorCode);
+            Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
         }
 
         [Test]
@@ -63,8 +63,8 @@ namespace EldeLio.Configuration.Tests
         {
             string expr = string.Format(function[0], string.Empty); // function sans args
             ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, expr);
-            Assert.AreEqual(SyntaxConverterErrorCode.ErrTooFewArguments, converter.Error.ErrorCode);
-            Assert.IsNullOrEmpty(converter.ExpressionCTC);
+            Assert.AreEqual(SyntaxConverterErrorCode.MissingFunctionArguments, converter.Error.ErrorCode);
+            Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
         }
 
         [Test]
@@ -80,8 +80,8 @@ namespace EldeLio.Configuration.Tests
                 expr = function[0].Replace("({0})", "(1;2)"); // function with one fefining exactly one following arg
             }
             ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, expr);
-            Assert.AreEqual(SyntaxConverterErrorCode.ErrTooManyArguments, converter.Error.ErrorCode);
-            Assert.IsNullOrEmpty(converter.ExpressionCTC);
+            Assert.AreEqual(SyntaxConverterErrorCode.IllegalFunctionArgumentCount, converter.Error.ErrorCode);
+            Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
         }
 
         [Test]
@@ -89,12 +89,12 @@ namespace EldeLio.Configuration.Tests
         {
             string expr = function[0].Replace("({0};{1})", "()"); // function sans args
             ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, expr);
-            Assert.AreEqual(SyntaxConverterErrorCode.ErrTooFewArguments, converter.Error.ErrorCode);
-            Assert.IsNullOrEmpty(converter.ExpressionCTC);
+            Assert.AreEqual(SyntaxConverterErrorCode.MissingFunctionArguments, converter.Error.ErrorCode);
+            Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
             expr = function[0].Replace("({0};{1})", "(;)"); // function with two empty args
             converter = new ScriptExpressionSyntaxConverter(null, expr);
-            Assert.AreEqual(SyntaxConverterErrorCode.ErrEmptyStatementDetected, converter.Error.ErrorCode);
-            Assert.IsNullOrEmpty(converter.ExpressionCTC);
+            Assert.AreEqual(SyntaxConverterErrorCode.CannotFollow, converter.Error.ErrorCode);
+            Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
         }
 
         [Test]
@@ -104,17 +104,17 @@ namespace EldeLio.Configuration.Tests
             ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, expr);
             if (!function[0].StartsWith("TO_HEX_FULL"))
             {
-                Assert.AreEqual(SyntaxConverterErrorCode.ErrTooManyArguments, converter.Error.ErrorCode);
-                Assert.IsNullOrEmpty(converter.ExpressionCTC);
+                Assert.AreEqual(SyntaxConverterErrorCode.IllegalFunctionArgumentCount, converter.Error.ErrorCode);
+                Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
             }
             expr = function[0].Replace("({0};{1})", "(1;)"); // function with one defining exactly two following args
             converter = new ScriptExpressionSyntaxConverter(null, expr);
-            Assert.AreEqual(SyntaxConverterErrorCode.ErrEmptyStatementDetected, converter.Error.ErrorCode);
-            Assert.IsNullOrEmpty(converter.ExpressionCTC);
+            Assert.AreEqual(SyntaxConverterErrorCode.CannotFollow, converter.Error.ErrorCode);
+            Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
             expr = function[0].Replace("({0};{1})", "(;1)"); // function with one defining exactly two following args
             converter = new ScriptExpressionSyntaxConverter(null, expr);
-            Assert.AreEqual(SyntaxConverterErrorCode.ErrEmptyStatementDetected, converter.Error.ErrorCode);
-            Assert.IsNullOrEmpty(converter.ExpressionCTC);
+            Assert.AreEqual(SyntaxConverterErrorCode.CannotFollow, converter.Error.ErrorCode);
+            Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
         }
 
         [Test]
@@ -141,8 +141,8 @@ namespace EldeLio.Configuration.Tests
                 expr = function[0].Replace("({0};{1})", "(1;2;3)"); // function with one defining exactly two following args
             }
             ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, expr);
-            Assert.AreEqual(SyntaxConverterErrorCode.ErrTooManyArguments, converter.Error.ErrorCode);
-            Assert.IsNullOrEmpty(converter.ExpressionCTC);
+            Assert.AreEqual(SyntaxConverterErrorCode.IllegalFunctionArgumentCount, converter.Error.ErrorCode);
+            Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
         }
 
         [Test]
@@ -150,8 +150,8 @@ namespace EldeLio.Configuration.Tests
         {
             string expr = function[0].Replace("({0};{1};{2})", "()"); // function sans args
             ScriptExpressionSyntaxConverter converter = new ScriptExpressionSyntaxConverter(null, expr);
-            Assert.AreEqual(SyntaxConverterErrorCode.ErrTooFewArguments, converter.Error.ErrorCode);
-            Assert.IsNullOrEmpty(converter.ExpressionCTC);
+            Assert.AreEqual(SyntaxConverterErrorCode.MissingFunctionArguments, converter.Error.ErrorCode);
+            Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
         }
 
         private void ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(

@@ -251,7 +251,7 @@ namespace EldeLio.Configuration.Tests
 
             // Assert
             Assert.AreEqual(error, converter.Error.ErrorCode);
-            Assert.IsNullOrEmpty(converter.ExpressionCTC);
+            Assert.That(converter.ExpressionCTC, Is.Null.Or.Empty);
         }
 
         [Test]
@@ -272,7 +272,7 @@ namespace EldeLio.Configuration.Tests
         public void ValidateNotificationString_InvalidOperandInParameterFunction_Error()
         {
             // Act + Assert
-            Validate_InvalidOperandInFunction_Error("PARAMETER_VALUE(\"invalid key\")", SyntaxConverterErrorCode.ProjectParameterNotFound);
+            Validate_InvalidOperandInFunction_Error("PARAMETER_VALUE(\"invalid key\")", SyntaxConverterErrorCode.InvalidParameterKey);
         }
 
         [Test]
@@ -293,22 +293,22 @@ namespace EldeLio.Configuration.Tests
         public void ValidateNotificationString_InvalidOperandInTriggerFunction_Error([ValueSource("TriggerFunctions")] string[] function)
         {
             // Act + Assert
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.TriggerInactive);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveRingbufferMethodName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.TriggerNotFound);
-            Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.TriggerNotFound);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveSignalName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveTriggerName), SyntaxConverterErrorCode.InactiveTrigger);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveMethodName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveRingbufferMethodName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveStationName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName1), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], DaqListName2), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactiveDatasetName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], ActivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], InactivePartitionName), SyntaxConverterErrorCode.InvalidOperand);
+            Validate_InvalidOperandInFunction_Error(string.Format(function[0], BusConnectorName), SyntaxConverterErrorCode.InvalidOperand);
         }
 
         [Test]

@@ -17,7 +17,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -32,7 +32,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -47,7 +47,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -61,7 +61,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -75,7 +75,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -89,7 +89,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -104,7 +104,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -118,7 +118,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -132,7 +132,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -146,7 +146,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -161,7 +161,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -175,7 +175,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -190,7 +190,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
 
@@ -204,7 +204,7 @@ namespace EldeLio.Configuration.Tests
       var impl = new ScriptExpressionSyntaxConverter(null, expressionIPE);
 
       // Assert
-      Assert.AreEqual(SyntaxConverterErrorCode.None, impl.Error.ErrorCode);
+      Assert.AreEqual(SyntaxConverterErrorCode.NoError, impl.Error.ErrorCode);
       Assert.AreEqual(expressionCTC, impl.ExpressionCTC);
     }
   }

@@ -15,7 +15,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -28,7 +28,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -41,7 +41,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -54,7 +54,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -71,7 +71,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -86,7 +86,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -99,7 +99,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -114,7 +114,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -127,7 +127,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -141,7 +141,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -154,7 +154,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -167,7 +167,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -183,7 +183,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -198,7 +198,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
 
@@ -213,7 +213,7 @@ namespace EldeLio.Configuration.Tests
 
             var syntaxConverter = new ScriptExpressionSyntaxConverter(null, infix);
 
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, syntaxConverter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, syntaxConverter.Error.ErrorCode);
             Assert.AreEqual(postfix, syntaxConverter.ExpressionCTC);
         }
     }

@@ -6,17 +6,17 @@ namespace EldeLio.Configuration.Tests
 {
     public partial class ScriptExpressionConverterTests
     {
-        [TestCase("SIGNAL_VALUE()", SyntaxConverterErrorCode.SyntaxError)]
-        [TestCase("SIGNAL_VALUE(1)", SyntaxConverterErrorCode.SyntaxError2)]
-        [TestCase("SIGNAL_VALUE(asdf)", SyntaxConverterErrorCode.ExpectString)]
-        [TestCase("SIGNAL_VALUE(<some tag>\"var\")", SyntaxConverterErrorCode.ExpectComma)]
-        [TestCase("SIGNAL_VALUE(TRIGGER_STATE)", SyntaxConverterErrorCode.ExpectComma)]
-        [TestCase("SIGNAL_VALUE(\"asdf\" \"asdf\")", SyntaxConverterErrorCode.ExpectComma)]
+        [TestCase("SIGNAL_VALUE()", SyntaxConverterErrorCode.MissingFunctionArguments)]
+        [TestCase("SIGNAL_VALUE(1)", SyntaxConverterErrorCode.InvalidOperand)]
+        [TestCase("SIGNAL_VALUE(asdf)", SyntaxConverterErrorCode.SyntaxErrorNear)]
+        [TestCase("SIGNAL_VALUE(<some tag>\"var\")", SyntaxConverterErrorCode.CannotFollow)]
+        [TestCase("SIGNAL_VALUE(TRIGGER_STATE)", SyntaxConverterErrorCode.CannotFollow)]
+        [TestCase("SIGNAL_VALUE(\"asdf\" \"asdf\")", SyntaxConverterErrorCode.CannotFollow)]
         public void ConvertToCTC_InvalidFunctionDeclaration_CausesError(string strIpe, SyntaxConverterErrorCode error)
         {
             var scriptExpression = new ScriptExpressionSyntaxConverter(null, strIpe, null, null, null, null, null, null, null, null, null, null);
             Assert.AreEqual(error, scriptExpression.Error.ErrorCode);
-            Assert.IsNullOrEmpty(scriptExpression.ExpressionCTC);
+            Assert.That(scriptExpression.ExpressionCTC, Is.Null.Or.Empty);
         }
 
         [Test]
@@ -25,7 +25,7 @@ namespace EldeLio.Configuration.Tests
             var strIpe = "TEXT(\"Som' text fol\\owed by a function: \") + SIGNAL_VALUE(\"signal\") + TEXT(\" and some html <br/><table style=\\\"test\\\"><th>Header</th><tr>Row</tr></table><br /> with another text snippet at the end.\")";
             var strCtc = "\"Som\\' text fol\\owed by a function: \" + 'signal'.value + \" and some html <br/><table style=\\\"test\\\"><th>Header</th><tr>Row</tr></table><br /> with another text snippet at the end.\"";
             var scriptExpression = new ScriptExpressionSyntaxConverter(null, strIpe, null, null, null, null, null, null, null, null, null, null);
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, scriptExpression.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, scriptExpression.Error.ErrorCode);
             Assert.AreEqual(strCtc, scriptExpression.ExpressionCTC);
         }
 
@@ -36,7 +36,7 @@ namespace EldeLio.Configuration.Tests
         public void ConvertToCTC_NotificationTextContainingParameterKeys_ConvertsCorrectly(string strIpe, string strCtc)
         {
             var scriptExpression = new ScriptExpressionSyntaxConverter(null, strIpe, null, null, null, ProjectParameters, null, null, null, null, null, null);
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, scriptExpression.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, scriptExpression.Error.ErrorCode);
             Assert.AreEqual(strCtc, scriptExpression.ExpressionCTC);
         }
 
@@ -46,7 +46,7 @@ namespace EldeLio.Configuration.Tests
             var strIpe = "TEXT(\"Text with quotation marks \\\", apostrophe ' and \\ backslash that needs to be escaped.\r\nNewline as well as \ttab, \vvertical tab, \bbackspace, \abell, \fform feed, \rcarriage return and \nline feed.\")";
             var strCtc = "\"Text with quotation marks \\\", apostrophe \\' and \\ backslash that needs to be escaped.\r\nNewline as well as \ttab, \u000Bvertical tab, \bbackspace, \abell, \fform feed, \rcarriage return and \nline feed.\"";
             var scriptExpression = new ScriptExpressionSyntaxConverter(null, strIpe, null, null, null, null, null, null, null, null, null, null);
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, scriptExpression.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, scriptExpression.Error.ErrorCode);
             Assert.AreEqual(strCtc, scriptExpression.ExpressionCTC);
         }
 
@@ -58,7 +58,7 @@ namespace EldeLio.Configuration.Tests
         public void ContainsHtml_TextAsSpecified_RetrunsAsExpected(string text, bool isHtml)
         {
             var scriptExpression = new ScriptExpressionSyntaxConverter(null, text, null, null, null, null, null, null, null, null, null, null);
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, scriptExpression.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, scriptExpression.Error.ErrorCode);
             Assert.AreEqual(isHtml, scriptExpression.ContainsHTML);
         }
 
@@ -68,7 +68,7 @@ namespace EldeLio.Configuration.Tests
             string strIpe = string.Format(operand[0]);
             string strCtc = string.Format(operand[1]);
             var converter = new ScriptExpressionSyntaxConverter(null, strIpe, null, null, null, null, null, null, null, null, null, null);
-            Assert.AreEqual(SyntaxConverterErrorCode.Success, converter.Error.ErrorCode);
+            Assert.AreEqual(SyntaxConverterErrorCode.NoError, converter.Error.ErrorCode);
             Assert.AreEqual(strCtc, converter.ExpressionCTC);
         }
         

@@ -12,7 +12,7 @@ namespace EldeLio.Configuration.Tests
 		public void OperatorBracketClose_CanFollow_AsExpected()
 		{
 			var testee = new FormulaSyntaxConverter.OperatorBracketClose();
-			var followerWofOperand = new FormulaElementStub( isWrappedOperand: true ) { isMathOperator = false, isArgumentSeparator = false, isFunction = false };
+			var followerWofOperand = new FormulaElementStub( isEverything: true ) { isMathOperator = false, isArgumentSeparator = false, isFunction = false };
 			var followerMathOperator = new FormulaElementStub() { isMathOperator = true };
 			var followerSeparator = new FormulaElementStub() { isArgumentSeparator = true };
 			var followerFunction = new FormulaElementStub() { isFunction = true };
@@ -28,7 +28,7 @@ namespace EldeLio.Configuration.Tests
 		public void OperatorArgumentSeparator_CanFollow_AsExpected()
 		{
 			var testee = new FormulaSyntaxConverter.OperatorArgumentSeparator();
-			var followerWofOperand = new FormulaElementStub( isWrappedOperand: true ) { isMathOperator = false, isArgumentSeparator = false, isBracketOpen = false };
+			var followerWofOperand = new FormulaElementStub( isEverything: true ) { isMathOperator = false, isArgumentSeparator = false, isBracketOpen = false };
 			var followerMathOperator = new FormulaElementStub() { isMathOperator = true };
 			var followerSeparator = new FormulaElementStub() { isArgumentSeparator = true };
 			var followerBracketOpen = new FormulaElementStub() { isBracketOpen = true };
@@ -55,7 +55,7 @@ namespace EldeLio.Configuration.Tests
 		public void MathOperator_CanFollow_AsExpected(Type operatorType)
 		{
 			var testee = (FormulaSyntaxConverter.FormulaElement)Activator.CreateInstance(operatorType);
-			var followerWofOperand = new FormulaElementStub( isWrappedOperand: true ) { isMathOperator = false, isArgumentSeparator = false, isBracketOpen = false };
+			var followerWofOperand = new FormulaElementStub( isEverything: true ) { isMathOperator = false, isArgumentSeparator = false, isBracketOpen = false };
 			var followerMathOperator = new FormulaElementStub() { isMathOperator = true };
 			var followerSeparator = new FormulaElementStub() { isArgumentSeparator = true };
 			var followerBracketOpen = new FormulaElementStub() { isBracketOpen = true };
@@ -70,7 +70,7 @@ namespace EldeLio.Configuration.Tests
 		public void MathOperatorSubtract_CanFollow_AsExpected()
 		{
 			var testee = new FormulaSyntaxConverter.OperatorSubtract();
-			var followerWofOperand = new FormulaElementStub( isWrappedOperand: true ) { isMathOperator = false };
+			var followerWofOperand = new FormulaElementStub( isEverything: true ) { isMathOperator = false };
 			var followerMathOperator = new FormulaElementStub() { isMathOperator = true };
 
 			Assert.IsFalse(testee.CanFollow(null));
@@ -88,7 +88,7 @@ namespace EldeLio.Configuration.Tests
 		public void Function1Pre1Fol_CanFollow_AsExpected(Type functionType)
 		{
 			var testee = (FormulaSyntaxConverter.FormulaElement)Activator.CreateInstance(functionType);
-			var followerWofOperand = new FormulaElementStub( isWrappedOperand: true ) { isBracketOpen = false, isFunction = false, isArgumentSeparator = false, isMathOperator = false };
+			var followerWofOperand = new FormulaElementStub( isEverything: true ) { isBracketOpen = false, isFunction = false, isArgumentSeparator = false, isMathOperator = false };
 			var followerBracketStatement = new FormulaElementStub() { isBracketOpen = true };
 			var followerFunction = new FormulaElementStub() { isFunction = true };
 			var followerSeparator = new FormulaElementStub() { isArgumentSeparator = true };
@@ -156,7 +156,7 @@ namespace EldeLio.Configuration.Tests
 		public void FunctionXFol_CanFollow_AsExpected(Type functionType)
 		{
 			var testee = (FormulaSyntaxConverter.FormulaElement)Activator.CreateInstance(functionType);
-			var followerWofOperand = new FormulaElementStub( isWrappedOperand: true ) { isBracketClose = false, isOperand = false, isFunction = false, isFunctionWithPrecedingAndFollowingArgument = false };
+			var followerWofOperand = new FormulaElementStub( isEverything: true ) { isBracketClose = false, isOperand = false, isFunction = false, isFunctionWithPrecedingAndFollowingArgument = false };
 			var followerBracketStatement = new FormulaElementStub() { isBracketClose = true };
 			var followerOperand = new FormulaElementStub() { isOperand = true };
 			var followerFunction = new FormulaElementStub() { isFunction = true };
@@ -172,7 +172,7 @@ namespace EldeLio.Configuration.Tests
 		public void OperandUnwrapped_CanFollow_AsExpected()
 		{
 			var testee = new FormulaSyntaxConverter.OperandUnwrapped("test");
-			var followerWofOperand = new FormulaElementStub( isWrappedOperand: true ) { isFunction = false, isBracketClose = false, isOperand = false };
+			var followerWofOperand = new FormulaElementStub( isEverything: true ) { isFunction = false, isBracketClose = false, isOperand = false };
 			var followerFunction = new FormulaElementStub() { isFunction = true };
 			var followerBracketClose = new FormulaElementStub() { isBracketClose = true };
 			var followerOperand = new FormulaElementStub() { isOperand = true };
@@ -188,7 +188,7 @@ namespace EldeLio.Configuration.Tests
 		public void OperandDoubleValueNegative_CanFollow_AsExpected()
 		{
 			var testee = new FormulaSyntaxConverter.OperandDoubleValue(-1);
-			var followerWofOperand = new FormulaElementStub( isWrappedOperand: true ) { isFunction = false };
+			var followerWofOperand = new FormulaElementStub( isEverything: true ) { isFunction = false };
 			var followerFunction = new FormulaElementStub() { isFunction = true };
 
 			Assert.IsTrue(testee.CanFollow(null));
@@ -200,9 +200,9 @@ namespace EldeLio.Configuration.Tests
 		public void OperandWrapped_CanFollow_AsExpected()
 		{
 			var testee = new FormulaSyntaxConverter.OperandWrapped("test");
-			var followerBracketOpen = new FormulaElementStub() { isBracketOpen = true };
-			var followerSeparator= new FormulaElementStub() { isArgumentSeparator = true };
-			var followerWofOperand = new FormulaElementStub( isWrappedOperand: true ) { isBracketOpen = false, isArgumentSeparator = false };
+			var followerBracketOpen = new FormulaElementStub(false) { isBracketOpen = true };
+			var followerSeparator= new FormulaElementStub(false) { isArgumentSeparator = true };
+			var followerWofOperand = new FormulaElementStub( isEverything: true ) { isBracketOpen = false, isArgumentSeparator = false };
 
 			Assert.IsTrue(testee.CanFollow(null));
 			Assert.IsTrue(testee.CanFollow(followerBracketOpen));

@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using EldeLio.Configuration.HelperClasses;
-using EldeLio.Configuration.HelperClasses.ScriptExpressionSyntaxConverter;
-using EldeLio.Configuration.HelperClasses.SyntaxConverterBase;
-using EldeLio.Configuration.Settings;
+using static EldeLio.Configuration.HelperClasses.ScriptExpressionSyntaxConverter;
+using static EldeLio.Configuration.HelperClasses.SyntaxConverterBase;
 using NUnit.Framework;
 
 namespace EldeLio.Configuration.Tests
@@ -158,7 +157,7 @@ namespace EldeLio.Configuration.Tests
             ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(
                 element, new FunctionArgumentType[1]);
             ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(
-                element, new[] { FunctionArgumentWrapping.DoubleQuotes });
+                element, new[] { FunctionArgumentWrapping.Quotation });
             #endregion
         }
         #endregion

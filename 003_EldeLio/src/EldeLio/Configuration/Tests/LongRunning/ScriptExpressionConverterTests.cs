@@ -69,7 +69,7 @@ namespace EldeLio.Configuration.Tests
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
       ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Signal });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Colon });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionTriggerState))]
@@ -83,7 +83,7 @@ namespace EldeLio.Configuration.Tests
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
       ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Trigger });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Colon });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionMethodState))]
@@ -97,7 +97,7 @@ namespace EldeLio.Configuration.Tests
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
       ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Method });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Colon });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionMethodSnapshots))]
@@ -108,8 +108,8 @@ namespace EldeLio.Configuration.Tests
       ScriptExpressionSyntaxConverter.ScriptExpressionElement x = (ScriptExpressionSyntaxConverter.ScriptExpressionElement)Activator.CreateInstance(type);
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
-      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Ringbuffer });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Colon });
+      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.RingbufferMethod });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionStationConnected))]
@@ -121,7 +121,7 @@ namespace EldeLio.Configuration.Tests
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
       ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Station });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Colon });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionDaqConfigured))]
@@ -131,8 +131,8 @@ namespace EldeLio.Configuration.Tests
       ScriptExpressionSyntaxConverter.ScriptExpressionElement x = (ScriptExpressionSyntaxConverter.ScriptExpressionElement)Activator.CreateInstance(type);
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
-      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.DaqStation, SyntaxConverterBase.FunctionArgumentType.Daq });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Colon, SyntaxConverterBase.FunctionArgumentWrapping.Colon });
+      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.DaqListStation, SyntaxConverterBase.FunctionArgumentType.DaqList });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe, SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionPartitionTotal))]
@@ -144,7 +144,7 @@ namespace EldeLio.Configuration.Tests
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
       ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Partition });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Colon });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionDatasetSize))]
@@ -154,7 +154,7 @@ namespace EldeLio.Configuration.Tests
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
       ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Dataset });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Colon });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionText))]
@@ -163,8 +163,8 @@ namespace EldeLio.Configuration.Tests
       ScriptExpressionSyntaxConverter.ScriptExpressionElement x = (ScriptExpressionSyntaxConverter.ScriptExpressionElement)Activator.CreateInstance(type);
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, true, false, false, false, false, false, false);
-      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.None });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Quote });
+      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Any });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Quotation });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionParameterValue))]
@@ -173,8 +173,8 @@ namespace EldeLio.Configuration.Tests
       ScriptExpressionSyntaxConverter.ScriptExpressionElement x = (ScriptExpressionSyntaxConverter.ScriptExpressionElement)Activator.CreateInstance(type);
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, true, false, false, false, false, false);
-      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Parameter });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Quote });
+      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.ProjectParameterKey });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Quotation });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionDatasetGlobalId))]
@@ -185,7 +185,7 @@ namespace EldeLio.Configuration.Tests
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
       ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Dataset });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Quote });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Quotation });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionCheckBus2))]
@@ -194,8 +194,8 @@ namespace EldeLio.Configuration.Tests
       ScriptExpressionSyntaxConverter.ScriptExpressionElement x = (ScriptExpressionSyntaxConverter.ScriptExpressionElement)Activator.CreateInstance(type);
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
-      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.None, SyntaxConverterBase.FunctionArgumentType.BusParameter });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Colon, SyntaxConverterBase.FunctionArgumentWrapping.Colon });
+      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Any, SyntaxConverterBase.FunctionArgumentType.BusAlias });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe, SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe });
     }
 
     [TestCase(typeof(ScriptExpressionSyntaxConverter.FunctionCos))]
@@ -220,8 +220,8 @@ namespace EldeLio.Configuration.Tests
       ScriptExpressionSyntaxConverter.ScriptExpressionElement x = (ScriptExpressionSyntaxConverter.ScriptExpressionElement)Activator.CreateInstance(type);
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
-      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.None });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Colon });
+      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Any });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe });
     }
 
     [Test]
@@ -230,8 +230,8 @@ namespace EldeLio.Configuration.Tests
       ScriptExpressionSyntaxConverter.FunctionPow2 x = new ScriptExpressionSyntaxConverter.FunctionPow2();
 
       ScriptExpressionElement_CheckIsXXXoverrides_AsExpected(x, false, false, false, false, false, false, false, true, false, false, false, false, false, false, false);
-      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.None, SyntaxConverterBase.FunctionArgumentType.None });
-      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Colon, SyntaxConverterBase.FunctionArgumentWrapping.Colon });
+      ScriptExpressionElement_CheckGetArgumentTypesOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentType[] { SyntaxConverterBase.FunctionArgumentType.Any, SyntaxConverterBase.FunctionArgumentType.Any });
+      ScriptExpressionElement_CheckGetArgumentWrappingOverride_AsExpected(x, new SyntaxConverterBase.FunctionArgumentWrapping[] { SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe, SyntaxConverterBase.FunctionArgumentWrapping.Apostrophe });
     }
 
   }
