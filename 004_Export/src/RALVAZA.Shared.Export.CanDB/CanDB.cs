@@ -569,6 +569,12 @@ namespace CALVETIX.Export.CanDB
                 maxRaw = temp;
             }
 
+            // a single value ends before the next one (else a value at the type's minimum, e.g. 0, is dropped below)
+            if (mimRaw == maxRaw)
+            {
+                maxRaw += 1;
+            }
+
             int rangeMin;
             int rangeMax;
 

@@ -375,7 +375,7 @@ namespace CALVETIX.IPEmotion.Host
 
         public string DoExportToCanDb(string fileName, string typeName, uint baudRate)
         {
-            throw new NotImplementedException("CAN database export comes with issue 11");
+            return MalCanDbExport.Write(this, fileName, typeName, baudRate);
         }
     }
 }

@@ -6,13 +6,15 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
+using CALVETIX.Shared.Types;
 
 namespace CALVETIX.IPEmotion.Host
 {
     /// <summary>
     /// The project file: &lt;project version="18.2.0"&gt;&lt;node typeName="DatalogConfiguration" name="Configuration" active="true"&gt;
     /// &lt;parameter name="postruntime" type="double"&gt;0&lt;/parameter&gt;...&lt;node .../&gt;&lt;/node&gt;&lt;/project&gt;
-    /// (comment="..." when set, visible="false" when hidden).
+    /// (comment="..." when set, visible="false" when hidden; transformation="VerbalTable" and
+    /// &lt;verbal min="0" max="0" text="Off"/&gt; for a channel's transformation mode and verbal table).
     /// </summary>
     public static class MalProject
     {
@@ -56,6 +58,14 @@ namespace CALVETIX.IPEmotion.Host
             {
                 node.SetParameter((string)parameter.Attribute("name"), MalValues.Parse((string)parameter.Attribute("type"), parameter.Value));
             }
+            if (element.Attribute("transformation") != null)
+            {
+                node.TransformationMode = (TransformationMode)Enum.Parse(typeof(TransformationMode), (string)element.Attribute("transformation"));
+            }
+            foreach (XElement point in element.Elements("verbal"))
+            {
+                node.AddVerbalTablePoint((double)point.Attribute("min"), (double)point.Attribute("max"), (string)point.Attribute("text"));
+            }
             foreach (XElement child in element.Elements("node"))
             {
                 node.Insert(ReadNode(child, plugIn, nodes), node.ChildMalNodeList.Count);
@@ -83,6 +93,17 @@ namespace CALVETIX.IPEmotion.Host
                 string type = MalValues.TypeName(value.GetType())
                     ?? throw new NotSupportedException($"Parameter '{name}' of node '{node.Reference}' has type {value.GetType()}, which a project file cannot hold.");
                 element.Add(new XElement("parameter", new XAttribute("name", name), new XAttribute("type", type), MalValues.Format(value)));
+            }
+            if (node.TransformationMode != TransformationMode.Off)
+            {
+                element.Add(new XAttribute("transformation", node.TransformationMode));
+            }
+            for (int i = 0; i < ((node as MalChannel)?.VerbalTableSize ?? 0); i++)
+            {
+                double min = 0, max = 0;
+                string text = null;
+                ((MalChannel)node).GetVerbalTablePoint(i, ref min, ref max, ref text);
+                element.Add(new XElement("verbal", new XAttribute("min", min), new XAttribute("max", max), new XAttribute("text", text)));
             }
             element.Add(node.ChildMalNodeList.Cast<MalNode>().Select(WriteNode));
             return element;

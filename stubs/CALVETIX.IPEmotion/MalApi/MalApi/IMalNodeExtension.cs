@@ -18,5 +18,7 @@ namespace CALVETIX.IPEmotion.Acquisition.MalApi
     /// <summary>Marks an extension that takes part in the CAN FD database export.</summary>
     public interface IMalCanDbExportExtensionFd : IMalNodeExtension
     {
+        /// <summary>Whether the signal's message is a CAN FD message.</summary>
+        bool IsFd { get; }
     }
 }

@@ -7,7 +7,8 @@ namespace CALVETIX.IPEmotion.Acquisition.MalApiEx
     /// <summary>Node functions added in a later API version.</summary>
     public interface IMalNodeEx : IMalNode
     {
-        /// <summary>Writes the node's CAN messages to a CAN database file; returns an error text or an empty string.</summary>
+        /// <summary>Writes the node's CAN messages to a CAN database file (typeName "CANdb" or "XML CANdb"); returns what the
+        /// writer reports (names adapted to the CAN database) or an empty string.</summary>
         string DoExportToCanDb(string fileName, string typeName, uint baudRate);
     }
 

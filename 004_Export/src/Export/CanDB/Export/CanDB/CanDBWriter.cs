@@ -30,6 +30,7 @@ namespace CALVETIX.Export.CanDB
         public CanDBWriter(Stream stream)
             : base(stream, Encoding.GetEncoding(CODEPAGE_ANSI_LATIN_1))
         {
+            NewLine = NEW_LINE;
         }
 
         public bool SignalNameChanged
