@@ -16,6 +16,7 @@ namespace EldeLio.Example
             "usage: EldeLio.Example.exe <project.xml> [action...]\n" +
             "actions:\n" +
             "  export <file.cfg>   write the datalog configuration\n" +
+            "  candb <connector path> <file> [xml]   export a CAN connector's messages as CAN database (.dbc; xml: XML CANdb)\n" +
             "  save <file.xml>     save the project\n";
 
         public static int Main(string[] args)
@@ -77,6 +78,7 @@ namespace EldeLio.Example
                         ((IMalSystem)system).ExportSystem(actions[++i], true, false);
                         Console.WriteLine("saved " + actions[i]);
                         break;
+                    case "candb": if (!CanDb(configuration, actions, ref i)) return 1; break;
                     default:
                         Console.Error.Write("unknown action " + actions[i] + "\n" + Usage);
                         return 2;
