@@ -18,7 +18,8 @@ namespace EldeLio.Example
             "  export <file.cfg>   write the datalog configuration\n" +
             "  save <file.xml>     save the project\n" +
             "  logger <address> <user> <password> <step>...   talk to the logger, steps (to the end): detect login logout heartbeat general hardware additionalhardware platform configinfo licenses putconfig <file> getconfig <dir> putinclude <path> <file> getinclude <path> <dir> firmware <file> restart unified\n" +
-            "  importer            build a small ECU description in the importer object model and print it\n";
+            "  importer            build a small ECU description in the importer object model and print it\n" +
+            "  candb <connector path> <file> [xml]   export a CAN connector's messages as CAN database (.dbc; xml: XML CANdb)\n";
 
         public static int Main(string[] args)
         {
@@ -81,6 +82,7 @@ namespace EldeLio.Example
                         break;
                     case "importer": Importer(); break;
                     case "logger": return Logger(configuration, actions.Skip(i + 1).ToArray());
+                    case "candb": if (!CanDb(configuration, actions, ref i)) return 1; break;
                     default:
                         Console.Error.Write("unknown action " + actions[i] + "\n" + Usage);
                         return 2;
