@@ -44,6 +44,18 @@ namespace EldeLio
             InitAfterUserCreateForChildren();
         }
 
+        /// <summary>
+        /// After a load the formula workspace knows the project's operands (signals, triggers) before their formulas are validated.
+        /// </summary>
+        public override void InitAfterLoad()
+        {
+            base.InitAfterLoad();
+            foreach (var node in GetAllChildNodesFlat(MalNode).Where(x => x.Active && x.Extension is IFormulaOperand))
+            {
+                SetVariable((IFormulaOperand)node.Extension, node.Name, node.Reference);
+            }
+        }
+
         public override ConfigurationState CheckConfiguration()
         {
             return base.CheckConfiguration() | CheckTriggerConfiguration();

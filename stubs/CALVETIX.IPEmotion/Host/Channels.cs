@@ -10,7 +10,8 @@ namespace CALVETIX.IPEmotion.Host
     {
         public DataType DataType { get => Get(nameof(DataType), DataType.Double); set => Set(nameof(DataType), value); }
         public string DisplayIdentifier { get => Get(nameof(DisplayIdentifier), string.Empty); set => Set(nameof(DisplayIdentifier), value); }
-        public string ConnectionInfo => Get(nameof(ConnectionInfo), string.Empty);
+        /// <summary>The connector the channel is measured at (its name), unless the project gives one.</summary>
+        public string ConnectionInfo => Get(nameof(ConnectionInfo), ((IMalNode)this).GetAncestorOfType(typeof(IMalConnector))?.Name ?? string.Empty);
         public string Source => Get(nameof(Source), string.Empty);
         public bool Cyclic => Get(nameof(Cyclic), false);
         public SpecialTask SpecialTask { get => Get(nameof(SpecialTask), IMalChannel.SpecialTaskType.Invalid); set => Set(nameof(SpecialTask), value); }
@@ -70,7 +71,8 @@ namespace CALVETIX.IPEmotion.Host
 
     public class MalSignalCanDb : MalSignal, IMalSignalCanDb
     {
-        public uint CanID => Get(nameof(CanID), 0u);
+        /// <summary>The CAN id of the signal's message, unless the project gives one.</summary>
+        public uint CanID => Get(nameof(CanID), (ParentMalNode as IMalMessageCanDb)?.CanID ?? 0u);
         public ulong BitMask => Get(nameof(BitMask), 0ul);
         public int UpdateBitPosition => Get(nameof(UpdateBitPosition), -1);
         public string SendConditions => Get(nameof(SendConditions), string.Empty);

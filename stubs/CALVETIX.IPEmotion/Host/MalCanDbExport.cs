@@ -15,10 +15,10 @@ namespace CALVETIX.IPEmotion.Host
         /// Writes the active CAN messages below the node with their active signals as a CAN database ("CANdb": .dbc,
         /// "XML CANdb": XML); returns the names the writer adapted, one a line.
         /// </summary>
-        public static string Write(MalNode node, string fileName, string typeName, uint baudRate)
+        public static string Write(MalNode node, string fileName, string typeName, double baudRate)
         {
             var messages = node.Subtree(n => n.Active).OfType<IMalMessageCanDb>().Select(ToCanMessage).ToList();
-            var canDb = new Db.CanDB { Baudrate = baudRate, IsFd = messages.Any(m => m.IsFd) };
+            var canDb = new Db.CanDB { Baudrate = (uint)baudRate, IsFd = messages.Any(m => m.IsFd) };
             canDb.AddNode(node.Name, messages);
             using (Stream stream = File.Create(fileName))
             {

@@ -9,7 +9,7 @@ namespace CALVETIX.IPEmotion.Acquisition.MalApiEx
     {
         /// <summary>Writes the node's CAN messages to a CAN database file (typeName "CANdb" or "XML CANdb"); returns what the
         /// writer reports (names adapted to the CAN database) or an empty string.</summary>
-        string DoExportToCanDb(string fileName, string typeName, uint baudRate);
+        string DoExportToCanDb(string fileName, string typeName, double baudRate);
     }
 
     /// <summary>Description values added in a later API version.</summary>
