@@ -99,6 +99,8 @@ namespace EldeLio
 							TarEntry tarEntry = TarEntry.CreateEntryFromFile(fileNamePath);
 							if (tarEntry != null)
 							{
+								// SharpZipLib first strips the current directory from the name, which the RootPath then no longer matches
+								tarEntry.Name = Path.GetFileName(fileNamePath);
 								tarArchive.WriteEntry(tarEntry, true);
 							}
 						}
