@@ -16,7 +16,9 @@ namespace EldeLio.Example
             "usage: EldeLio.Example.exe <project.xml> [action...]\n" +
             "actions:\n" +
             "  export <file.cfg>   write the datalog configuration\n" +
-            "  save <file.xml>     save the project\n";
+            "  save <file.xml>     save the project\n" +
+            "  func <node path> <FuncName>          press the node's function button (FuncName(IMalNode[]))\n" +
+            "  command <node path> <Name> <text>    send CommandNotification_<Name> with the text as bytes\n";
 
         public static int Main(string[] args)
         {
@@ -77,6 +79,8 @@ namespace EldeLio.Example
                         ((IMalSystem)system).ExportSystem(actions[++i], true, false);
                         Console.WriteLine("saved " + actions[i]);
                         break;
+                    case "func": if (!Func(configuration, actions[++i], actions[++i])) return 1; break;
+                    case "command": if (!Command(configuration, actions[++i], actions[++i], actions[++i])) return 1; break;
                     default:
                         Console.Error.Write("unknown action " + actions[i] + "\n" + Usage);
                         return 2;
