@@ -59,6 +59,14 @@ namespace EldeLio
         }
 
         /// <summary>
+        /// WriteParameter of a text (as <see cref="DatalogParameterType.String"/>)
+        /// </summary>
+        public void WriteParameter(string name, string value)
+        {
+            WriteParameter(name, value, DatalogParameterType.String);
+        }
+
+        /// <summary>
         /// WriteParameter
         /// </summary>
         /// <param name="name"></param>
