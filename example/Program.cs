@@ -16,7 +16,13 @@ namespace EldeLio.Example
             "usage: EldeLio.Example.exe <project.xml> [action...]\n" +
             "actions:\n" +
             "  export <file.cfg>   write the datalog configuration\n" +
-            "  save <file.xml>     save the project\n";
+            "  save <file.xml>     save the project\n" +
+            "  add <parent> <TypeName> <name>    create a node (nodes are named by path: Logger/Triggers/Start)\n" +
+            "  delete <node>                     delete a node, unless it refuses\n" +
+            "  rename <node> <new name>          rename a node; its references follow\n" +
+            "  set <node> <parameter> <value>    set a parameter, unless the plug-in refuses the value\n" +
+            "  check                             check the configuration: status messages by node\n" +
+            "  licences                          the licences the configuration needs\n";
 
         public static int Main(string[] args)
         {
@@ -77,6 +83,12 @@ namespace EldeLio.Example
                         ((IMalSystem)system).ExportSystem(actions[++i], true, false);
                         Console.WriteLine("saved " + actions[i]);
                         break;
+                    case "add": Add(configuration, actions[++i], actions[++i], actions[++i]); break;
+                    case "delete": Delete(configuration, actions[++i]); break;
+                    case "rename": Rename(configuration, actions[++i], actions[++i]); break;
+                    case "set": Set(configuration, actions[++i], actions[++i], actions[++i]); break;
+                    case "check": Check(configuration, system); break;
+                    case "licences": Licences(system); break;
                     default:
                         Console.Error.Write("unknown action " + actions[i] + "\n" + Usage);
                         return 2;

@@ -710,7 +710,7 @@ namespace EldeLio
                 if (e.OldValue.Substring(0, e.OldValue.IndexOf("/", System.StringComparison.Ordinal)) != e.OldName)
                 {
                     // We are the channel that has been renamed, not the ECU => we must adjust the given name that contains our own name.
-                    refChangedEventargs = new ReferenceChangedEventArgs(e.NewValue, e.OldValue, e.NewName, this.MalNode.Name);
+                    refChangedEventargs = new ReferenceChangedEventArgs(e.NewValue, e.OldValue, e.NewName, this.PreviousName);
                 }
 
                 // call overridable method for implementing specific actions

@@ -11,7 +11,7 @@ namespace EldeLio
     /// Extension of the system (root) node: the logger itself. It holds the logger's own settings and
     /// writes the datalog configuration (datalog.cfg) and sub-configurations from the project tree.
     /// </summary>
-    public class Logger : TriggerConfigForSystem
+    public class Logger : TriggerConfigForSystem, ITriggerConfiguration
     {
         public Logger()
         {
@@ -42,6 +42,20 @@ namespace EldeLio
         {
             base.InitAfterUserCreate();
             InitAfterUserCreateForChildren();
+        }
+
+        /// <summary>
+        /// The loaded project's active signals and triggers are the operands of its formulas; each formula is validated,
+        /// so that it follows its operands when they are renamed.
+        /// </summary>
+        public override void InitAfterLoad()
+        {
+            base.InitAfterLoad();
+            var nodes = GetAllChildNodesFlat(MalNode);
+            nodes.Where(x => x.Extension is IFormulaOperand && x.Active && !IsAnyAncestorInactive(x)).ToList()
+                .ForEach(x => SetVariable((IFormulaOperand)x.Extension, x.Name, x.Reference));
+            nodes.Where(x => x.Extension is FormulaOwner owner && x.HasParameterValue(owner.FormulaHandler.FormulaParameterName)).ToList()
+                .ForEach(x => ((FormulaOwner)x.Extension).FormulaHandler.ValidateFormula(false));
         }
 
         public override ConfigurationState CheckConfiguration()

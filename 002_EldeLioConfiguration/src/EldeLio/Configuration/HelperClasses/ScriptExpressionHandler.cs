@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 
 namespace EldeLio.Configuration.HelperClasses
@@ -62,13 +63,15 @@ namespace EldeLio.Configuration.HelperClasses
             return GetExpressionConverter(ScriptExpression);
         }
 
-        /// <summary>Operands are named in double quotes: a renamed operand is renamed in the expression.</summary>
+        /// <summary>
+        /// Operands are named in double quotes: a renamed operand is renamed in the expression (not in TEXT("...") literals).
+        /// </summary>
         public void ReplaceName(ReferenceChangedEventArgs args)
         {
             var expression = ScriptExpression;
-            var replaced = expression
-                .Replace(SyntaxConverterBase.WrapVariableIPE(args.OldValue), SyntaxConverterBase.WrapVariableIPE(args.NewValue))
-                .Replace(SyntaxConverterBase.WrapVariableIPE(args.OldName), SyntaxConverterBase.WrapVariableIPE(args.NewName));
+            Func<string, string, string, string> replace = (text, oldName, newName) => Regex.Replace(text,
+                @"(?<!TEXT\s*\()" + Regex.Escape(SyntaxConverterBase.WrapVariableIPE(oldName)), SyntaxConverterBase.WrapVariableIPE(newName).Replace("$", "$$"));
+            var replaced = replace(replace(expression, args.OldValue, args.NewValue), args.OldName, args.NewName);
             if (replaced != expression)
             {
                 ScriptExpression = replaced;

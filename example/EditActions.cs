@@ -1,0 +1,111 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using CALVETIX.IPEmotion.Acquisition.MalApi;
+using CALVETIX.IPEmotion.Host;
+using CALVETIX.Shared.Types;
+using EldeLio.Configuration.HelperClasses;
+
+namespace EldeLio.Example
+{
+    /// <summary>
+    /// The user's edits of the project tree, with the plug-in hooks the host calls around them: add, delete, rename,
+    /// set a parameter, the configuration check and the licences the configuration needs. A node is named by its path,
+    /// the names below the configuration node joined by '/' (e.g. "Logger/Triggers/Start").
+    /// </summary>
+    public static partial class Program
+    {
+        /// <summary>
+        /// The host creates the node under the parent, names it and calls InitAfterUserCreate on it; lists every node that
+        /// came with it (its children, links elsewhere).
+        /// </summary>
+        private static void Add(MalConfiguration configuration, string parentPath, string typeName, string name)
+        {
+            var before = Flat(configuration).ToList();
+            IMalNode node = FindEditNode(configuration, parentPath).AddComponent(typeName);
+            node.Name = name;
+            MalPlugIn.CallHook(node, "InitAfterUserCreate");
+            Flat(configuration).Where(x => !before.Contains(x)).ToList().ForEach(x => Console.WriteLine("added " + EditPath(x) + " (" + x.TypeName + ")"));
+        }
+
+        /// <summary>Deletes the node unless it refuses; lists every node that went with it.</summary>
+        private static void Delete(MalConfiguration configuration, string path)
+        {
+            var before = Flat(configuration).ToDictionary(x => x, EditPath);
+            if (!MalHost.Delete(FindEditNode(configuration, path)))
+            {
+                Console.WriteLine("delete " + path + " refused");
+                return;
+            }
+            var after = Flat(configuration).ToList();
+            before.Where(x => !after.Contains(x.Key)).ToList().ForEach(x => Console.WriteLine("deleted " + x.Value));
+        }
+
+        private static void Rename(MalConfiguration configuration, string path, string newName)
+        {
+            string error = MalHost.Rename(FindEditNode(configuration, path), newName);
+            Console.WriteLine(string.IsNullOrEmpty(error) ? "renamed " + path + " to " + newName : "rename " + path + " refused: " + error);
+        }
+
+        /// <summary>
+        /// The property grid: the text is read as the parameter's current type (or, for a parameter the node doesn't
+        /// have yet, the type its Validation/Notification hook takes), then the plug-in may refuse it.
+        /// </summary>
+        private static void Set(MalConfiguration configuration, string path, string parameter, string text)
+        {
+            IMalNode node = FindEditNode(configuration, path);
+            Type type = node.ReadParameterValue(parameter, null)?.GetType() ?? HookParameterType(node, parameter) ?? typeof(string);
+            object value = type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            string error = MalHost.SetParameter(node, parameter, value);
+            Console.WriteLine(string.IsNullOrEmpty(error) ? "set " + path + " " + parameter + "=" + text : "set " + path + " " + parameter + " refused: " + error);
+        }
+
+        /// <summary>
+        /// The host's check: every node's status is cleared, the plug-in checks every active node, then each node's
+        /// status messages are listed with its path (nothing for a clean project).
+        /// </summary>
+        private static void Check(MalConfiguration configuration, IMalNode system)
+        {
+            Flat(configuration).ToList().ForEach(x => ((MalNode)x).ClearStatus());
+            Helper.CheckConfiguration(system);
+            foreach (IMalNode node in Flat(configuration))
+            {
+                ((MalNode)node).StatusMessages.ForEach(x => Console.WriteLine(EditPath(node) + ": " + (x.Type == StatusType.Error ? "Error" : x.Type.ToString()) + ": " + x.Text));
+            }
+        }
+
+        /// <summary>The licences the configured features need (informational: nothing is compared or unlocked).</summary>
+        private static void Licences(IMalNode system)
+        {
+            Helper.CheckLicences(system);
+            Console.WriteLine(((MalNode)system).StatusMessages.Last().Text);
+        }
+
+        private static IMalNode FindEditNode(MalConfiguration configuration, string path)
+        {
+            IMalNode node = configuration;
+            foreach (string name in path.Split('/'))
+            {
+                node = node.ChildMalNodeList.FirstOrDefault(x => x.Name == name)
+                    ?? throw new ArgumentException("No node '" + path + "' in the project.");
+            }
+            return node;
+        }
+
+        private static string EditPath(IMalNode node)
+        {
+            return node.ParentMalNode == null || node.ParentMalNode is MalConfiguration ? node.Name : EditPath(node.ParentMalNode) + "/" + node.Name;
+        }
+
+        /// <summary>The type the node's Validation/Notification hook of the parameter takes, null when it has none.</summary>
+        private static Type HookParameterType(IMalNode node, string parameter)
+        {
+            string hookName = char.ToUpper(parameter[0], CultureInfo.InvariantCulture) + parameter.Substring(1);
+            var names = new[] { "Validation", "ValidationParameter", "Notification", "NotificationParameter" }.Select(x => x + hookName).ToList();
+            return node.Extension?.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(x => names.Contains(x.Name) && x.GetParameters().Length == 1)
+                .Select(x => x.GetParameters()[0].ParameterType).FirstOrDefault(x => x != typeof(object));
+        }
+    }
+}
