@@ -56,7 +56,15 @@ namespace EldeLio.Example
         {
             IMalNode node = FindEditNode(configuration, path);
             Type type = node.ReadParameterValue(parameter, null)?.GetType() ?? HookParameterType(node, parameter) ?? typeof(string);
-            object value = type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            object value;
+            try
+            {
+                value = type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            }
+            catch (Exception e) when (e is FormatException || e is OverflowException || e is InvalidCastException)
+            {
+                throw new ArgumentException("'" + text + "' is no " + type.Name + " value for " + parameter + ".", e);
+            }
             string error = MalHost.SetParameter(node, parameter, value);
             Console.WriteLine(string.IsNullOrEmpty(error) ? "set " + path + " " + parameter + "=" + text : "set " + path + " " + parameter + " refused: " + error);
         }

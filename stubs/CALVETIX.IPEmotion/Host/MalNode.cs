@@ -48,9 +48,14 @@ namespace CALVETIX.IPEmotion.Host
                 string oldName = name;
                 name = value;
                 var renamed = new Dictionary<string, string>();
+                // A reference that another node still has goes on naming that node.
+                var kept = new HashSet<string>(Root.Subtree().Except(subtree).Select(n => n.Reference));
                 for (int i = 0; i < subtree.Count; i++)
                 {
-                    renamed[oldReferences[i]] = subtree[i].Reference;
+                    if (!kept.Contains(oldReferences[i]))
+                    {
+                        renamed[oldReferences[i]] = subtree[i].Reference;
+                    }
                     (subtree[i] as MalChannel)?.RaiseReferenceChanged(new ReferenceChangedEventArgs(subtree[i].Reference, oldReferences[i], value, oldName));
                 }
                 foreach (MalNode node in Root.Subtree())

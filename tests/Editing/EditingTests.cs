@@ -1,0 +1,149 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using CALVETIX.IPEmotion.Acquisition.MalApi;
+using CALVETIX.IPEmotion.Host;
+using EldeLio.Example;
+using NUnit.Framework;
+
+namespace EldeLio.Tests.Editing
+{
+    /// <summary>The user's edits through the example host on its sample project (example/sample/editing.xml).</summary>
+    public class EditingTests
+    {
+        private static string Sample(string fileName, [CallerFilePath] string thisFile = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", "example", "sample", fileName);
+        }
+
+        private static IMalNode Node(IMalNode configuration, string path)
+        {
+            return path.Split('/').Aggregate(configuration, (node, name) => node?.ChildMalNodeList.FirstOrDefault(x => x.Name == name));
+        }
+
+        /// <summary>Runs the actions and returns what they print.</summary>
+        private static string Run(MalConfiguration configuration, params string[] actions)
+        {
+            TextWriter console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assert.That(Program.Run(configuration, actions), Is.EqualTo(0));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        [Test]
+        public void AddCreatesTheNodesChildrenAndLinks()
+        {
+            var configuration = Program.Load(Sample("editing.xml"));
+
+            Run(configuration, "add", "Logger", "InternalSignals", "Internal signals", "add", "Logger/Triggers", "TriggerStandard", "Start");
+
+            Assert.That(Node(configuration, "Logger/Internal signals").ChildMalNodeList.Select(x => x.TypeName),
+                Is.EqualTo(new[] { "InternalRunState", "InternalSysInfo", "InternalTime" }));
+            Assert.That(Node(configuration, "Logger/Triggers/Start_1"), Is.Not.Null);
+            Assert.That(Node(configuration, "Logger/Datasets/Data/MDF/Timelog/Trigger group/Start_1")?.TypeName, Is.EqualTo("TimelogTriggerGroupLink"));
+        }
+
+        [Test]
+        public void AddedSignalWithATakenNameLeavesTheOtherOnesReferences()
+        {
+            var configuration = Program.Load(Sample("editing.xml"));
+
+            Run(configuration, "add", "Logger/Formulas", "FormulaPacket", "Speed");
+
+            Assert.That(Node(configuration, "Logger/Formulas/Speed_1"), Is.Not.Null);
+            Assert.That(((IMalChannelLink)Node(configuration, "Logger/Datasets/Data/MDF/Timelog/Signal group/Speed")).LinkedChannel,
+                Is.SameAs(Node(configuration, "Logger/Formulas/Speed")));
+        }
+
+        [Test]
+        public void DeleteRefusesAProtectedNodeAndTakesTheLinksOfAnUnprotectedOne()
+        {
+            var configuration = Program.Load(Sample("editing.xml"));
+
+            Run(configuration, "delete", "Logger/Datasets/Data/MDF/Timelog/Trigger group/Start", "delete", "Logger/Triggers/Stop");
+
+            Assert.That(Node(configuration, "Logger/Datasets/Data/MDF/Timelog/Trigger group/Start"), Is.Not.Null);
+            Assert.That(Node(configuration, "Logger/Triggers/Stop"), Is.Null);
+            Assert.That(Node(configuration, "Logger/Datasets/Data/MDF/Timelog/Trigger group/Stop"), Is.Null);
+        }
+
+        [Test]
+        public void RenamedSignalAndTriggerAreRenamedInEveryReferenceOfTheExport()
+        {
+            var configuration = Program.Load(Sample("editing.xml"));
+            string cfg = Path.GetTempFileName();
+            try
+            {
+                Run(configuration, "rename", "Logger/Formulas/Speed", "Velocity", "rename", "Logger/Triggers/Start", "Go", "export", cfg);
+
+                string text = File.ReadAllText(cfg);
+                StringAssert.Contains("term='Velocity' * 2\r\n", text);
+                StringAssert.Contains("term='Velocity' > 10\r\n", text);
+                StringAssert.Contains("name=\"Speed\"\r\n        text=\"Speed is \" + 'Velocity'.value\r\n", text);
+                StringAssert.Contains("start='Go'\r\n", text);
+                StringAssert.DoesNotContain("'Speed'", text);
+                StringAssert.DoesNotContain("'Start'", text);
+            }
+            finally
+            {
+                File.Delete(cfg);
+            }
+        }
+
+        [Test]
+        public void RefusedSetLeavesTheValue()
+        {
+            var configuration = Program.Load(Sample("editing.xml"));
+            IMalNode file = Node(configuration, "Logger/Datasets/Data/MDF");
+
+            string output = Run(configuration, "set", "Logger/Datasets/Data/MDF", "datafilesize", "5000",
+                "set", "Logger/Datasets/Data/MDF", "datafilemaxtotalsize", "2000");
+
+            StringAssert.Contains("datafilesize refused: The data file size cannot be larger than the total storage size.", output);
+            Assert.That(file.GetParameter("datafilesize"), Is.EqualTo(100.0));
+            Assert.That(file.GetParameter("datafilesizemultiplier"), Is.EqualTo(20.0));
+        }
+
+        [Test]
+        public void OldProjectIsPatchedOnLoad()
+        {
+            var configuration = Program.Load(Sample("editing-v15.xml"));
+
+            IMalNode triggers = Node(configuration, "Logger/Triggers");
+            Assert.That(triggers.Active, Is.True);
+            Assert.That(triggers.ChildMalNodeList.Select(x => x.TypeName), Is.EqualTo(new[] { "TriggerStandard" }));
+        }
+
+        [Test]
+        public void CheckReportsWarningsAndErrorsAndNothingForACleanProject()
+        {
+            var configuration = Program.Load(Sample("editing.xml"));
+
+            Assert.That(Run(configuration, "check"), Is.Empty);
+
+            string output = Run(configuration, "set", "Logger/Datasets/Data", "stop", "", "set", "Logger/Datasets/Data", "start", "Spare",
+                "rename", "Logger/Datasets/Data/MDF/Timelog/Signal group", "Trigger group", "check");
+
+            StringAssert.Contains("Logger/Datasets/Data: Warning: Pause trigger is empty.", output);
+            StringAssert.Contains("Logger/Datasets/Data: Warning: Trigger \"Spare\" is inactive.", output);
+            StringAssert.Contains("Logger/Datasets/Data/MDF/Timelog/Trigger group: Error: The name is already used. Names must be unique.", output);
+        }
+
+        [Test]
+        public void LicencesAreThoseOfTheConfiguredFeatures()
+        {
+            var configuration = Program.Load(Sample("editing.xml"));
+
+            Assert.That(Run(configuration, "licences"), Is.EqualTo("Required licenses: EDITION_LE" + Environment.NewLine));
+        }
+    }
+}
