@@ -21,7 +21,13 @@ namespace EldeLio.Example
             "  importer            build a small ECU description in the importer object model and print it\n" +
             "  candb <connector path> <file> [xml]   export a CAN connector's messages as CAN database (.dbc; xml: XML CANdb)\n" +
             "  func <node path> <FuncName>          press the node's function button (FuncName(IMalNode[]))\n" +
-            "  command <node path> <Name> <text>    send CommandNotification_<Name> with the text as bytes\n";
+            "  command <node path> <Name> <text>    send CommandNotification_<Name> with the text as bytes\n" +
+            "  add <parent> <TypeName> <name>    create a node (nodes are named by path: Logger/Triggers/Start)\n" +
+            "  delete <node>                     delete a node, unless it refuses\n" +
+            "  rename <node> <new name>          rename a node; its references follow\n" +
+            "  set <node> <parameter> <value>    set a parameter, unless the plug-in refuses the value\n" +
+            "  check                             check the configuration: status messages by node\n" +
+            "  licences                          the licences the configuration needs\n";
 
         public static int Main(string[] args)
         {
@@ -83,6 +89,12 @@ namespace EldeLio.Example
                         Console.WriteLine("saved " + actions[i]);
                         break;
                     case "importer": Importer(); break;
+                    case "add": Add(configuration, actions[++i], actions[++i], actions[++i]); break;
+                    case "delete": Delete(configuration, actions[++i]); break;
+                    case "rename": Rename(configuration, actions[++i], actions[++i]); break;
+                    case "set": Set(configuration, actions[++i], actions[++i], actions[++i]); break;
+                    case "check": Check(configuration, system); break;
+                    case "licences": Licences(system); break;
                     case "logger": return Logger(configuration, actions.Skip(i + 1).ToArray());
                     case "candb": if (!CanDb(configuration, actions, ref i)) return 1; break;
                     case "func": if (!Func(configuration, actions[++i], actions[++i])) return 1; break;
