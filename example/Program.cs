@@ -27,7 +27,9 @@ namespace EldeLio.Example
             "  rename <node> <new name>          rename a node; its references follow\n" +
             "  set <node> <parameter> <value>    set a parameter, unless the plug-in refuses the value\n" +
             "  check                             check the configuration: status messages by node\n" +
-            "  licences                          the licences the configuration needs\n";
+            "  licences                          the licences the configuration needs\n" +
+            "  container <file.ccmc>             export the datalog container (datalog.cfg, tool configuration, files)\n" +
+            "  subconfig <file> <node path>...   export the nodes (paths hold a '/') as a sub-configuration include\n";
 
         public static int Main(string[] args)
         {
@@ -95,6 +97,12 @@ namespace EldeLio.Example
                     case "set": Set(configuration, actions[++i], actions[++i], actions[++i]); break;
                     case "check": Check(configuration, system); break;
                     case "licences": Licences(system); break;
+                    case "container": if (!Container(system, actions[++i])) return 1; break;
+                    case "subconfig":
+                        var paths = actions.Skip(i + 2).TakeWhile(x => x.Contains("/")).ToList();
+                        if (!SubConfig(configuration, system, actions[i + 1], paths)) return 1;
+                        i += 1 + paths.Count;
+                        break;
                     case "logger": return Logger(configuration, actions.Skip(i + 1).ToArray());
                     case "candb": if (!CanDb(configuration, actions, ref i)) return 1; break;
                     case "func": if (!Func(configuration, actions[++i], actions[++i])) return 1; break;

@@ -97,7 +97,7 @@ namespace EldeLio
         /// </summary>
         public List<IMalNode> GetNodesForMainConfig()
         {
-            return GetAllChildNodesFlat(MalNode, true).Where(x => !((LoggerObject)x.Extension).IsLinkedToSubConfig).ToList();
+            return GetAllChildNodesFlat(MalNode, true).Where(x => !(x.Extension is LoggerObject o && o.IsLinkedToSubConfig)).ToList();
         }
 
         public string ExportMainConfig(string outputFile, List<IMalNode> nodes)
@@ -132,6 +132,17 @@ namespace EldeLio
             }
         }
 
+        /// <summary>
+        /// The host's "export configuration": the datalog container (.ccmc) with datalog.cfg, the tool configuration and
+        /// the files they need; files of the container the project was opened from are used as the options prefer.
+        /// </summary>
+        public string ExportContainer(string containerFile)
+        {
+            var configuration = (DatalogConfiguration)MalNode.MalConfiguration.Extension;
+            var reader = string.IsNullOrEmpty(configuration.WorkspaceFileName) ? null : GetDataLogContainerReader(configuration.WorkspaceFileName);
+            return new CcmcWriter(MalNode, GetNodesForMainConfig(), reader).ExportConfiguration(containerFile);
+        }
+
         public string ExportCertificates(string exportDirectory, List<IMalNode> nodes)
         {
             var certificates = nodes.Where(x => x.Extension is SecOcCertificates && x.Active).ToList();
@@ -155,6 +166,7 @@ namespace EldeLio
             iw.WriteOpenTag("settings");
             logger.DoExport(iw);
             DoExportSettingsSections(iw, nodes);
+            Mails.DoExportMessaging(iw, nodes);
             iw.WriteCloseTag("settings");
 
             Includes.DoExportSystemIncludes(iw, nodes, false);
@@ -236,7 +248,6 @@ namespace EldeLio
             });
 
             DataTransfer.DoExportDataTransfer(iw, nodes);
-            Mails.DoExportMessaging(iw, nodes);
         }
 
         /// <summary>

@@ -114,6 +114,8 @@ namespace EldeLio.Configuration.HelperClasses
             foreach (string filename in filenames)
             {
                 TarEntry tarEntry = TarEntry.CreateEntryFromFile(filename);
+                // SharpZipLib cuts the current directory off the name first, then the RootPath would miss files below it
+                tarEntry.Name = filename.Replace('\\', '/').Substring(Path.GetPathRoot(filename).Length);
                 tarArchive.WriteEntry(tarEntry, true);
             }
             if (recurse)
@@ -153,7 +155,7 @@ namespace EldeLio.Configuration.HelperClasses
                 return false;
             }
 
-            int index = fileNameWithPath.LastIndexOf("\\", StringComparison.Ordinal) + 1;
+            int index = fileNameWithPath.LastIndexOf(Path.DirectorySeparatorChar.ToString(), StringComparison.Ordinal) + 1;
             string fileName = fileNameWithPath.Substring(index);
             string directory = fileNameWithPath.Substring(0, index);
 

@@ -27,6 +27,10 @@ namespace EldeLio
 
             iw.WriteParameter("sendstateinfo", MalNode, DatalogParameterType.Bool);
 
+            if ((bool)MalNode.GetParameter("sendstateinfo"))
+                foreach (var childMalNode in MalNode.GetChildListOfType("DataTransferSettingsStateInfo", false))
+                    ((DataTransferSettingsStateInfo)childMalNode.Extension).DoExport(iw);
+
             // ReSharper disable once StringLiteralTypo
             iw.WriteParameter("sendtransferjournal",
                 ((SendtransferjournalTypes)(byte)MalNode.GetParameter("sendtransferjournal")).ToString(),

@@ -52,6 +52,8 @@ namespace EldeLio
 
       Monitoring.DoExportMonitoringChannels(iw, nodes);
 
+      NotificationBase.DoExportMainConfigMissingNotifications(iw, notLinkedNotificationNodeList.Where(x => !eventTriggerNodeList.Any(t => t.Name == ((NotificationBase)x.Extension).NotificationTriggerName)).ToList());
+
       iw.WriteCloseTag("events");
     }
 
