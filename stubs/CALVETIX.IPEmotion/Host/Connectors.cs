@@ -17,7 +17,7 @@ namespace CALVETIX.IPEmotion.Host
 
     public class MalConnectorCan : MalConnectorBus, IMalConnectorCan
     {
-        public uint BaudRate => Get(nameof(BaudRate), 500000u);
+        public double BaudRate => Get(nameof(BaudRate), 500000.0);
         public double SamplePoint { get => Get(nameof(SamplePoint), 75.0); set => Set(nameof(SamplePoint), value); }
         public bool UseAcknowledge { get => Get(nameof(UseAcknowledge), false); set => Set(nameof(UseAcknowledge), value); }
     }

@@ -373,7 +373,7 @@ namespace CALVETIX.IPEmotion.Host
         /// <summary>The verbal table (min, max, text) added by AddVerbalTablePoint.</summary>
         protected IReadOnlyList<Tuple<double, double, string>> VerbalTable => verbalTable;
 
-        public string DoExportToCanDb(string fileName, string typeName, uint baudRate)
+        public string DoExportToCanDb(string fileName, string typeName, double baudRate)
         {
             throw new NotImplementedException("CAN database export comes with issue 11");
         }

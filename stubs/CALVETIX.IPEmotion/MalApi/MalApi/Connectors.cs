@@ -18,7 +18,7 @@ namespace CALVETIX.IPEmotion.Acquisition.MalApi
 
     public interface IMalConnectorCan : IMalConnectorBus
     {
-        uint BaudRate { get; }
+        double BaudRate { get; }
         double SamplePoint { get; set; }
         bool UseAcknowledge { get; set; }
     }

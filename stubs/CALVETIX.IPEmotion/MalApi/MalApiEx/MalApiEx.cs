@@ -8,7 +8,7 @@ namespace CALVETIX.IPEmotion.Acquisition.MalApiEx
     public interface IMalNodeEx : IMalNode
     {
         /// <summary>Writes the node's CAN messages to a CAN database file; returns an error text or an empty string.</summary>
-        string DoExportToCanDb(string fileName, string typeName, uint baudRate);
+        string DoExportToCanDb(string fileName, string typeName, double baudRate);
     }
 
     /// <summary>Description values added in a later API version.</summary>
