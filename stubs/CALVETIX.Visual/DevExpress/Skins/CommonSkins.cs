@@ -8,7 +8,7 @@ namespace DevExpress.Skins
         /// <summary>The skin named by the look-and-feel if it was registered, else DevExpress' default skin.</summary>
         public static Skin GetSkin(UserLookAndFeel lookAndFeel)
         {
-            return new Skin(SkinManager.Default.SkinNames.Contains(lookAndFeel.SkinName) ? lookAndFeel.SkinName : SkinManager.DefaultSkinName);
+            return new Skin(SkinManager.Default.Skins.Contains(lookAndFeel.SkinName) ? lookAndFeel.SkinName : SkinManager.DefaultSkinName);
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for DevExpress.Skins.SkinManager: keeps the names of the skins registered from skin assemblies.
-using System.Collections.Generic;
 using System.Reflection;
 
 namespace DevExpress.Skins
@@ -10,7 +9,8 @@ namespace DevExpress.Skins
 
         public static SkinManager Default { get; } = new SkinManager();
 
-        internal List<string> SkinNames { get; } = new List<string>();
+        /// <summary>The registered skins, as DevExpress lists them.</summary>
+        public SkinContainerCollection Skins { get; } = new SkinContainerCollection();
 
         /// <summary>Skinned form title bars; plain Windows Forms keep the system's, so there is nothing to switch on.</summary>
         public static void EnableFormSkins()
@@ -33,9 +33,9 @@ namespace DevExpress.Skins
                 var skinInfos = System.Activator.CreateInstance(type);
                 for (var n = 1; type.GetProperty("SkinInfo" + n)?.GetValue(skinInfos) is string[] info; n++)
                 {
-                    if (!SkinNames.Contains(info[0]))
+                    if (!Skins.Contains(info[0]))
                     {
-                        SkinNames.Add(info[0]);
+                        Skins.Add(new SkinContainer(info[0]));
                     }
                 }
             }
