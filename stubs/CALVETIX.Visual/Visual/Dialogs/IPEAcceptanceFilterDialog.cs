@@ -42,6 +42,8 @@ namespace CALVETIX.Visual.Dialogs
 
             Controls.AddRange(new Control[] { grid, buttons });
             CancelButton = cancel;
+            // Keyboard input goes to the table's first cell from the start
+            Shown += (sender, e) => grid.CurrentCell = grid[0, 0];
         }
 
         /// <summary>The filters of the table by connector index (an empty connector cell is connector 0).</summary>

@@ -20,6 +20,7 @@ namespace CALVETIX.Visual.Dialogs
 
         public IPESelectPoolObject()
         {
+            Width = 600;
             list.Columns.Add("Name", 200);
             list.Columns.Add("Description", 350);
 
