@@ -16,7 +16,9 @@ namespace EldeLio.Example
             "usage: EldeLio.Example.exe <project.xml> [action...]\n" +
             "actions:\n" +
             "  export <file.cfg>   write the datalog configuration\n" +
-            "  save <file.xml>     save the project\n";
+            "  save <file.xml>     save the project\n" +
+            "  show <node path> <ShowName>   the node's property-grid button Show...: opens the plug-in's dialog (needs a display)\n" +
+            "  skins               list the skins registered with the skin manager\n";
 
         public static int Main(string[] args)
         {
@@ -77,6 +79,8 @@ namespace EldeLio.Example
                         ((IMalSystem)system).ExportSystem(actions[++i], true, false);
                         Console.WriteLine("saved " + actions[i]);
                         break;
+                    case "show": if (Show(configuration, actions[++i], actions[++i]) != 0) return 1; break;
+                    case "skins": Skins(); break;
                     default:
                         Console.Error.Write("unknown action " + actions[i] + "\n" + Usage);
                         return 2;
