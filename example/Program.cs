@@ -29,7 +29,9 @@ namespace EldeLio.Example
             "  check                             check the configuration: status messages by node\n" +
             "  licences                          the licences the configuration needs\n" +
             "  container <file.ccmc>             export the datalog container (datalog.cfg, tool configuration, files)\n" +
-            "  subconfig <file> <node path>...   export the nodes (paths hold a '/') as a sub-configuration include\n";
+            "  subconfig <file> <node path>...   export the nodes (paths hold a '/') as a sub-configuration include\n" +
+            "  show <node path> <ShowName>   the node's property-grid button Show...: opens the plug-in's dialog (needs a display)\n" +
+            "  skins               list the skins registered with the skin manager\n";
 
         public static int Main(string[] args)
         {
@@ -97,16 +99,18 @@ namespace EldeLio.Example
                     case "set": Set(configuration, actions[++i], actions[++i], actions[++i]); break;
                     case "check": Check(configuration, system); break;
                     case "licences": Licences(system); break;
-                    case "container": if (!Container(system, actions[++i])) return 1; break;
                     case "subconfig":
                         var paths = actions.Skip(i + 2).TakeWhile(x => x.Contains("/")).ToList();
                         if (!SubConfig(configuration, system, actions[i + 1], paths)) return 1;
                         i += 1 + paths.Count;
                         break;
+                    case "skins": Skins(); break;
+                    case "container": if (!Container(system, actions[++i])) return 1; break;
                     case "logger": return Logger(configuration, actions.Skip(i + 1).ToArray());
                     case "candb": if (!CanDb(configuration, actions, ref i)) return 1; break;
                     case "func": if (!Func(configuration, actions[++i], actions[++i])) return 1; break;
                     case "command": if (!Command(configuration, actions[++i], actions[++i], actions[++i])) return 1; break;
+                    case "show": if (Show(configuration, actions[++i], actions[++i]) != 0) return 1; break;
                     default:
                         Console.Error.Write("unknown action " + actions[i] + "\n" + Usage);
                         return 2;
