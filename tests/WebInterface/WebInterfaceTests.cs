@@ -97,9 +97,8 @@ namespace EldeLio.Tests.WebInterface
         public void ConfigurationGoesUpAndComesBackByteForByte()
         {
             string ccmc = Path.Combine(_directory, "datalog.ccmc");
-            var bytes = new byte[5000];
-            new Random(10).NextBytes(bytes);
-            File.WriteAllBytes(ccmc, bytes);
+            Assert.That(Program.Run(_configuration, new[] { "container", ccmc }), Is.EqualTo(0));
+            var bytes = File.ReadAllBytes(ccmc);
             string back = Directory.CreateDirectory(Path.Combine(_directory, "config")).FullName;
 
             Assert.That(Program.Run(_configuration, new[] { "logger", _address, "admin", "secret", "detect", "login", "putconfig", ccmc, "getconfig", back }),
