@@ -172,13 +172,7 @@ namespace EldeLio
             Includes.DoExportSystemIncludes(iw, nodes, false);
             DoExportCalcdefines(iw, nodes);
             Signal.DoExportSignals(iw, nodes);
-            Message.DoExportMessages(iw, nodes);
-            Triggers.DoExportEvents(iw, nodes);
-            Triggers.DoExportTriggers(iw, nodes);
-            DoExportScripts(iw, nodes);
-            Includes.DoExportSystemIncludes(iw, nodes, true);
-            Datasets.DoExportDatasets(iw, nodes);
-            Datasets.DoExportDatasetExtensions(iw, nodes);
+            DoExportMessagesToDatasets(iw, nodes);
             Displays.DoExportDisplays(iw, nodes);
         }
 
@@ -197,6 +191,15 @@ namespace EldeLio
             Includes.DoExportSystemIncludes(iw, nodes, false);
             DoExportCalcdefines(iw, nodes);
             Signal.DoSubConfigExportSignals(iw, nodes);
+            DoExportMessagesToDatasets(iw, nodes);
+            DisplayPageBase.DoSubConfigExport(iw, nodes);
+        }
+
+        /// <summary>
+        /// The sections from the messages to the dataset extensions, alike in the main and a sub-configuration.
+        /// </summary>
+        private static void DoExportMessagesToDatasets(DatalogConfigurationWriter iw, List<IMalNode> nodes)
+        {
             Message.DoExportMessages(iw, nodes);
             Triggers.DoExportEvents(iw, nodes);
             Triggers.DoExportTriggers(iw, nodes);
@@ -204,7 +207,6 @@ namespace EldeLio
             Includes.DoExportSystemIncludes(iw, nodes, true);
             Datasets.DoExportDatasets(iw, nodes);
             Datasets.DoExportDatasetExtensions(iw, nodes);
-            DisplayPageBase.DoSubConfigExport(iw, nodes);
         }
 
         /// <summary>
