@@ -29,6 +29,7 @@ namespace EldeLio.Example
             "  check                             check the configuration: status messages by node\n" +
             "  licences                          the licences the configuration needs\n" +
             "  container <file.ccmc>             export the datalog container (datalog.cfg, tool configuration, files)\n" +
+            "  open <file.ccmc>                  open a datalog container: its tool configuration becomes the project\n" +
             "  subconfig <file> <node path>...   export the nodes (paths hold a '/') as a sub-configuration include\n" +
             "  show <node path> <ShowName>   the node's property-grid button Show...: opens the plug-in's dialog (needs a display)\n" +
             "  skins               list the skins registered with the skin manager\n";
@@ -106,6 +107,7 @@ namespace EldeLio.Example
                         break;
                     case "skins": Skins(); break;
                     case "container": if (!Container(system, actions[++i])) return 1; break;
+                    case "open": configuration = Open(actions[++i], out system); break;
                     case "logger": return Logger(configuration, actions.Skip(i + 1).ToArray());
                     case "candb": if (!CanDb(configuration, actions, ref i)) return 1; break;
                     case "func": if (!Func(configuration, actions[++i], actions[++i])) return 1; break;
