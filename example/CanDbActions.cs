@@ -21,12 +21,7 @@ namespace EldeLio.Example
             {
                 i++;
             }
-            IMalNode node = FindCanNode(configuration, path);
-            if (node == null)
-            {
-                Console.Error.WriteLine("no node " + path);
-                return false;
-            }
+            IMalNode node = FindNode(configuration, path);
             var warning = (string)MalPlugIn.CallHook(node, "ValidationBeforeCanDbExport");
             if (!string.IsNullOrEmpty(warning))
             {
@@ -53,17 +48,6 @@ namespace EldeLio.Example
             }
             Console.WriteLine("exported " + file);
             return true;
-        }
-
-        /// <summary>The node at the path of names below the configuration node joined by '/', or null.</summary>
-        private static IMalNode FindCanNode(MalConfiguration configuration, string path)
-        {
-            IMalNode node = configuration;
-            foreach (string name in path.Split('/'))
-            {
-                node = node?.ChildMalNodeList.FirstOrDefault(x => x.Name == name);
-            }
-            return node;
         }
     }
 }

@@ -23,17 +23,17 @@ namespace EldeLio.Example
         private static void Add(MalConfiguration configuration, string parentPath, string typeName, string name)
         {
             var before = Flat(configuration).ToList();
-            IMalNode node = FindEditNode(configuration, parentPath).AddComponent(typeName);
+            IMalNode node = FindNode(configuration, parentPath).AddComponent(typeName);
             node.Name = name;
             MalPlugIn.CallHook(node, "InitAfterUserCreate");
-            Flat(configuration).Where(x => !before.Contains(x)).ToList().ForEach(x => Console.WriteLine("added " + EditPath(x) + " (" + x.TypeName + ")"));
+            Flat(configuration).Where(x => !before.Contains(x)).ToList().ForEach(x => Console.WriteLine("added " + PathOf(x) + " (" + x.TypeName + ")"));
         }
 
         /// <summary>Deletes the node unless it refuses; lists every node that went with it.</summary>
         private static void Delete(MalConfiguration configuration, string path)
         {
-            var before = Flat(configuration).ToDictionary(x => x, EditPath);
-            if (!MalHost.Delete(FindEditNode(configuration, path)))
+            var before = Flat(configuration).ToDictionary(x => x, PathOf);
+            if (!MalHost.Delete(FindNode(configuration, path)))
             {
                 Console.WriteLine("delete " + path + " refused");
                 return;
@@ -44,7 +44,7 @@ namespace EldeLio.Example
 
         private static void Rename(MalConfiguration configuration, string path, string newName)
         {
-            string error = MalHost.Rename(FindEditNode(configuration, path), newName);
+            string error = MalHost.Rename(FindNode(configuration, path), newName);
             Console.WriteLine(string.IsNullOrEmpty(error) ? "renamed " + path + " to " + newName : "rename " + path + " refused: " + error);
         }
 
@@ -54,7 +54,7 @@ namespace EldeLio.Example
         /// </summary>
         private static void Set(MalConfiguration configuration, string path, string parameter, string text)
         {
-            IMalNode node = FindEditNode(configuration, path);
+            IMalNode node = FindNode(configuration, path);
             Type type = node.ReadParameterValue(parameter, null)?.GetType() ?? HookParameterType(node, parameter) ?? typeof(string);
             object value;
             try
@@ -79,7 +79,7 @@ namespace EldeLio.Example
             Helper.CheckConfiguration(system);
             foreach (IMalNode node in Flat(configuration))
             {
-                ((MalNode)node).StatusMessages.ForEach(x => Console.WriteLine(EditPath(node) + ": " + (x.Type == StatusType.Error ? "Error" : x.Type.ToString()) + ": " + x.Text));
+                ((MalNode)node).StatusMessages.ForEach(x => Console.WriteLine(PathOf(node) + ": " + (x.Type == StatusType.Error ? "Error" : x.Type.ToString()) + ": " + x.Text));
             }
         }
 
@@ -88,22 +88,6 @@ namespace EldeLio.Example
         {
             Helper.CheckLicences(system);
             Console.WriteLine(((MalNode)system).StatusMessages.Last().Text);
-        }
-
-        private static IMalNode FindEditNode(MalConfiguration configuration, string path)
-        {
-            IMalNode node = configuration;
-            foreach (string name in path.Split('/'))
-            {
-                node = node.ChildMalNodeList.FirstOrDefault(x => x.Name == name)
-                    ?? throw new ArgumentException("No node '" + path + "' in the project.");
-            }
-            return node;
-        }
-
-        private static string EditPath(IMalNode node)
-        {
-            return node.ParentMalNode == null || node.ParentMalNode is MalConfiguration ? node.Name : EditPath(node.ParentMalNode) + "/" + node.Name;
         }
 
         /// <summary>The type the node's Validation/Notification hook of the parameter takes, null when it has none.</summary>

@@ -80,13 +80,7 @@ namespace EldeLio.Example
                 {
                     case "export":
                         var nodes = MalPlugIn.CallHook(system, "GetNodesForMainConfig");
-                        var error = (string)MalPlugIn.CallHook(system, "ExportMainConfig", actions[++i], nodes);
-                        if (!string.IsNullOrEmpty(error))
-                        {
-                            Console.Error.WriteLine(error);
-                            return 1;
-                        }
-                        Console.WriteLine("exported " + actions[i]);
+                        if (!Report((string)MalPlugIn.CallHook(system, "ExportMainConfig", actions[++i], nodes), "exported " + actions[i])) return 1;
                         break;
                     case "save":
                         MalPlugIn.CallHook(system, "PreSave");

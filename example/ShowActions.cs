@@ -15,11 +15,11 @@ namespace EldeLio.Example
         /// </summary>
         private static int Show(MalConfiguration configuration, string path, string showName)
         {
-            var node = FindShowNode(configuration, path);
-            var method = node?.Extension?.GetType().GetMethod(showName, BindingFlags.Instance | BindingFlags.Public, null, new[] { typeof(IMalNode[]) }, null);
-            if (node == null || !showName.StartsWith("Show", StringComparison.Ordinal) || method == null)
+            var node = FindNode(configuration, path);
+            var method = node.Extension?.GetType().GetMethod(showName, BindingFlags.Instance | BindingFlags.Public, null, new[] { typeof(IMalNode[]) }, null);
+            if (!showName.StartsWith("Show", StringComparison.Ordinal) || method == null)
             {
-                Console.Error.WriteLine(node == null ? "no node " + path : "node " + path + " (" + node.TypeName + ") has no button " + showName);
+                Console.Error.WriteLine("node " + path + " (" + node.TypeName + ") has no button " + showName);
                 return 1;
             }
 
@@ -39,17 +39,6 @@ namespace EldeLio.Example
             {
                 Console.WriteLine(skin.SkinName);
             }
-        }
-
-        /// <summary>The node at the path: the names of the nodes below the configuration node, joined by '/'.</summary>
-        private static IMalNode FindShowNode(IMalNode configuration, string path)
-        {
-            IMalNode node = configuration;
-            foreach (var name in path.Split('/'))
-            {
-                node = node?.ChildMalNodeList.FirstOrDefault(x => x.Name == name);
-            }
-            return node;
         }
     }
 }

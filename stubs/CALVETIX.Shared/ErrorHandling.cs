@@ -23,7 +23,7 @@ namespace CALVETIX.Shared.Base.ErrorHandling
 
         public ErrorCode ErrorCode { get; }
 
-        public Dictionary<AddInfoKey, object> AdditionalInfo { get; } = new Dictionary<AddInfoKey, object>();
+        private Dictionary<AddInfoKey, object> AdditionalInfo { get; } = new Dictionary<AddInfoKey, object>();
 
         public override string Message =>
             base.Message + (AdditionalInfo.Count == 0 ? "" : " (" + string.Join(", ", AdditionalInfo) + ")");

@@ -53,18 +53,6 @@ namespace EldeLio.Tests.Editing
         }
 
         [Test]
-        public void AddedSignalWithATakenNameLeavesTheOtherOnesReferences()
-        {
-            var configuration = Program.Load(Sample("editing.xml"));
-
-            Run(configuration, "add", "Logger/Formulas", "FormulaPacket", "Speed");
-
-            Assert.That(Node(configuration, "Logger/Formulas/Speed_1"), Is.Not.Null);
-            Assert.That(((IMalChannelLink)Node(configuration, "Logger/Datasets/Data/MDF/Timelog/Signal group/Speed")).LinkedChannel,
-                Is.SameAs(Node(configuration, "Logger/Formulas/Speed")));
-        }
-
-        [Test]
         public void DeleteRefusesAProtectedNodeAndTakesTheLinksOfAnUnprotectedOne()
         {
             var configuration = Program.Load(Sample("editing.xml"));

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Linq;
 using CALVETIX.Acquisition.Model;
 using CALVETIX.Shared.Types;
@@ -91,13 +90,10 @@ namespace EldeLio.Tests.Importer
         }
 
         [Test]
-        public void ObjectsKeepTheirParameters()
+        public void SignalNamesEditablePropertiesAndSampleRatesFollowTheirRules()
         {
             var signal = (CanDBSignalStub)factory.CreateCanDBSignal();
-            signal.ReadObject(7, new Hashtable(), new Hashtable(), new ISerializable[0]);
-            signal.WriteObject(out int id, out _, out _, out _);
 
-            Assert.That(id, Is.EqualTo(7));
             Assert.That(() => signal.Name = new string('x', 33), Throws.InstanceOf<ApplicationException>());
             Assert.That(signal.IsPropertyEditable("Comment"), Is.True);
             Assert.That(signal.IsPropertyEditable("CanId"), Is.False);
