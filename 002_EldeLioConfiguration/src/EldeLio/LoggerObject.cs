@@ -654,7 +654,7 @@ namespace EldeLio
         #region dialogs
 
         /// <summary>
-        /// Lets the user pick one of the selectable nodes; its name is written into the parameter of every given node.
+        /// Lets the user pick one of the selectable nodes; its name is written into the parameter, when one is named, of every given node.
         /// </summary>
         protected IMalNode ShowSelectionDialog(IMalNode[] nodes, string parameterName, IEnumerable<IMalNode> selectable, string dialogTitle)
         {
@@ -665,9 +665,12 @@ namespace EldeLio
                 {
                     return null;
                 }
-                foreach (var node in nodes)
+                if (parameterName != null)
                 {
-                    node.SetParameter(parameterName, dialog.SelectedPoolObject.Name);
+                    foreach (var node in nodes)
+                    {
+                        node.SetParameter(parameterName, dialog.SelectedPoolObject.Name);
+                    }
                 }
                 return ((PoolObject)dialog.SelectedPoolObject).MalNode;
             }
@@ -675,7 +678,7 @@ namespace EldeLio
 
         protected IMalNode DoPartitionSelection(IMalNode[] nodes, string parameterName)
         {
-            var partitions = GetAllChildNodesFlat((IMalNode)MalNode.MalSystem).Where(x => x.TypeName == "Partition").ToList();
+            var partitions = GetAllChildNodesFlat((IMalNode)MalNode.MalSystem).Where(x => x.TypeName == "DiskPartition").ToList();
             return ShowSelectionDialog(nodes, parameterName, partitions, Resources.DialogTitle_Partition);
         }
 

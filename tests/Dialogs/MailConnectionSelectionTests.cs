@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using CALVETIX.Visual.Dialogs;
+using EldeLio.Example;
+using NUnit.Framework;
+
+namespace EldeLio.Tests.Dialogs
+{
+    public class MailConnectionSelectionTests
+    {
+        private const string Project = @"<project version=""18.2.0"">
+  <node typeName=""DatalogConfiguration"" name=""Configuration"">
+    <node typeName=""SystemLoggerArcos15"" name=""Logger"">
+      <node typeName=""ConnectorPpp"" name=""Modem"" />
+      <node typeName=""ConnectorEthManual"" name=""LAN 2"">
+        <parameter name=""num"" type=""ushort"">2</parameter><parameter name=""dhcpc"" type=""bool"">true</parameter>
+        <parameter name=""gw"" type=""uint"">0</parameter><parameter name=""dns"" type=""uint"">0</parameter><parameter name=""lan_transfer"" type=""bool"">false</parameter>
+        <parameter name=""plpActive"" type=""bool"">false</parameter><parameter name=""ptpActive"" type=""bool"">false</parameter><parameter name=""dhcpSrvEnabled"" type=""bool"">false</parameter>
+      </node>
+      <node typeName=""Mails"" name=""Mails"">
+        <parameter name=""address"" type=""string"">smtp.example.org</parameter><parameter name=""port"" type=""int"">25</parameter>
+        <parameter name=""commsecurity"" type=""byte"">0</parameter><parameter name=""authmethod"" type=""byte"">0</parameter>
+        <parameter name=""username"" type=""string"">logger</parameter><parameter name=""password"" type=""string""></parameter>
+        <parameter name=""sender"" type=""string"">logger@example.org</parameter><parameter name=""connectorName"" type=""string""></parameter>
+      </node>
+    </node>
+  </node>
+</project>";
+
+        /// <summary>
+        /// The mail node's connection button: the dialog offers the PPP and manual Ethernet connectors, the user picks one
+        /// and presses OK, and the choice is the mail node's connector in the node and in the export's SMTP settings.
+        /// </summary>
+        [Test, Apartment(ApartmentState.STA)]
+        public void ChosenConnectorBecomesTheMailConnection()
+        {
+            Assert.That(Environment.GetEnvironmentVariable("DISPLAY"), Is.Not.Null.And.Not.Empty,
+                "Windows Forms needs a display: run the tests under xvfb-run -a (as .ci/run does)");
+            string directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            try
+            {
+                File.WriteAllText(Path.Combine(directory, "project.xml"), Project);
+                var configuration = Program.Load(Path.Combine(directory, "project.xml"));
+                string cfg = Path.Combine(directory, "datalog.cfg");
+                string[] offered = null;
+
+                var user = new System.Windows.Forms.Timer { Interval = 100 };
+                user.Tick += (sender, e) =>
+                {
+                    var dialog = Application.OpenForms.OfType<IPESelectPoolObject>().FirstOrDefault(x => x.Visible);
+                    if (dialog == null)
+                    {
+                        return;
+                    }
+                    user.Stop();
+                    var list = dialog.Controls.OfType<ListView>().Single();
+                    offered = list.Items.Cast<ListViewItem>().Select(x => x.Text).ToArray();
+                    list.Items.Cast<ListViewItem>().Single(x => x.Text == "LAN 2").Selected = true;
+                    dialog.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
+                };
+                user.Start();
+
+                int result = Program.Run(configuration, new[] { "show", "Logger/Mails", "ShowMailConnectionSelection", "export", cfg });
+                user.Dispose();
+
+                Assert.That(result, Is.EqualTo(0));
+                Assert.That(offered, Is.EqualTo(new[] { "Modem", "LAN 2" }));
+                Assert.That(configuration.ChildMalNodeList[0].ChildMalNodeList.Single(x => x.Name == "Mails").GetParameter("connectorName"), Is.EqualTo("LAN 2"));
+                StringAssert.Contains("        connection_type=lan\r\n        chnum=2\r\n", File.ReadAllText(cfg));
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+    }
+}
