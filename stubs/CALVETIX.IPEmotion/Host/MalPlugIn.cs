@@ -28,16 +28,20 @@ namespace CALVETIX.IPEmotion.Host
     /// &lt;parameter name="..." type="double" value="..."/&gt;&lt;/node&gt;...&lt;/description&gt;.
     /// A TypeName without an entry is a plain MalNode whose extension is the class EldeLio.&lt;TypeName&gt;, if there is one.
     /// A class the assembly does not have (yet) gives nodes without extension.
+    /// &lt;class name="EldeLio.Signal"&gt;&lt;parameter .../&gt;&lt;/class&gt; gives defaults to every node whose extension is or
+    /// derives from the class (a base class's first, the TypeName's own last).
     /// </summary>
     public class MalPlugIn
     {
         private readonly Dictionary<string, MalNodeDescription> descriptions = new Dictionary<string, MalNodeDescription>();
+        private readonly Dictionary<Type, List<KeyValuePair<string, object>>> classDefaults = new Dictionary<Type, List<KeyValuePair<string, object>>>();
 
         public MalPlugIn(string assemblyPath)
         {
             Assembly = Assembly.LoadFrom(assemblyPath);
             string descriptionPath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(assemblyPath)), Assembly.GetName().Name + ".mal.xml");
-            foreach (XElement element in XDocument.Load(descriptionPath).Root.Elements("node"))
+            XElement root = XDocument.Load(descriptionPath).Root;
+            foreach (XElement element in root.Elements("node"))
             {
                 var description = new MalNodeDescription
                 {
@@ -46,13 +50,20 @@ namespace CALVETIX.IPEmotion.Host
                     TypeId = (string)element.Attribute("typeId") ?? string.Empty
                 };
                 description.Extension = ExtensionType((string)element.Attribute("extension") ?? "EldeLio." + description.TypeName);
-                foreach (XElement parameter in element.Elements("parameter"))
-                {
-                    description.Parameters.Add(new KeyValuePair<string, object>((string)parameter.Attribute("name"),
-                        MalValues.Parse((string)parameter.Attribute("type"), (string)parameter.Attribute("value"))));
-                }
+                description.Parameters.AddRange(Parameters(element));
                 descriptions.Add(description.TypeName, description);
             }
+            foreach (XElement element in root.Elements("class"))
+            {
+                string className = (string)element.Attribute("name");
+                classDefaults.Add(Assembly.GetType(className) ?? throw new ArgumentException($"No plug-in class '{className}'."), Parameters(element));
+            }
+        }
+
+        private static List<KeyValuePair<string, object>> Parameters(XElement element)
+        {
+            return element.Elements("parameter").Select(x => new KeyValuePair<string, object>((string)x.Attribute("name"),
+                MalValues.Parse((string)x.Attribute("type"), (string)x.Attribute("value")))).ToList();
         }
 
         public Assembly Assembly { get; }
@@ -82,7 +93,7 @@ namespace CALVETIX.IPEmotion.Host
             return node;
         }
 
-        /// <summary>A new node of the described kind with the described default parameters, still without extension.</summary>
+        /// <summary>A new node of the described kind with the default parameters of its classes and TypeName, still without extension.</summary>
         internal MalNode NewNode(string typeName, string name)
         {
             MalNodeDescription description = Describe(typeName);
@@ -91,7 +102,12 @@ namespace CALVETIX.IPEmotion.Host
             node.TypeName = typeName;
             node.TypeId = description.TypeId;
             node.Name = name;
-            foreach (KeyValuePair<string, object> parameter in description.Parameters)
+            var classes = new List<Type>();
+            for (Type type = description.Extension; type != null; type = type.BaseType)
+            {
+                classes.Insert(0, type);
+            }
+            foreach (KeyValuePair<string, object> parameter in classes.Where(classDefaults.ContainsKey).SelectMany(x => classDefaults[x]).Concat(description.Parameters))
             {
                 node.SetParameter(parameter.Key, parameter.Value);
             }
