@@ -15,17 +15,8 @@ namespace EldeLio.Tests.Dialogs
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
     <node typeName=""SystemLoggerArcos15"" name=""Logger"">
       <node typeName=""ConnectorPpp"" name=""Modem"" />
-      <node typeName=""ConnectorEthManual"" name=""LAN 2"">
-        <parameter name=""num"" type=""ushort"">2</parameter><parameter name=""dhcpc"" type=""bool"">true</parameter>
-        <parameter name=""gw"" type=""uint"">0</parameter><parameter name=""dns"" type=""uint"">0</parameter><parameter name=""lan_transfer"" type=""bool"">false</parameter>
-        <parameter name=""plpActive"" type=""bool"">false</parameter><parameter name=""ptpActive"" type=""bool"">false</parameter><parameter name=""dhcpSrvEnabled"" type=""bool"">false</parameter>
-      </node>
-      <node typeName=""Mails"" name=""Mails"">
-        <parameter name=""address"" type=""string"">smtp.example.org</parameter><parameter name=""port"" type=""int"">25</parameter>
-        <parameter name=""commsecurity"" type=""byte"">0</parameter><parameter name=""authmethod"" type=""byte"">0</parameter>
-        <parameter name=""username"" type=""string"">logger</parameter><parameter name=""password"" type=""string""></parameter>
-        <parameter name=""sender"" type=""string"">logger@example.org</parameter><parameter name=""connectorName"" type=""string""></parameter>
-      </node>
+      <node typeName=""ConnectorEthManual"" name=""LAN 2""><parameter name=""num"" type=""ushort"">2</parameter></node>
+      <node typeName=""Mails"" name=""Mails""><parameter name=""address"" type=""string"">smtp.example.org</parameter></node>
     </node>
   </node>
 </project>";

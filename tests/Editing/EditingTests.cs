@@ -52,6 +52,40 @@ namespace EldeLio.Tests.Editing
             Assert.That(Node(configuration, "Logger/Datasets/Data/MDF/Timelog/Trigger group/Start_1")?.TypeName, Is.EqualTo("TimelogTriggerGroupLink"));
         }
 
+        /// <summary>
+        /// A node of each family, added as the user adds it, gets the parameters the host gives it (node description):
+        /// the export writes it, and the saved project opens again and exports the same.
+        /// </summary>
+        [Test]
+        public void AddedNodesOfEachFamilyAreExportedAndOpenAgain()
+        {
+            string directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            try
+            {
+                string cfg = Path.Combine(directory, "datalog.cfg"), saved = Path.Combine(directory, "project.xml"), again = Path.Combine(directory, "again.cfg");
+                Run(Program.Load(Sample("editing.xml")), "add", "Logger", "ConnectorCanFd", "CAN FD",
+                    "add", "Logger/CAN FD 02/InternalBusStatistic 1", "BusStatisticSignalLoad", "Load", "add", "Logger", "ConnectorEthFront", "LAN",
+                    "add", "Logger/Triggers", "TriggerLevel", "Level", "add", "Logger/Triggers/Level", "TriggerLevelLevel", "Level 1",
+                    "add", "Logger", "Displays", "Displays", "add", "Logger/Displays", "Display openABK", "Cockpit",
+                    "add", "Logger/Datasets", "DatasetRingbuffer", "Ring", "add", "Logger/Datasets/Ring", "DatasetRingbuffer FileFormat MDF4.1", "MDF",
+                    "export", cfg, "save", saved);
+                Run(Program.Load(saved), "export", again);
+
+                string text = File.ReadAllText(cfg);
+                foreach (string section in new[] { "alias='CAN FD 02'\r\n      canfd=1", "alias='LAN'\r\n      ip=0.0.0.0/0\r\n      dhcpc=0",
+                    "type=busstatistic\r\n    subtype=load", "<level>\r\n      num=1", "<abk>\r\n      name='Cockpit'",
+                    "name='Ring'", "endless=1\r\n    </settings>\r\n    <datafiles>\r\n      <mdf41>\r\n        name='MDF'" })
+                {
+                    StringAssert.Contains(section, text);
+                }
+                Assert.That(File.ReadAllText(again), Is.EqualTo(text));
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+
         [Test]
         public void DeleteRefusesAProtectedNodeAndTakesTheLinksOfAnUnprotectedOne()
         {

@@ -182,13 +182,13 @@ namespace CALVETIX.IPEmotion.Host
             return Ancestors().FirstOrDefault(n => type.IsInstanceOfType(n) || type.IsInstanceOfType(n.Extension));
         }
 
-        public List<IMalNode> GetChildListOfType(string typeName, bool includeGrandChildren = false)
+        public List<IMalNode> GetChildListOfType(string typeName, bool includeGrandChildren = true)
         {
             var nodes = includeGrandChildren ? Subtree().Skip(1) : ChildMalNodeList;
             return nodes.Where(n => n.TypeName == typeName).ToList();
         }
 
-        public IMalNode GetFirstChildOfType(string typeName, bool includeGrandChildren = false)
+        public IMalNode GetFirstChildOfType(string typeName, bool includeGrandChildren = true)
         {
             return GetChildListOfType(typeName, includeGrandChildren).FirstOrDefault();
         }

@@ -39,8 +39,9 @@ namespace CALVETIX.IPEmotion.Acquisition.MalApi
 
         IMalNode GetAncestorOfType(string typeName);
         IMalNode GetAncestorOfType(Type type);
-        List<IMalNode> GetChildListOfType(string typeName, bool includeGrandChildren = false);
-        IMalNode GetFirstChildOfType(string typeName, bool includeGrandChildren = false);
+        /// <summary>The children of the type; without the flag the whole subtree (the plug-in finds PLP connectors below their devices so).</summary>
+        List<IMalNode> GetChildListOfType(string typeName, bool includeGrandChildren = true);
+        IMalNode GetFirstChildOfType(string typeName, bool includeGrandChildren = true);
         List<IMalChannel> GetChannelList();
         List<IMalChannel> GetActiveChannelList();
 
