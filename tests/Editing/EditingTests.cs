@@ -161,6 +161,37 @@ namespace EldeLio.Tests.Editing
         }
 
         [Test]
+        public void NewSignalAliasIsReportedWithoutItsSourceAndCleanWithIt()
+        {
+            var configuration = Program.Load(Sample("editing.xml"));
+
+            StringAssert.Contains("Logger/Aliases/Velocity: Error: Source channel \"\" is not active.",
+                Run(configuration, "add", "Logger", "SignalAliasGroup", "Aliases", "add", "Logger/Aliases", "SignalAlias", "Velocity", "check"));
+            Assert.That(Run(configuration, "set", "Logger/Aliases/Velocity", "SourceChannel", "Formulas/Speed", "check"), Does.Not.Contain("Velocity:"));
+        }
+
+        [Test]
+        public void DisplayWarningMessageExportsItsParameterChildren()
+        {
+            string cfg = Path.GetTempFileName();
+            try
+            {
+                const string message = "Logger/Displays/Display/Messages/Overheat";
+                Run(Program.Load(Sample("editing.xml")), "add", "Logger", "Displays", "Displays", "add", "Logger/Displays", "Display LANTAVIO", "Display",
+                    "add", "Logger/Displays/Display", "DisplayMessages", "Messages", "add", "Logger/Displays/Display/Messages", "DisplayMessageWarning", "Overheat",
+                    "add", message, "DisplayMessageWarningParameter", "Temp", "set", message + "/Temp", "value", "95",
+                    "set", message, "NotificationTrigger", "Start", "export", cfg);
+
+                StringAssert.Contains("      <hid_limitwarning>\r\n        priority=1\r\n        <parameter>\r\n          name='Temp'\r\n          value='95'\r\n" +
+                    "        </parameter>\r\n      </hid_limitwarning>\r\n    </actions>\r\n", File.ReadAllText(cfg));
+            }
+            finally
+            {
+                File.Delete(cfg);
+            }
+        }
+
+        [Test]
         public void LicencesAreThoseOfTheConfiguredFeatures()
         {
             var configuration = Program.Load(Sample("editing.xml"));

@@ -526,8 +526,13 @@ namespace EldeLio
             return nodes;
         }
 
+        /// <summary>True when a node above the node is inactive, or there is no node (a reference that points nowhere).</summary>
         public static bool IsAnyAncestorInactive(IMalNode node)
         {
+            if (node == null)
+            {
+                return true;
+            }
             for (var parent = node.ParentMalNode; parent != null; parent = parent.ParentMalNode)
             {
                 if (!parent.Active)

@@ -65,6 +65,12 @@ namespace CALVETIX.IPEmotion.Host
             }
         }
 
+        /// <summary>The host prints a node as its name (the plug-in names bus statistic signals so).</summary>
+        public override string ToString()
+        {
+            return Name;
+        }
+
         /// <summary>Follows renamed nodes (old reference to new) in parameters that hold a reference.</summary>
         internal virtual void UpdateReferences(Dictionary<string, string> renamed)
         {
