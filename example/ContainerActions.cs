@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using CALVETIX.IPEmotion.Host;
+using EldeLio.Configuration.HelperClasses;
 
 namespace EldeLio.Example
 {
@@ -11,15 +13,33 @@ namespace EldeLio.Example
         /// <summary>
         /// The host's export of the chosen nodes as a sub-configuration: it marks them (parameter "subconfig"), so that
         /// the main configuration leaves them out, and writes them with their children to the include file; the
-        /// include refers to what stays in the main configuration by alias.
+        /// include refers to what stays in the main configuration by alias. A .ccmi file is the sub-configuration
+        /// container: the include (named after the file) with the tool configuration (the project as save writes it).
         /// </summary>
         private static bool SubConfig(MalConfiguration configuration, IMalNode system, string file, IEnumerable<string> paths)
         {
             var chosen = paths.Select(x => FindNode(configuration, x)).ToList();
             chosen.ForEach(x => x.SetParameter("subconfig", file));
             var logger = (Logger)system.Extension;
+            var nodes = chosen.SelectMany(Flat).Distinct().ToList();
             logger.ReferenceViaAlias = true;
-            var error = logger.ExportSubConfig(file, chosen.SelectMany(Flat).Distinct().ToList(), string.Empty);
+            string error;
+            if (file.EndsWith(".ccmi", StringComparison.OrdinalIgnoreCase))
+            {
+                string project = Path.GetTempFileName(), name = Path.GetFileNameWithoutExtension(file);
+                ((IMalSystem)system).ExportSystem(project, true, false);
+                var workspace = ((DatalogConfiguration)configuration.Extension).WorkspaceFileName;
+                using (var isz = new MemoryStream(File.ReadAllBytes(project)))
+                {
+                    error = new CcmiWriter(system, nodes, string.IsNullOrEmpty(workspace) ? null : logger.GetDataLogContainerReader(workspace),
+                        name + ".cfginclude", isz, name + ".isz", string.Empty).ExportConfiguration(file);
+                }
+                File.Delete(project);
+            }
+            else
+            {
+                error = logger.ExportSubConfig(file, nodes, string.Empty);
+            }
             logger.ReferenceViaAlias = false;
             return Report(error, "exported " + file);
         }

@@ -30,7 +30,7 @@ namespace EldeLio.Example
             "  licences                          the licences the configuration needs\n" +
             "  container <file.ccmc>             export the datalog container (datalog.cfg, tool configuration, files)\n" +
             "  open <file.ccmc>                  open a datalog container: its tool configuration becomes the project\n" +
-            "  subconfig <file> <node path>...   export the nodes (paths hold a '/') as a sub-configuration include\n" +
+            "  subconfig <file> <node path>...   export the nodes (paths hold a '/') as a sub-configuration include (.ccmi: its container)\n" +
             "  show <node path> <ShowName>   the node's property-grid button Show...: opens the plug-in's dialog (needs a display)\n" +
             "  skins               list the skins registered with the skin manager\n";
 

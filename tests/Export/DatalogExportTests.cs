@@ -276,6 +276,25 @@ namespace EldeLio.Tests.Export
         }
 
         [Test]
+        public void SubConfigurationContainerPacksTheIncludeWithTheToolConfiguration()
+        {
+            Load(Can01 + Dataset);
+            string project = Path.Combine(_directory, "project.xml"), include = Path.Combine(_directory, "trace.cfginclude");
+            string container = Path.Combine(_directory, "trace.ccmi"), main = Path.Combine(_directory, "datalog.cfg");
+
+            Assert.That(Program.Run(Program.Load(project), new[] { "subconfig", include, "Logger/Datasets/Dataset 1/MDF/Trace 1" }), Is.EqualTo(0));
+            Assert.That(Program.Run(Program.Load(project), new[] { "subconfig", container, "Logger/Datasets/Dataset 1/MDF/Trace 1", "export", main }), Is.EqualTo(0));
+
+            var entries = ReadTarGz(container);
+            Assert.That(entries.Keys, Is.EquivalentTo(new[] { "structure.xml", "deviceconf/datalog/trace.cfginclude", "toolconf/trace.isz" }));
+            StringAssert.Contains("<devconf_file><filename>trace.cfginclude</filename><type>datalog</type><subtype>CFGINCLUDE</subtype><toolconf_file><filename>trace.isz</filename><type>IPEMOTIONSUBCONFIG</type>",
+                System.Text.RegularExpressions.Regex.Replace(entries["structure.xml"], @">\s+<", "><"));
+            Assert.That(entries["deviceconf/datalog/trace.cfginclude"], Is.EqualTo(File.ReadAllText(include)));
+            StringAssert.Contains("<node typeName=\"BusTrace\" name=\"Trace 1\"", entries["toolconf/trace.isz"]);
+            StringAssert.DoesNotContain("<trace>", File.ReadAllText(main));
+        }
+
+        [Test]
         public void ContainerUnpacksToTheFilesItsStructureLists()
         {
             string database = Path.Combine(_directory, "vehicle.dbc");
