@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Windows.Forms;
-using CALVETIX.Visual.Dialogs;
 using EldeLio.Example;
 using NUnit.Framework;
 
@@ -36,26 +34,9 @@ namespace EldeLio.Tests.Dialogs
                 File.WriteAllText(Path.Combine(directory, "project.xml"), Project);
                 var configuration = Program.Load(Path.Combine(directory, "project.xml"));
                 string cfg = Path.Combine(directory, "datalog.cfg");
-                string[] offered = null;
-
-                var user = new System.Windows.Forms.Timer { Interval = 100 };
-                user.Tick += (sender, e) =>
-                {
-                    var dialog = Application.OpenForms.OfType<IPESelectPoolObject>().FirstOrDefault(x => x.Visible);
-                    if (dialog == null)
-                    {
-                        return;
-                    }
-                    user.Stop();
-                    var list = dialog.Controls.OfType<ListView>().Single();
-                    offered = list.Items.Cast<ListViewItem>().Select(x => x.Text).ToArray();
-                    list.Items.Cast<ListViewItem>().Single(x => x.Text == "LAN 2").Selected = true;
-                    dialog.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
-                };
-                user.Start();
-
-                int result = Program.Run(configuration, new[] { "show", "Logger/Mails", "ShowMailConnectionSelection", "export", cfg });
-                user.Dispose();
+                int result = 0;
+                string[] offered = PoolSelectionUser.Choose("LAN 2",
+                    () => result = Program.Run(configuration, new[] { "show", "Logger/Mails", "ShowMailConnectionSelection", "export", cfg }));
 
                 Assert.That(result, Is.EqualTo(0));
                 Assert.That(offered, Is.EqualTo(new[] { "Modem", "LAN 2" }));

@@ -60,27 +60,9 @@ namespace EldeLio.Tests.Dialogs
                 File.WriteAllText(Path.Combine(directory, "project.xml"), Project);
                 var configuration = Program.Load(Path.Combine(directory, "project.xml"));
                 string cfg = Path.Combine(directory, "datalog.cfg");
-                string[] offered = null;
-
-                // The user: waits for the dialog, reads its list, selects a trigger and presses OK.
-                var user = new System.Windows.Forms.Timer { Interval = 100 };
-                user.Tick += (sender, e) =>
-                {
-                    var dialog = Application.OpenForms.OfType<IPESelectPoolObject>().FirstOrDefault(x => x.Visible);
-                    if (dialog == null)
-                    {
-                        return;
-                    }
-                    user.Stop();
-                    var list = dialog.Controls.OfType<ListView>().Single();
-                    offered = list.Items.Cast<ListViewItem>().Select(x => x.Text).ToArray();
-                    list.Items.Cast<ListViewItem>().Single(x => x.Text == "Engine running").Selected = true;
-                    dialog.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
-                };
-                user.Start();
-
-                int result = Program.Run(configuration, new[] { "show", "Logger/Datasets/Dataset 1", "ShowStartTriggerSelection", "export", cfg });
-                user.Dispose();
+                int result = 0;
+                string[] offered = PoolSelectionUser.Choose("Engine running",
+                    () => result = Program.Run(configuration, new[] { "show", "Logger/Datasets/Dataset 1", "ShowStartTriggerSelection", "export", cfg }));
 
                 Assert.That(result, Is.EqualTo(0));
                 Assert.That(offered, Is.EqualTo(new[] { "Ignition on", "Engine running" }));
@@ -97,6 +79,34 @@ namespace EldeLio.Tests.Dialogs
         private static IEnumerable<IMalNode> Flat(IMalNode node)
         {
             return new[] { node }.Concat(node.ChildMalNodeList.SelectMany(Flat));
+        }
+    }
+
+    /// <summary>The user at the pool selection dialog: waits for it, reads its list, selects an entry and presses OK.</summary>
+    internal static class PoolSelectionUser
+    {
+        /// <summary>Runs the host's actions while the user chooses the entry; returns the entries the dialog offered.</summary>
+        public static string[] Choose(string entry, Action actions)
+        {
+            string[] offered = null;
+            var user = new System.Windows.Forms.Timer { Interval = 100 };
+            user.Tick += (sender, e) =>
+            {
+                var dialog = Application.OpenForms.OfType<IPESelectPoolObject>().FirstOrDefault(x => x.Visible);
+                if (dialog == null)
+                {
+                    return;
+                }
+                user.Stop();
+                var list = dialog.Controls.OfType<ListView>().Single();
+                offered = list.Items.Cast<ListViewItem>().Select(x => x.Text).ToArray();
+                list.Items.Cast<ListViewItem>().Single(x => x.Text == entry).Selected = true;
+                dialog.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
+            };
+            user.Start();
+            actions();
+            user.Dispose();
+            return offered;
         }
     }
 }
