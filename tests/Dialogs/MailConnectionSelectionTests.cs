@@ -1,8 +1,6 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
-using EldeLio.Example;
+using CALVETIX.IPEmotion.Host;
 using NUnit.Framework;
 
 namespace EldeLio.Tests.Dialogs
@@ -26,27 +24,11 @@ namespace EldeLio.Tests.Dialogs
         [Test, Apartment(ApartmentState.STA)]
         public void ChosenConnectorBecomesTheMailConnection()
         {
-            Assert.That(Environment.GetEnvironmentVariable("DISPLAY"), Is.Not.Null.And.Not.Empty,
-                "Windows Forms needs a display: run the tests under xvfb-run -a (as .ci/run does)");
-            string directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            try
-            {
-                File.WriteAllText(Path.Combine(directory, "project.xml"), Project);
-                var configuration = Program.Load(Path.Combine(directory, "project.xml"));
-                string cfg = Path.Combine(directory, "datalog.cfg");
-                int result = 0;
-                string[] offered = PoolSelectionUser.Choose("LAN 2",
-                    () => result = Program.Run(configuration, new[] { "show", "Logger/Mails", "ShowMailConnectionSelection", "export", cfg }));
+            string[] offered = PoolSelectionUser.Show(Project, "LAN 2", "Logger/Mails", "ShowMailConnectionSelection", out MalConfiguration configuration, out string cfg);
 
-                Assert.That(result, Is.EqualTo(0));
-                Assert.That(offered, Is.EqualTo(new[] { "Modem", "LAN 2" }));
-                Assert.That(configuration.ChildMalNodeList[0].ChildMalNodeList.Single(x => x.Name == "Mails").GetParameter("connectorName"), Is.EqualTo("LAN 2"));
-                StringAssert.Contains("        connection_type=lan\r\n        chnum=2\r\n", File.ReadAllText(cfg));
-            }
-            finally
-            {
-                Directory.Delete(directory, true);
-            }
+            Assert.That(offered, Is.EqualTo(new[] { "Modem", "LAN 2" }));
+            Assert.That(configuration.ChildMalNodeList[0].ChildMalNodeList.Single(x => x.Name == "Mails").GetParameter("connectorName"), Is.EqualTo("LAN 2"));
+            StringAssert.Contains("        connection_type=lan\r\n        chnum=2\r\n", cfg);
         }
     }
 }

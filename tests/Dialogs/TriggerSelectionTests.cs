@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
+using CALVETIX.IPEmotion.Host;
 using CALVETIX.Visual.Dialogs;
 using EldeLio.Example;
 using NUnit.Framework;
@@ -52,28 +53,13 @@ namespace EldeLio.Tests.Dialogs
         [Test, Apartment(ApartmentState.STA)]
         public void ChosenTriggerBecomesTheDatasetsStartTrigger()
         {
-            Assert.That(Environment.GetEnvironmentVariable("DISPLAY"), Is.Not.Null.And.Not.Empty,
-                "Windows Forms needs a display: run the tests under xvfb-run -a (as .ci/run does)");
-            string directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            try
-            {
-                File.WriteAllText(Path.Combine(directory, "project.xml"), Project);
-                var configuration = Program.Load(Path.Combine(directory, "project.xml"));
-                string cfg = Path.Combine(directory, "datalog.cfg");
-                int result = 0;
-                string[] offered = PoolSelectionUser.Choose("Engine running",
-                    () => result = Program.Run(configuration, new[] { "show", "Logger/Datasets/Dataset 1", "ShowStartTriggerSelection", "export", cfg }));
+            string[] offered = PoolSelectionUser.Show(Project, "Engine running", "Logger/Datasets/Dataset 1", "ShowStartTriggerSelection",
+                out MalConfiguration configuration, out string cfg);
 
-                Assert.That(result, Is.EqualTo(0));
-                Assert.That(offered, Is.EqualTo(new[] { "Ignition on", "Engine running" }));
-                var dataset = Flat(configuration).Single(x => x.Name == "Dataset 1");
-                Assert.That(dataset.GetParameter("start"), Is.EqualTo("Engine running"));
-                StringAssert.Contains("      start='Engine running'\r\n", File.ReadAllText(cfg));
-            }
-            finally
-            {
-                Directory.Delete(directory, true);
-            }
+            Assert.That(offered, Is.EqualTo(new[] { "Ignition on", "Engine running" }));
+            var dataset = Flat(configuration).Single(x => x.Name == "Dataset 1");
+            Assert.That(dataset.GetParameter("start"), Is.EqualTo("Engine running"));
+            StringAssert.Contains("      start='Engine running'\r\n", cfg);
         }
 
         private static IEnumerable<IMalNode> Flat(IMalNode node)
@@ -85,28 +71,47 @@ namespace EldeLio.Tests.Dialogs
     /// <summary>The user at the pool selection dialog: waits for it, reads its list, selects an entry and presses OK.</summary>
     internal static class PoolSelectionUser
     {
-        /// <summary>Runs the host's actions while the user chooses the entry; returns the entries the dialog offered.</summary>
-        public static string[] Choose(string entry, Action actions)
+        /// <summary>
+        /// Loads the project and presses the node's Show… button, then exports; the user chooses the entry meanwhile.
+        /// Returns the entries the dialog offered, the configuration and the export's text.
+        /// </summary>
+        public static string[] Show(string project, string entry, string path, string showName, out MalConfiguration configuration, out string cfg)
         {
-            string[] offered = null;
-            var user = new System.Windows.Forms.Timer { Interval = 100 };
-            user.Tick += (sender, e) =>
+            Assert.That(Environment.GetEnvironmentVariable("DISPLAY"), Is.Not.Null.And.Not.Empty,
+                "Windows Forms needs a display: run the tests under xvfb-run -a (as .ci/run does)");
+            string directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            try
             {
-                var dialog = Application.OpenForms.OfType<IPESelectPoolObject>().FirstOrDefault(x => x.Visible);
-                if (dialog == null)
+                File.WriteAllText(Path.Combine(directory, "project.xml"), project);
+                var loaded = configuration = Program.Load(Path.Combine(directory, "project.xml"));
+                string file = Path.Combine(directory, "datalog.cfg");
+                string[] offered = null;
+                var user = new System.Windows.Forms.Timer { Interval = 100 };
+                user.Tick += (sender, e) =>
                 {
-                    return;
-                }
-                user.Stop();
-                var list = dialog.Controls.OfType<ListView>().Single();
-                offered = list.Items.Cast<ListViewItem>().Select(x => x.Text).ToArray();
-                list.Items.Cast<ListViewItem>().Single(x => x.Text == entry).Selected = true;
-                dialog.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
-            };
-            user.Start();
-            actions();
-            user.Dispose();
-            return offered;
+                    var dialog = Application.OpenForms.OfType<IPESelectPoolObject>().FirstOrDefault(x => x.Visible);
+                    if (dialog == null)
+                    {
+                        return;
+                    }
+                    user.Stop();
+                    var list = dialog.Controls.OfType<ListView>().Single();
+                    offered = list.Items.Cast<ListViewItem>().Select(x => x.Text).ToArray();
+                    list.Items.Cast<ListViewItem>().Single(x => x.Text == entry).Selected = true;
+                    dialog.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
+                };
+                user.Start();
+                int result = Program.Run(loaded, new[] { "show", path, showName, "export", file });
+                user.Dispose();
+
+                Assert.That(result, Is.EqualTo(0));
+                cfg = File.ReadAllText(file);
+                return offered;
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
         }
     }
 }
