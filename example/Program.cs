@@ -31,6 +31,7 @@ namespace EldeLio.Example
             "  container <file.ccmc>             export the datalog container (datalog.cfg, tool configuration, files)\n" +
             "  open <file.ccmc>                  open a datalog container: its tool configuration becomes the project\n" +
             "  subconfig <file> <node path>...   export the nodes (paths hold a '/') as a sub-configuration include (.ccmi: its container)\n" +
+            "  file <node path> <Name> <file>...   the node's file import or export Name(file) (files hold a '/')\n" +
             "  show <node path> <ShowName>   the node's property-grid button Show...: opens the plug-in's dialog (needs a display)\n" +
             "  skins               list the skins registered with the skin manager\n";
 
@@ -105,6 +106,11 @@ namespace EldeLio.Example
                     case "logger": return Logger(configuration, actions.Skip(i + 1).ToArray());
                     case "candb": if (!CanDb(configuration, actions, ref i)) return 1; break;
                     case "func": if (!Func(configuration, actions[++i], actions[++i])) return 1; break;
+                    case "file":
+                        var files = actions.Skip(i + 3).TakeWhile(x => x.Contains("/")).ToList();
+                        if (!NodeFile(configuration, actions[i + 1], actions[i + 2], files)) return 1;
+                        i += 2 + files.Count;
+                        break;
                     case "command": if (!Command(configuration, actions[++i], actions[++i], actions[++i])) return 1; break;
                     case "show": if (Show(configuration, actions[++i], actions[++i]) != 0) return 1; break;
                     default:

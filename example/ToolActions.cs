@@ -44,6 +44,43 @@ namespace EldeLio.Example
             return ShowStatus(configuration, () => MalPlugIn.CallHook(node, "CommandNotification_" + name, Encoding.Default.GetBytes(text)));
         }
 
+        /// <summary>The host's check before a node's file import or export, where it has one (a non-empty answer stops it).</summary>
+        private static readonly Dictionary<string, string> FileChecks = new Dictionary<string, string>
+        {
+            ["ExportFederScriptExchangeXml"] = "ValidateScriptBeforeFederExchangeXmlExport",
+            ["ImportFederScriptExchangeXml"] = "ValidateFederImportScriptParameters",
+        };
+
+        /// <summary>
+        /// The host's file import or export on a node: Name(string) with one file or Name(string[]) with several, after the
+        /// host's check; prints what it returns (the error text, empty when done) and the status messages it leaves.
+        /// </summary>
+        private static bool NodeFile(MalConfiguration configuration, string path, string name, List<string> files)
+        {
+            IMalNode node = FindNodeWith(configuration, path, name);
+            if (files.Count == 0)
+            {
+                throw new ArgumentException(name + " needs a file (a path holding a '/')");
+            }
+            if (FileChecks.TryGetValue(name, out string check))
+            {
+                // An import's check gets the file and the user's selection (the plug-in's checks don't read it), an export's nothing.
+                object[] args = name.StartsWith("Import", StringComparison.Ordinal) ? new object[] { files[0], null } : new object[0];
+                string refusal = (string)MalPlugIn.CallHook(node, check, args);
+                if (!string.IsNullOrEmpty(refusal))
+                {
+                    Console.WriteLine(name + " " + path + " refused: " + refusal);
+                    return true;
+                }
+            }
+            object file = files.Count == 1 ? (object)files[0] : files.ToArray();
+            return ShowStatus(configuration, () =>
+            {
+                string result = (string)MalPlugIn.CallHook(node, name, file);
+                Console.WriteLine(name + " " + path + (string.IsNullOrEmpty(result) ? " done" : ": " + result));
+            });
+        }
+
         /// <summary>The node at the path, if its extension has the public method (the host offers no other).</summary>
         private static IMalNode FindNodeWith(MalConfiguration configuration, string path, string method)
         {

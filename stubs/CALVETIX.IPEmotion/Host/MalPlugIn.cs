@@ -135,7 +135,7 @@ namespace CALVETIX.IPEmotion.Host
         /// </summary>
         public static object CallHook(IMalNode node, string hookName, params object[] args)
         {
-            MethodInfo method = FindHook(node.Extension, hookName, args.Length);
+            MethodInfo method = FindHook(node.Extension, hookName, args);
             if (method == null)
             {
                 return null;
@@ -145,13 +145,15 @@ namespace CALVETIX.IPEmotion.Host
             return Invoke(method, node.Extension, values);
         }
 
-        private static MethodInfo FindHook(object extension, string hookName, int argumentCount)
+        /// <summary>The hook with as many parameters as arguments; of overloads, the one the arguments' types fit.</summary>
+        private static MethodInfo FindHook(object extension, string hookName, object[] args)
         {
             for (Type type = extension?.GetType(); type != null; type = type.BaseType)
             {
                 MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == hookName && m.GetParameters().Length == argumentCount
-                        && (m.IsPublic || m.IsFamily || m.IsFamilyOrAssembly));
+                    .Where(m => m.Name == hookName && m.GetParameters().Length == args.Length && (m.IsPublic || m.IsFamily || m.IsFamilyOrAssembly))
+                    .OrderBy(m => m.GetParameters().Where((p, i) => args[i] != null && !p.ParameterType.IsInstanceOfType(args[i])).Count())
+                    .FirstOrDefault();
                 if (method != null)
                 {
                     return method;
