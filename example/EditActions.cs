@@ -50,12 +50,13 @@ namespace EldeLio.Example
 
         /// <summary>
         /// The property grid: the text is read as the parameter's current type (or, for a parameter the node doesn't
-        /// have yet, the type its Validation/Notification hook takes), then the plug-in may refuse it.
+        /// have yet, the type the node description gives it or its Validation/Notification hook takes), then the plug-in may refuse it.
         /// </summary>
         private static void Set(MalConfiguration configuration, string path, string parameter, string text)
         {
             IMalNode node = FindNode(configuration, path);
-            Type type = node.ReadParameterValue(parameter, null)?.GetType() ?? HookParameterType(node, parameter) ?? typeof(string);
+            Type type = node.ReadParameterValue(parameter, null)?.GetType() ?? ((MalNode)node).PlugIn.ParameterType(node.TypeName, parameter)
+                ?? HookParameterType(node, parameter) ?? typeof(string);
             object value;
             try
             {

@@ -256,6 +256,10 @@ namespace EldeLio
                     linkContainerNodes = Datasets.GetAllIMethodNodesOfSystem(system).Where(x => x.Extension is IDltStationLinkContainer).ToList();
                     break;
 
+                case CustomLinkType.DiagnosticJobSequence:
+                    linkContainerNodes = Datasets.GetAllFileFormatNodesOfSystem(system).SelectMany(fileNode => fileNode.ChildMalNodeList).Where(x => x.Extension is ProtocolDiagnosticTrace).ToList();
+                    break;
+
                 case CustomLinkType.XcpStation:
                     linkContainerNodes = Datasets.GetAllSpecialDatasetCommentNodesOfSystem(system).Where(x => x.Extension is IXcpStationLinkContainer).ToList();
                     break;

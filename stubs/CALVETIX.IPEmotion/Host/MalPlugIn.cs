@@ -20,6 +20,8 @@ namespace CALVETIX.IPEmotion.Host
         public Type Extension { get; set; }
         public string TypeId { get; set; } = string.Empty;
         public List<KeyValuePair<string, object>> Parameters { get; } = new List<KeyValuePair<string, object>>();
+        /// <summary>Parameters given a type without a value: the node doesn't hold them, the host's edits type them.</summary>
+        public Dictionary<string, Type> ParameterTypes { get; } = new Dictionary<string, Type>();
     }
 
     /// <summary>
@@ -30,11 +32,13 @@ namespace CALVETIX.IPEmotion.Host
     /// A class the assembly does not have (yet) gives nodes without extension.
     /// &lt;class name="EldeLio.Signal"&gt;&lt;parameter .../&gt;&lt;/class&gt; gives defaults to every node whose extension is or
     /// derives from the class (a base class's first, the TypeName's own last).
+    /// &lt;parameter name="..." type="bool"/&gt; without a value only types a parameter that the plug-in reads with a default.
     /// </summary>
     public class MalPlugIn
     {
         private readonly Dictionary<string, MalNodeDescription> descriptions = new Dictionary<string, MalNodeDescription>();
         private readonly Dictionary<Type, List<KeyValuePair<string, object>>> classDefaults = new Dictionary<Type, List<KeyValuePair<string, object>>>();
+        private readonly Dictionary<Type, Dictionary<string, Type>> classTypes = new Dictionary<Type, Dictionary<string, Type>>();
 
         public MalPlugIn(string assemblyPath)
         {
@@ -51,22 +55,51 @@ namespace CALVETIX.IPEmotion.Host
                 };
                 description.Extension = ExtensionType((string)element.Attribute("extension") ?? "EldeLio." + description.TypeName);
                 description.Parameters.AddRange(Parameters(element));
+                ParameterTypes(element, description.ParameterTypes);
                 descriptions.Add(description.TypeName, description);
             }
             foreach (XElement element in root.Elements("class"))
             {
                 string className = (string)element.Attribute("name");
-                classDefaults.Add(Assembly.GetType(className) ?? throw new ArgumentException($"No plug-in class '{className}'."), Parameters(element));
+                Type type = Assembly.GetType(className) ?? throw new ArgumentException($"No plug-in class '{className}'.");
+                classDefaults.Add(type, Parameters(element));
+                ParameterTypes(element, classTypes[type] = new Dictionary<string, Type>());
             }
         }
 
         private static List<KeyValuePair<string, object>> Parameters(XElement element)
         {
-            return element.Elements("parameter").Select(x => new KeyValuePair<string, object>((string)x.Attribute("name"),
+            return element.Elements("parameter").Where(x => x.Attribute("value") != null).Select(x => new KeyValuePair<string, object>((string)x.Attribute("name"),
                 MalValues.Parse((string)x.Attribute("type"), (string)x.Attribute("value")))).ToList();
         }
 
+        private static void ParameterTypes(XElement element, Dictionary<string, Type> types)
+        {
+            foreach (XElement parameter in element.Elements("parameter").Where(x => x.Attribute("value") == null))
+            {
+                types.Add((string)parameter.Attribute("name"), MalValues.TypeOf((string)parameter.Attribute("type")));
+            }
+        }
+
         public Assembly Assembly { get; }
+
+        /// <summary>The type the description gives a parameter of the TypeName without a value (its own entry, else a class's); null for none.</summary>
+        public Type ParameterType(string typeName, string name)
+        {
+            MalNodeDescription description = Describe(typeName);
+            if (description.ParameterTypes.TryGetValue(name, out Type found))
+            {
+                return found;
+            }
+            for (Type type = description.Extension; type != null; type = type.BaseType)
+            {
+                if (classTypes.TryGetValue(type, out Dictionary<string, Type> types) && types.TryGetValue(name, out found))
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
 
         /// <summary>The description of the TypeName (the default one when the file has no entry).</summary>
         public MalNodeDescription Describe(string typeName)

@@ -144,11 +144,17 @@ namespace CALVETIX.IPEmotion.Host
 
         public static object Parse(string typeName, string text)
         {
+            return Convert(text ?? string.Empty, TypeOf(typeName));
+        }
+
+        /// <summary>The type of the file's type name.</summary>
+        public static Type TypeOf(string typeName)
+        {
             if (!Types.TryGetValue(typeName ?? string.Empty, out Type type))
             {
                 throw new FormatException($"Unknown parameter type '{typeName}'.");
             }
-            return Convert(text ?? string.Empty, type);
+            return type;
         }
 
         /// <summary>The value as the type (strings are parsed in the invariant culture).</summary>

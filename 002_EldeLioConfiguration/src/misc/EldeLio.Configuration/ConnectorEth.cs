@@ -12,6 +12,18 @@ namespace EldeLio
     {
         public bool PatchingDone { get; private set; } = false;
 
+        public override void InitAfterUserCreate()
+        {
+            base.InitAfterUserCreate();
+            ConnectorEthLinkManager.AddConnectorLink(MalNode);
+        }
+
+        public override void CleanupBeforeUserDelete()
+        {
+            base.CleanupBeforeUserDelete();
+            ConnectorEthLinkManager.RemoveConnectorLink(MalNode);
+        }
+
         public void PatchAfterLoad(int major, int minor, int revision)
         {
             // IPEmotion earlier than 21 does not have the PLP active flag for Ethernet connectors, so we have to decide

@@ -618,6 +618,7 @@ namespace EldeLio
                 methodNodes.Where(x => x.Extension is DatasetJ1939Dm1Log).ForEach(x => ((DatasetJ1939Dm1Log)x.Extension).DoExport(iw));
                 methodNodes.Where(x => x.Extension is DatasetDlt).ForEach(x => ((DatasetDlt)x.Extension).DoExport(iw));
                 methodNodes.Where(x => x.Extension is EventWriter).ForEach(x => ((EventWriter)x.Extension).DoExport(iw, nodes));
+                methodNodes.Where(x => x.Extension is ProtocolDiagnosticTrace).ForEach(x => ((ProtocolDiagnosticTrace)x.Extension).DoExport(iw, nodes));
             }
 
             iw.WriteCloseTag("methods");
