@@ -49,14 +49,15 @@ namespace EldeLio.Example
         }
 
         /// <summary>
-        /// The property grid: the text is read as the parameter's current type (or, for a parameter the node doesn't
-        /// have yet, the type the node description gives it or its Validation/Notification hook takes), then the plug-in may refuse it.
+        /// The property grid: the text is read as the property's or parameter's current type (or, for a parameter the node
+        /// doesn't have yet, the type the node description gives it or its validation/notification hook takes), then the
+        /// plug-in may refuse it; the status messages the edit leaves are printed.
         /// </summary>
         private static void Set(MalConfiguration configuration, string path, string parameter, string text)
         {
             IMalNode node = FindNode(configuration, path);
-            Type type = node.ReadParameterValue(parameter, null)?.GetType() ?? ((MalNode)node).PlugIn.ParameterType(node.TypeName, parameter)
-                ?? HookParameterType(node, parameter) ?? typeof(string);
+            Type type = MalHost.PropertyType(parameter) ?? node.ReadParameterValue(parameter, null)?.GetType()
+                ?? ((MalNode)node).PlugIn.ParameterType(node.TypeName, parameter) ?? HookParameterType(node, parameter) ?? typeof(string);
             object value;
             try
             {
@@ -66,8 +67,11 @@ namespace EldeLio.Example
             {
                 throw new ArgumentException("'" + text + "' is no " + type.Name + " value for " + parameter + ".", e);
             }
-            string error = MalHost.SetParameter(node, parameter, value);
-            Console.WriteLine(string.IsNullOrEmpty(error) ? "set " + path + " " + parameter + "=" + text : "set " + path + " " + parameter + " refused: " + error);
+            ShowStatus(configuration, () =>
+            {
+                string error = MalHost.SetParameter(node, parameter, value);
+                Console.WriteLine(string.IsNullOrEmpty(error) ? "set " + path + " " + parameter + "=" + text : "set " + path + " " + parameter + " refused: " + error);
+            });
         }
 
         /// <summary>
@@ -91,11 +95,10 @@ namespace EldeLio.Example
             Console.WriteLine(((MalNode)system).StatusMessages.Last().Text);
         }
 
-        /// <summary>The type the node's Validation/Notification hook of the parameter takes, null when it has none.</summary>
+        /// <summary>The type the node's validation or notification hook of the parameter takes, null when it has none.</summary>
         private static Type HookParameterType(IMalNode node, string parameter)
         {
-            string hookName = char.ToUpper(parameter[0], CultureInfo.InvariantCulture) + parameter.Substring(1);
-            var names = new[] { "Validation", "ValidationParameter", "Notification", "NotificationParameter" }.Select(x => x + hookName).ToList();
+            var names = MalHost.Hooks(node, parameter, true).Concat(MalHost.Hooks(node, parameter, false)).ToList();
             return node.Extension?.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(x => names.Contains(x.Name) && x.GetParameters().Length == 1)
                 .Select(x => x.GetParameters()[0].ParameterType).FirstOrDefault(x => x != typeof(object));

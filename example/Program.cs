@@ -25,7 +25,7 @@ namespace EldeLio.Example
             "  add <parent> <TypeName> <name>    create a node (nodes are named by path: Logger/Triggers/Start)\n" +
             "  delete <node>                     delete a node, unless it refuses\n" +
             "  rename <node> <new name>          rename a node; its references follow\n" +
-            "  set <node> <parameter> <value>    set a parameter, unless the plug-in refuses the value\n" +
+            "  set <node> <name> <value>         set a property (Active, Comment) or a parameter, unless the plug-in refuses the value\n" +
             "  check                             check the configuration: status messages by node\n" +
             "  licences                          the licences the configuration needs\n" +
             "  container <file.ccmc>             export the datalog container (datalog.cfg, tool configuration, files)\n" +

@@ -167,7 +167,7 @@ namespace EldeLio.Tests.Editing
 
             StringAssert.Contains("Logger/Aliases/Velocity: Error: Source channel \"\" is not active.",
                 Run(configuration, "add", "Logger", "SignalAliasGroup", "Aliases", "add", "Logger/Aliases", "SignalAlias", "Velocity", "check"));
-            Assert.That(Run(configuration, "set", "Logger/Aliases/Velocity", "SourceChannel", "Formulas/Speed", "check"), Does.Not.Contain("Velocity:"));
+            Assert.That(Run(configuration, "set", "Logger/Aliases/Velocity", "SourceChannel", "Formulas/Speed", "check"), Does.Not.Contain("Velocity: Error"));
         }
 
         [Test]
@@ -189,6 +189,53 @@ namespace EldeLio.Tests.Editing
             {
                 File.Delete(cfg);
             }
+        }
+
+        [Test]
+        public void SwitchedOffFormulaIsNotExportedAndKeepsItsComment()
+        {
+            var configuration = Program.Load(Sample("editing.xml"));
+            string cfg = Path.GetTempFileName();
+            try
+            {
+                Run(configuration, "set", "Logger/Formulas/Double speed", "Active", "false", "set", "Logger/Formulas/Double speed", "Comment", "spare", "export", cfg);
+
+                Assert.That(Node(configuration, "Logger/Formulas/Double speed").Comment, Is.EqualTo("spare"));
+                StringAssert.DoesNotContain("'Double speed'", File.ReadAllText(cfg));
+            }
+            finally
+            {
+                File.Delete(cfg);
+            }
+        }
+
+        [Test]
+        public void ScriptTextIsCheckedWhenSet()
+        {
+            string output = Run(Program.Load(Sample("editing.xml")), "add", "Logger", "Scripts", "Scripts", "add", "Logger/Scripts", "Script", "Main",
+                "set", "Logger/Scripts/Main", "ScriptText", "double x = ;");
+
+            StringAssert.EndsWith("ScriptText=double x = ;" + Environment.NewLine + "Warning Logger/Scripts/Main: The script contains syntax errors." + Environment.NewLine, output);
+        }
+
+        /// <summary>ConnectorPpp's ValidateParameterPin serves the parameter pin, as the node description states.</summary>
+        [Test]
+        public void PinOfThreeDigitsIsRefused()
+        {
+            StringAssert.Contains("set Logger/Modem pin refused: The PIN must have 4 to 8 digits.",
+                Run(Program.Load(Sample("editing.xml")), "add", "Logger", "ConnectorPpp", "Modem", "set", "Logger/Modem", "pin", "123"));
+        }
+
+        [Test]
+        public void RenamedMasterIsFollowedAndAnUnrecordedSignalIsReported()
+        {
+            var configuration = Program.Load(Sample("editing.xml"));
+
+            string output = Run(configuration, "add", "Logger/Datasets/Data/MDF", "BusTrace", "Trace", "set", "Logger/Datasets/Data/MDF/Trace", "master", "Timelog",
+                "rename", "Logger/Datasets/Data/MDF/Timelog", "Log", "add", "Logger/Formulas", "FormulaPacket", "Spare", "check");
+
+            Assert.That(Node(configuration, "Logger/Datasets/Data/MDF/Trace").GetParameter("master"), Is.EqualTo("Log"));
+            StringAssert.Contains("Logger/Formulas/Spare: Warning: The signal is not recorded.", output);
         }
 
         [Test]

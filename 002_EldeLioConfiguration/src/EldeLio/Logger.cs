@@ -60,7 +60,7 @@ namespace EldeLio
 
         public override ConfigurationState CheckConfiguration()
         {
-            return base.CheckConfiguration() | CheckTriggerConfiguration();
+            return base.CheckConfiguration() | CheckTriggerConfiguration() | Signal.CheckSignalUsage(MalNode.MalSystem);
         }
 
         #endregion

@@ -321,6 +321,12 @@ namespace EldeLio
         {
         }
 
+        /// <summary>After a rename: the methods whose master this node is follow its new name.</summary>
+        public void ChangeNotificationName(string newName)
+        {
+            TriggerConfigWithStartStopMaster.MasterNodeNameChanged(MalNode);
+        }
+
         public virtual bool CreateSubConfigSupported => this is ISupportSubConfig;
 
         protected virtual string[] GetIndexSelectionTypeNames()

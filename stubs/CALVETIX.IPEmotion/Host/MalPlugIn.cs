@@ -22,6 +22,8 @@ namespace CALVETIX.IPEmotion.Host
         public List<KeyValuePair<string, object>> Parameters { get; } = new List<KeyValuePair<string, object>>();
         /// <summary>Parameters given a type without a value: the node doesn't hold them, the host's edits type them.</summary>
         public Dictionary<string, Type> ParameterTypes { get; } = new Dictionary<string, Type>();
+        /// <summary>Hooks named otherwise: (validation or notification, the property or parameter they serve, the hook).</summary>
+        public List<Tuple<string, string, string>> Hooks { get; } = new List<Tuple<string, string, string>>();
     }
 
     /// <summary>
@@ -33,12 +35,15 @@ namespace CALVETIX.IPEmotion.Host
     /// &lt;class name="EldeLio.Signal"&gt;&lt;parameter .../&gt;&lt;/class&gt; gives defaults to every node whose extension is or
     /// derives from the class (a base class's first, the TypeName's own last).
     /// &lt;parameter name="..." type="bool"/&gt; without a value only types a parameter that the plug-in reads with a default.
+    /// &lt;validation name="pin" hook="ValidateParameterPin"/&gt; and &lt;notification name="BitCount" hook="BitCountChanged"/&gt;
+    /// name the hooks that serve a property or parameter under a name of their own.
     /// </summary>
     public class MalPlugIn
     {
         private readonly Dictionary<string, MalNodeDescription> descriptions = new Dictionary<string, MalNodeDescription>();
         private readonly Dictionary<Type, List<KeyValuePair<string, object>>> classDefaults = new Dictionary<Type, List<KeyValuePair<string, object>>>();
         private readonly Dictionary<Type, Dictionary<string, Type>> classTypes = new Dictionary<Type, Dictionary<string, Type>>();
+        private readonly Dictionary<Type, List<Tuple<string, string, string>>> classHooks = new Dictionary<Type, List<Tuple<string, string, string>>>();
 
         public MalPlugIn(string assemblyPath)
         {
@@ -56,6 +61,7 @@ namespace CALVETIX.IPEmotion.Host
                 description.Extension = ExtensionType((string)element.Attribute("extension") ?? "EldeLio." + description.TypeName);
                 description.Parameters.AddRange(Parameters(element));
                 ParameterTypes(element, description.ParameterTypes);
+                description.Hooks.AddRange(Hooks(element));
                 descriptions.Add(description.TypeName, description);
             }
             foreach (XElement element in root.Elements("class"))
@@ -64,6 +70,7 @@ namespace CALVETIX.IPEmotion.Host
                 Type type = Assembly.GetType(className) ?? throw new ArgumentException($"No plug-in class '{className}'.");
                 classDefaults.Add(type, Parameters(element));
                 ParameterTypes(element, classTypes[type] = new Dictionary<string, Type>());
+                classHooks.Add(type, Hooks(element));
             }
         }
 
@@ -81,7 +88,28 @@ namespace CALVETIX.IPEmotion.Host
             }
         }
 
+        private static List<Tuple<string, string, string>> Hooks(XElement element)
+        {
+            return element.Elements().Where(x => x.Name == "validation" || x.Name == "notification")
+                .Select(x => Tuple.Create(x.Name.LocalName, (string)x.Attribute("name"), (string)x.Attribute("hook"))).ToList();
+        }
+
         public Assembly Assembly { get; }
+
+        /// <summary>The hooks (kind "validation" or "notification") that the description names for a property or parameter of the TypeName.</summary>
+        public IEnumerable<string> Hooks(string typeName, string kind, string name)
+        {
+            MalNodeDescription description = Describe(typeName);
+            var hooks = new List<Tuple<string, string, string>>(description.Hooks);
+            for (Type type = description.Extension; type != null; type = type.BaseType)
+            {
+                if (classHooks.TryGetValue(type, out List<Tuple<string, string, string>> found))
+                {
+                    hooks.AddRange(found);
+                }
+            }
+            return hooks.Where(x => x.Item1 == kind && x.Item2 == name).Select(x => x.Item3);
+        }
 
         /// <summary>The type the description gives a parameter of the TypeName without a value (its own entry, else a class's); null for none.</summary>
         public Type ParameterType(string typeName, string name)
