@@ -17,16 +17,54 @@ namespace EldeLio.Example
     public static partial class Program
     {
         /// <summary>
-        /// The host creates the node under the parent, names it and calls InitAfterUserCreate on it; lists every node that
-        /// came with it (its children, links elsewhere).
+        /// The host asks the parent (MalPlugIn.MayAdd: its ValidateAddComponent and the node description's predicate for the
+        /// TypeName), creates the node under it, names it and calls InitAfterUserCreate on it; lists every node that came with
+        /// it (its children, links elsewhere).
         /// </summary>
         private static void Add(MalConfiguration configuration, string parentPath, string typeName, string name)
         {
+            IMalNode parent = FindNode(configuration, parentPath);
+            if (!((MalNode)parent).PlugIn.MayAdd(parent, typeName))
+            {
+                Console.WriteLine("add " + parentPath + "/" + name + " (" + typeName + ") refused");
+                return;
+            }
             var before = Flat(configuration).ToList();
-            IMalNode node = FindNode(configuration, parentPath).AddComponent(typeName);
+            IMalNode node = parent.AddComponent(typeName);
             node.Name = name;
             MalPlugIn.CallHook(node, "InitAfterUserCreate");
             Flat(configuration).Where(x => !before.Contains(x)).ToList().ForEach(x => Console.WriteLine("added " + PathOf(x) + " (" + x.TypeName + ")"));
+        }
+
+        /// <summary>
+        /// The user changes the node's type: its ValidateChangeComponent may refuse; else the parent's ChangeComponent, then the
+        /// parent's OnChangeNotification with the new and the old node; prints the new node.
+        /// </summary>
+        private static void Change(MalConfiguration configuration, string path, string typeName)
+        {
+            IMalNode node = FindNode(configuration, path);
+            string error = (string)MalPlugIn.CallHook(node, "ValidateChangeComponent", typeName);
+            if (!string.IsNullOrEmpty(error))
+            {
+                Console.WriteLine("change " + path + " refused: " + error);
+                return;
+            }
+            IMalNode parent = node.ParentMalNode;
+            int index = parent.ChildMalNodeList.IndexOf(node);
+            parent.ChangeComponent(node, typeName);
+            MalPlugIn.CallHook(parent, "OnChangeNotification", parent.ChildMalNodeList[index], node);
+            Console.WriteLine("changed " + path + " (" + parent.ChildMalNodeList[index].TypeName + ")");
+        }
+
+        /// <summary>The user pastes the copied source onto the target (MalClipboard.Paste); prints where it landed and the status messages left.</summary>
+        private static void Paste(MalConfiguration configuration, string sourcePath, string targetPath)
+        {
+            IMalNode source = FindNode(configuration, sourcePath), target = FindNode(configuration, targetPath);
+            ShowStatus(configuration, () =>
+            {
+                IMalNode landing = MalClipboard.Paste(source, target);
+                Console.WriteLine(landing == null ? "paste " + sourcePath + " " + targetPath + " refused" : "pasted " + sourcePath + " to " + PathOf(landing));
+            });
         }
 
         /// <summary>Deletes the node unless it refuses; lists every node that went with it.</summary>

@@ -22,7 +22,9 @@ namespace EldeLio.Example
             "  candb <connector path> <file> [xml]   export a CAN connector's messages as CAN database (.dbc; xml: XML CANdb)\n" +
             "  func <node path> <FuncName>          press the node's function button (FuncName(IMalNode[]))\n" +
             "  command <node path> <Name> <text>    send CommandNotification_<Name> with the text as bytes\n" +
-            "  add <parent> <TypeName> <name>    create a node (nodes are named by path: Logger/Triggers/Start)\n" +
+            "  add <parent> <TypeName> <name>    create a node, unless its parent refuses (nodes are named by path: Logger/Triggers/Start)\n" +
+            "  change <node> <TypeName>          change a node's type, unless it refuses\n" +
+            "  paste <source> <target>           paste a copy of the source below the target (or where the target says)\n" +
             "  delete <node>                     delete a node, unless it refuses\n" +
             "  rename <node> <new name>          rename a node; its references follow\n" +
             "  set <node> <parameter> <value>    set a parameter, unless the plug-in refuses the value\n" +
@@ -90,6 +92,8 @@ namespace EldeLio.Example
                         break;
                     case "importer": Importer(); break;
                     case "add": Add(configuration, actions[++i], actions[++i], actions[++i]); break;
+                    case "change": Change(configuration, actions[++i], actions[++i]); break;
+                    case "paste": Paste(configuration, actions[++i], actions[++i]); break;
                     case "delete": Delete(configuration, actions[++i]); break;
                     case "rename": Rename(configuration, actions[++i], actions[++i]); break;
                     case "set": Set(configuration, actions[++i], actions[++i], actions[++i]); break;

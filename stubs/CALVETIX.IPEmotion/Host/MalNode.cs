@@ -161,14 +161,28 @@ namespace CALVETIX.IPEmotion.Host
             {
                 replacement.SetParameter(parameterName, old.GetParameter(parameterName));
             }
-            foreach (MalNode child in old.ChildMalNodeList.ToList())
-            {
-                replacement.Insert(child, replacement.ChildMalNodeList.Count);
-            }
+            // The new node takes the children, each where the host's add check lets it in; the old one leaves the tree with its
+            // parent and copies of them, for the parent's OnChangeNotification.
+            List<IMalNode> children = old.ChildMalNodeList.ToList();
             old.ChildMalNodeList.Clear();
-            RemoveComponent(old);
+            ChildMalNodeList.Remove(old);
+            children.ForEach(x => old.Insert(MalProject.Copy((MalNode)x), old.ChildMalNodeList.Count));
+            old.Subtree().Skip(1).ToList().ForEach(x => PlugIn.CreateExtension((MalNode)x));
             Insert(replacement, index);
             PlugIn.CreateExtension(replacement);
+            children.ForEach(x => replacement.InsertAllowed((MalNode)x));
+        }
+
+        /// <summary>Puts the node below this one if the host's add check lets it in, then its children likewise, one by one.</summary>
+        private void InsertAllowed(MalNode node)
+        {
+            List<IMalNode> children = node.ChildMalNodeList.ToList();
+            node.ChildMalNodeList.Clear();
+            if (PlugIn.MayAdd(this, node.TypeName))
+            {
+                Insert(node, ChildMalNodeList.Count);
+                children.ForEach(x => node.InsertAllowed((MalNode)x));
+            }
         }
 
         /// <summary>Puts the node at the index among the children (the host's tree building).</summary>

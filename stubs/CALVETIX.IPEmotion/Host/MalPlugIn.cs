@@ -36,6 +36,8 @@ namespace CALVETIX.IPEmotion.Host
     /// </summary>
     public class MalPlugIn
     {
+        /// <summary>Per TypeName the parent's predicate that the host asks before adding a node of it (&lt;add typeName=".." predicate=".."/&gt;).</summary>
+        private readonly Dictionary<string, string> addPredicates = new Dictionary<string, string>();
         private readonly Dictionary<string, MalNodeDescription> descriptions = new Dictionary<string, MalNodeDescription>();
         private readonly Dictionary<Type, List<KeyValuePair<string, object>>> classDefaults = new Dictionary<Type, List<KeyValuePair<string, object>>>();
         private readonly Dictionary<Type, Dictionary<string, Type>> classTypes = new Dictionary<Type, Dictionary<string, Type>>();
@@ -45,6 +47,10 @@ namespace CALVETIX.IPEmotion.Host
             Assembly = Assembly.LoadFrom(assemblyPath);
             string descriptionPath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(assemblyPath)), Assembly.GetName().Name + ".mal.xml");
             XElement root = XDocument.Load(descriptionPath).Root;
+            foreach (XElement element in root.Elements("add"))
+            {
+                addPredicates.Add((string)element.Attribute("typeName"), (string)element.Attribute("predicate"));
+            }
             foreach (XElement element in root.Elements("node"))
             {
                 var description = new MalNodeDescription
@@ -160,6 +166,16 @@ namespace CALVETIX.IPEmotion.Host
             MethodInfo setMalNode = type.GetMethod("SetMalNode", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
                 null, new[] { typeof(IMalNode) }, null) ?? throw new MissingMethodException(type.FullName, "SetMalNode");
             Invoke(setMalNode, extension, new object[] { node });
+        }
+
+        /// <summary>
+        /// The host's check before it adds a node of the TypeName below the parent: the parent's ValidateAddComponent and the
+        /// predicate the description names for the TypeName, where the parent has them; a false refuses.
+        /// </summary>
+        public bool MayAdd(IMalNode parent, string typeName)
+        {
+            return CallHook(parent, "ValidateAddComponent", typeName) as bool? != false
+                && (!addPredicates.TryGetValue(typeName, out string predicate) || CallHook(parent, predicate, typeName) as bool? != false);
         }
 
         /// <summary>

@@ -37,6 +37,12 @@ namespace CALVETIX.IPEmotion.Host
             return configuration;
         }
 
+        /// <summary>A copy of the node with its parameters and children, made as Load makes nodes; not in a tree, without extensions.</summary>
+        internal static MalNode Copy(MalNode node)
+        {
+            return ReadNode(WriteNode(node), node.PlugIn, new List<MalNode>());
+        }
+
         /// <summary>Writes the configuration's tree as a project file.</summary>
         public static void Save(MalConfiguration configuration, string path)
         {
