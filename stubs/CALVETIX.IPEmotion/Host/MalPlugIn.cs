@@ -106,33 +106,25 @@ namespace CALVETIX.IPEmotion.Host
         public IEnumerable<string> Hooks(string typeName, string kind, string name)
         {
             MalNodeDescription description = Describe(typeName);
-            var hooks = new List<Tuple<string, string, string>>(description.Hooks);
-            for (Type type = description.Extension; type != null; type = type.BaseType)
-            {
-                if (classHooks.TryGetValue(type, out List<Tuple<string, string, string>> found))
-                {
-                    hooks.AddRange(found);
-                }
-            }
-            return hooks.Where(x => x.Item1 == kind && x.Item2 == name).Select(x => x.Item3);
+            return description.Hooks.Concat(Classes(description).Where(classHooks.ContainsKey).SelectMany(x => classHooks[x]))
+                .Where(x => x.Item1 == kind && x.Item2 == name).Select(x => x.Item3);
         }
 
         /// <summary>The type the description gives a parameter of the TypeName without a value (its own entry, else a class's); null for none.</summary>
         public Type ParameterType(string typeName, string name)
         {
             MalNodeDescription description = Describe(typeName);
-            if (description.ParameterTypes.TryGetValue(name, out Type found))
-            {
-                return found;
-            }
+            return new[] { description.ParameterTypes }.Concat(Classes(description).Where(classTypes.ContainsKey).Select(x => classTypes[x]))
+                .Where(x => x.ContainsKey(name)).Select(x => x[name]).FirstOrDefault();
+        }
+
+        /// <summary>The TypeName's extension class and its base classes, the extension's own first.</summary>
+        private static IEnumerable<Type> Classes(MalNodeDescription description)
+        {
             for (Type type = description.Extension; type != null; type = type.BaseType)
             {
-                if (classTypes.TryGetValue(type, out Dictionary<string, Type> types) && types.TryGetValue(name, out found))
-                {
-                    return found;
-                }
+                yield return type;
             }
-            return null;
         }
 
         /// <summary>The description of the TypeName (the default one when the file has no entry).</summary>
@@ -169,12 +161,7 @@ namespace CALVETIX.IPEmotion.Host
             node.TypeName = typeName;
             node.TypeId = description.TypeId;
             node.Name = name;
-            var classes = new List<Type>();
-            for (Type type = description.Extension; type != null; type = type.BaseType)
-            {
-                classes.Insert(0, type);
-            }
-            foreach (KeyValuePair<string, object> parameter in classes.Where(classDefaults.ContainsKey).SelectMany(x => classDefaults[x]).Concat(description.Parameters))
+            foreach (KeyValuePair<string, object> parameter in Classes(description).Reverse().Where(classDefaults.ContainsKey).SelectMany(x => classDefaults[x]).Concat(description.Parameters))
             {
                 node.SetParameter(parameter.Key, parameter.Value);
             }
