@@ -8,7 +8,7 @@ using NUnit.Framework;
 
 namespace EldeLio.Tests.CanDb
 {
-    public class CanDbExportTests
+    public class CanDbExportTests : DirectoryTests
     {
         private const string Project = @"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
@@ -60,31 +60,23 @@ namespace EldeLio.Tests.CanDb
         [Test]
         public void ConnectorExportsItsMessagesAsDbcAndReportsAdaptedNames()
         {
-            string directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            try
-            {
-                string path = Path.Combine(directory, "project.xml");
-                File.WriteAllText(path, Project);
-                var configuration = Program.Load(path);
-                IMalNode connector = configuration.ChildMalNodeList.Single().ChildMalNodeList.Single();
-                string dbc = Path.Combine(directory, "CAN1.dbc");
+            string path = PathTo("project.xml");
+            File.WriteAllText(path, Project);
+            var configuration = Program.Load(path);
+            IMalNode connector = configuration.ChildMalNodeList.Single().ChildMalNodeList.Single();
+            string dbc = PathTo("CAN1.dbc");
 
-                var text = (string)MalPlugIn.CallHook(connector, "ExportToCanDb", dbc);
+            var text = (string)MalPlugIn.CallHook(connector, "ExportToCanDb", dbc);
 
-                Assert.That(text, Is.EqualTo("Name \"Oil temp\" adapted to CANdb conform name \"Oil_temp\"."));
-                string content = File.ReadAllText(dbc, Encoding.GetEncoding(1252));
-                StringAssert.Contains("BO_ 256 Engine: 16 CAN1\r\n" +
-                    " SG_ Oil_temp : 16|8@1+ (1,-40) [-40|215] \"degC\" M_LOG\r\n" +
-                    " SG_ Torque : 71|32@0- (0.1,0) [0|0] \"\" M_LOG\r\n" +
-                    "BO_ 2147488000 Gearbox: 8 CAN1\r\n" +
-                    " SG_ Gear : 0|4@1+ (1,0) [0|0] \"\" M_LOG\r\n", content);
-                StringAssert.Contains("BA_ \"VFrameFormat\" BO_ 256 14;\r\nBA_ \"VFrameFormat\" BO_ 2147488000 1;\r\n", content);
-                StringAssert.Contains("VAL_ 2147488000 Gear 1 \"First\" 0 \"Neutral\";", content);
-            }
-            finally
-            {
-                Directory.Delete(directory, true);
-            }
+            Assert.That(text, Is.EqualTo("Name \"Oil temp\" adapted to CANdb conform name \"Oil_temp\"."));
+            string content = File.ReadAllText(dbc, Encoding.GetEncoding(1252));
+            StringAssert.Contains("BO_ 256 Engine: 16 CAN1\r\n" +
+                " SG_ Oil_temp : 16|8@1+ (1,-40) [-40|215] \"degC\" M_LOG\r\n" +
+                " SG_ Torque : 71|32@0- (0.1,0) [0|0] \"\" M_LOG\r\n" +
+                "BO_ 2147488000 Gearbox: 8 CAN1\r\n" +
+                " SG_ Gear : 0|4@1+ (1,0) [0|0] \"\" M_LOG\r\n", content);
+            StringAssert.Contains("BA_ \"VFrameFormat\" BO_ 256 14;\r\nBA_ \"VFrameFormat\" BO_ 2147488000 1;\r\n", content);
+            StringAssert.Contains("VAL_ 2147488000 Gear 1 \"First\" 0 \"Neutral\";", content);
         }
     }
 }

@@ -4,11 +4,11 @@ using NUnit.Framework;
 
 namespace EldeLio.Tests.Configuration
 {
-    public class ExampleHostTests
+    public class ExampleHostTests : DirectoryTests
     {
-        private static string WriteProject(string directory, double chargeThreshold, double timeThreshold, byte language)
+        private string WriteProject(double chargeThreshold, double timeThreshold, byte language)
         {
-            string path = Path.Combine(directory, "project.xml");
+            string path = PathTo("project.xml");
             File.WriteAllText(path, $@"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
     <node typeName=""SystemLoggerArcos15"" name=""Logger 1"">
@@ -34,23 +34,15 @@ namespace EldeLio.Tests.Configuration
         [Test]
         public void ExportWritesTheProjectsSettings()
         {
-            string directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            try
-            {
-                var configuration = Program.Load(WriteProject(directory, 80, 12.4, 1));
-                string cfg = Path.Combine(directory, "datalog.cfg");
+            var configuration = Program.Load(WriteProject(80, 12.4, 1));
+            string cfg = PathTo("datalog.cfg");
 
-                Assert.That(Program.Run(configuration, new[] { "export", cfg }), Is.EqualTo(0));
+            Assert.That(Program.Run(configuration, new[] { "export", cfg }), Is.EqualTo(0));
 
-                string text = File.ReadAllText(cfg, System.Text.Encoding.GetEncoding("ISO-8859-1"));
-                StringAssert.StartsWith("<settings>\r\n  systemname='Logger 1'\r\n", text);
-                StringAssert.Contains("  <ups>\r\n    charge_threshold=80\r\n    time_threshold=12\r\n    shutdown_condition_disable_time=-1\r\n  </ups>\r\n", text);
-                StringAssert.Contains("  defaultlanguage=fr\r\n", text);
-            }
-            finally
-            {
-                Directory.Delete(directory, true);
-            }
+            string text = File.ReadAllText(cfg, System.Text.Encoding.GetEncoding("ISO-8859-1"));
+            StringAssert.StartsWith("<settings>\r\n  systemname='Logger 1'\r\n", text);
+            StringAssert.Contains("  <ups>\r\n    charge_threshold=80\r\n    time_threshold=12\r\n    shutdown_condition_disable_time=-1\r\n  </ups>\r\n", text);
+            StringAssert.Contains("  defaultlanguage=fr\r\n", text);
         }
     }
 }

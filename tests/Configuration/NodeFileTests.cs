@@ -11,7 +11,7 @@ using NUnit.Framework;
 namespace EldeLio.Tests.Configuration
 {
     /// <summary>The host's file import and export on a script node, through the example's file action.</summary>
-    public class NodeFileTests
+    public class NodeFileTests : DirectoryTests
     {
         private const string Project = @"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
@@ -26,24 +26,10 @@ namespace EldeLio.Tests.Configuration
   </node>
 </project>";
 
-        private string _directory;
-
-        [SetUp]
-        public void CreateDirectory()
-        {
-            _directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-        }
-
-        [TearDown]
-        public void DeleteDirectory()
-        {
-            Directory.Delete(_directory, true);
-        }
-
         private MalConfiguration Load()
         {
-            File.WriteAllText(Path.Combine(_directory, "project.xml"), Project);
-            return Program.Load(Path.Combine(_directory, "project.xml"));
+            File.WriteAllText(PathTo("project.xml"), Project);
+            return Program.Load(PathTo("project.xml"));
         }
 
         private static MalScript Script(MalConfiguration configuration, string name)
@@ -55,12 +41,12 @@ namespace EldeLio.Tests.Configuration
         public void ScriptFileIsImportedAndExportedAsLatin1()
         {
             var configuration = Load();
-            string file = Path.Combine(_directory, "script.txt"), exported = Path.Combine(_directory, "exported.txt");
+            string file = PathTo("script.txt"), exported = PathTo("exported.txt");
             byte[] bytes = Encoding.GetEncoding("ISO-8859-1").GetBytes("// Grüße\nSIGNAL 'Half' (100, 'Speed' / 2);\n");
             File.WriteAllBytes(file, bytes);
 
             Assert.That(Program.Run(configuration, new[] { "file", "Logger/Scripts/Copy", "ImportDatalogScript", file,
-                "file", "Logger/Scripts/Copy", "ImportDatalogScript", Path.Combine(_directory, "missing.txt"),
+                "file", "Logger/Scripts/Copy", "ImportDatalogScript", PathTo("missing.txt"),
                 "file", "Logger/Scripts/Copy", "ExportDatalogScript", exported }), Is.EqualTo(0));
 
             Assert.That(Script(configuration, "Copy").ScriptText, Does.StartWith("// Grüße\n"));
@@ -73,7 +59,7 @@ namespace EldeLio.Tests.Configuration
         {
             Assert.That(Environment.GetEnvironmentVariable("DISPLAY"), Is.Not.Null.And.Not.Empty, "run the tests under xvfb-run -a");
             var configuration = Load();
-            string xml = Path.Combine(_directory, "limit.xml");
+            string xml = PathTo("limit.xml");
             var user = new System.Windows.Forms.Timer { Interval = 100 };
             user.Tick += (sender, e) =>
             {
@@ -89,7 +75,7 @@ namespace EldeLio.Tests.Configuration
             Console.SetOut(output);
             int result = Program.Run(configuration, new[] { "file", "Logger/Scripts/Limit", "ExportFederScriptExchangeXml", xml,
                 "rename", "Logger/Scripts/Limit", "Old", "file", "Logger/Scripts/Copy", "ImportFederScriptExchangeXml", xml,
-                "file", "Logger/Scripts/Old", "ImportFederScriptExchangeXml", Path.Combine(_directory, "project.xml") });
+                "file", "Logger/Scripts/Old", "ImportFederScriptExchangeXml", PathTo("project.xml") });
             user.Dispose();
             Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
 

@@ -7,7 +7,7 @@ using NUnit.Framework;
 
 namespace EldeLio.Tests.Converters
 {
-    public class NotificationPatchTests
+    public class NotificationPatchTests : DirectoryTests
     {
         private static IMalNode Find(IMalNode node, string name)
         {
@@ -18,10 +18,8 @@ namespace EldeLio.Tests.Converters
         [Test]
         public void LoadOfAnOldProjectPatchesNotificationTexts()
         {
-            string path = Path.GetTempFileName();
-            try
-            {
-                File.WriteAllText(path, @"<project version=""16.10.0"">
+            string path = PathTo("project.xml");
+            File.WriteAllText(path, @"<project version=""16.10.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
     <node typeName=""SystemLoggerArcos15"" name=""Logger 1"">
       <node typeName=""LogfileMessages"" name=""Logfile messages"">
@@ -31,16 +29,11 @@ namespace EldeLio.Tests.Converters
     </node>
   </node>
 </project>");
-                var messages = Find(Program.Load(path), "Logfile messages").ChildMalNodeList;
+            var messages = Find(Program.Load(path), "Logfile messages").ChildMalNodeList;
 
-                Assert.That(messages[0].ReadParameterValue("text", null), Is.EqualTo(@"TEXT(""Speed is "") + SIGNAL_VALUE(""Speed"") + TEXT("" km/h"")"));
-                Assert.That(messages[1].ReadParameterValue("text", null), Is.EqualTo(@"SIGNAL_VALUE(""Speed"")SIGNAL_VALUE(""Speed"")"));
-                Assert.That(((MalNode)messages[1]).StatusMessages.Single().Text, Does.StartWith("The notification text could not be converted"));
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            Assert.That(messages[0].ReadParameterValue("text", null), Is.EqualTo(@"TEXT(""Speed is "") + SIGNAL_VALUE(""Speed"") + TEXT("" km/h"")"));
+            Assert.That(messages[1].ReadParameterValue("text", null), Is.EqualTo(@"SIGNAL_VALUE(""Speed"")SIGNAL_VALUE(""Speed"")"));
+            Assert.That(((MalNode)messages[1]).StatusMessages.Single().Text, Does.StartWith("The notification text could not be converted"));
         }
     }
 }

@@ -5,7 +5,7 @@ using NUnit.Framework;
 
 namespace EldeLio.Tests.Dialogs
 {
-    public class MailConnectionSelectionTests
+    public class MailConnectionSelectionTests : DirectoryTests
     {
         private const string Project = @"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
@@ -24,7 +24,7 @@ namespace EldeLio.Tests.Dialogs
         [Test, Apartment(ApartmentState.STA)]
         public void ChosenConnectorBecomesTheMailConnection()
         {
-            string[] offered = PoolSelectionUser.Show(Project, "LAN 2", "Logger/Mails", "ShowMailConnectionSelection", out MalConfiguration configuration, out string cfg);
+            string[] offered = PoolSelectionUser.Show(TestDirectory, Project, "LAN 2", "Logger/Mails", "ShowMailConnectionSelection", out MalConfiguration configuration, out string cfg);
 
             Assert.That(offered, Is.EqualTo(new[] { "Modem", "LAN 2" }));
             Assert.That(configuration.ChildMalNodeList[0].ChildMalNodeList.Single(x => x.Name == "Mails").GetParameter("connectorName"), Is.EqualTo("LAN 2"));

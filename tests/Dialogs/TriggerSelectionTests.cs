@@ -12,7 +12,7 @@ using NUnit.Framework;
 
 namespace EldeLio.Tests.Dialogs
 {
-    public class TriggerSelectionTests
+    public class TriggerSelectionTests : DirectoryTests
     {
         private const string Project = @"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
@@ -53,7 +53,7 @@ namespace EldeLio.Tests.Dialogs
         [Test, Apartment(ApartmentState.STA)]
         public void ChosenTriggerBecomesTheDatasetsStartTrigger()
         {
-            string[] offered = PoolSelectionUser.Show(Project, "Engine running", "Logger/Datasets/Dataset 1", "ShowStartTriggerSelection",
+            string[] offered = PoolSelectionUser.Show(TestDirectory, Project, "Engine running", "Logger/Datasets/Dataset 1", "ShowStartTriggerSelection",
                 out MalConfiguration configuration, out string cfg);
 
             Assert.That(offered, Is.EqualTo(new[] { "Ignition on", "Engine running" }));
@@ -72,46 +72,38 @@ namespace EldeLio.Tests.Dialogs
     internal static class PoolSelectionUser
     {
         /// <summary>
-        /// Loads the project and presses the node's Show… button, then exports; the user chooses the entry meanwhile.
-        /// Returns the entries the dialog offered, the configuration and the export's text.
+        /// Writes the project to the directory, loads it and presses the node's Show… button, then exports; the user chooses the
+        /// entry meanwhile. Returns the entries the dialog offered, the configuration and the export's text.
         /// </summary>
-        public static string[] Show(string project, string entry, string path, string showName, out MalConfiguration configuration, out string cfg)
+        public static string[] Show(string directory, string project, string entry, string path, string showName, out MalConfiguration configuration, out string cfg)
         {
             Assert.That(Environment.GetEnvironmentVariable("DISPLAY"), Is.Not.Null.And.Not.Empty,
                 "Windows Forms needs a display: run the tests under xvfb-run -a (as .ci/run does)");
-            string directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            try
+            File.WriteAllText(Path.Combine(directory, "project.xml"), project);
+            var loaded = configuration = Program.Load(Path.Combine(directory, "project.xml"));
+            string file = Path.Combine(directory, "datalog.cfg");
+            string[] offered = null;
+            var user = new System.Windows.Forms.Timer { Interval = 100 };
+            user.Tick += (sender, e) =>
             {
-                File.WriteAllText(Path.Combine(directory, "project.xml"), project);
-                var loaded = configuration = Program.Load(Path.Combine(directory, "project.xml"));
-                string file = Path.Combine(directory, "datalog.cfg");
-                string[] offered = null;
-                var user = new System.Windows.Forms.Timer { Interval = 100 };
-                user.Tick += (sender, e) =>
+                var dialog = Application.OpenForms.OfType<IPESelectPoolObject>().FirstOrDefault(x => x.Visible);
+                if (dialog == null)
                 {
-                    var dialog = Application.OpenForms.OfType<IPESelectPoolObject>().FirstOrDefault(x => x.Visible);
-                    if (dialog == null)
-                    {
-                        return;
-                    }
-                    user.Stop();
-                    var list = dialog.Controls.OfType<ListView>().Single();
-                    offered = list.Items.Cast<ListViewItem>().Select(x => x.Text).ToArray();
-                    list.Items.Cast<ListViewItem>().Single(x => x.Text == entry).Selected = true;
-                    dialog.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
-                };
-                user.Start();
-                int result = Program.Run(loaded, new[] { "show", path, showName, "export", file });
-                user.Dispose();
+                    return;
+                }
+                user.Stop();
+                var list = dialog.Controls.OfType<ListView>().Single();
+                offered = list.Items.Cast<ListViewItem>().Select(x => x.Text).ToArray();
+                list.Items.Cast<ListViewItem>().Single(x => x.Text == entry).Selected = true;
+                dialog.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
+            };
+            user.Start();
+            int result = Program.Run(loaded, new[] { "show", path, showName, "export", file });
+            user.Dispose();
 
-                Assert.That(result, Is.EqualTo(0));
-                cfg = File.ReadAllText(file);
-                return offered;
-            }
-            finally
-            {
-                Directory.Delete(directory, true);
-            }
+            Assert.That(result, Is.EqualTo(0));
+            cfg = File.ReadAllText(file);
+            return offered;
         }
     }
 }

@@ -9,7 +9,7 @@ using NUnit.Framework;
 namespace EldeLio.Tests.Editing
 {
     /// <summary>The plug-in's rules for adding, changing the type of and pasting nodes, asked by the example host.</summary>
-    public class AddChangePasteTests
+    public class AddChangePasteTests : DirectoryTests
     {
         private const string Project = @"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
@@ -44,21 +44,13 @@ namespace EldeLio.Tests.Editing
   </node>
 </project>";
 
-        private string _directory;
         private MalConfiguration _configuration;
 
         [SetUp]
         public void LoadProject()
         {
-            _directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            File.WriteAllText(Path.Combine(_directory, "project.xml"), Project);
-            _configuration = Program.Load(Path.Combine(_directory, "project.xml"));
-        }
-
-        [TearDown]
-        public void DeleteDirectory()
-        {
-            Directory.Delete(_directory, true);
+            File.WriteAllText(PathTo("project.xml"), Project);
+            _configuration = Program.Load(PathTo("project.xml"));
         }
 
         /// <summary>Runs the actions and the export after them; returns what they print.</summary>
@@ -69,7 +61,7 @@ namespace EldeLio.Tests.Editing
             Console.SetOut(output);
             try
             {
-                Assert.That(Program.Run(_configuration, actions.Concat(new[] { "export", Path.Combine(_directory, "datalog.cfg") }).ToArray()), Is.EqualTo(0));
+                Assert.That(Program.Run(_configuration, actions.Concat(new[] { "export", PathTo("datalog.cfg") }).ToArray()), Is.EqualTo(0));
             }
             finally
             {
@@ -105,7 +97,7 @@ namespace EldeLio.Tests.Editing
             Assert.That(Node("Truck/Datasets/Drive/MDF/Timelog").ChildMalNodeList.Select(x => x.Name), Is.EqualTo(new[] { "Fast" }));
             StringAssert.Contains("<timelog>\r\n        name='Timelog'\r\n        datafile='MDF'\r\n        samplerate=0.01\r\n"
                 + "        <signal>\r\n          name='Speed'\r\n        </signal>\r\n        <signal>\r\n          name='Load'\r\n        </signal>\r\n      </timelog>",
-                File.ReadAllText(Path.Combine(_directory, "datalog.cfg")));
+                File.ReadAllText(PathTo("datalog.cfg")));
         }
 
         /// <summary>A signal group goes below the timelog it is pasted on; a bus trace channel lands on the channel of its name.</summary>
@@ -116,7 +108,7 @@ namespace EldeLio.Tests.Editing
                 "paste", "Truck/Datasets/Park/MDF/Trace/CAN 1", "Truck/Datasets/Park/MDF/Spare");
 
             Assert.That(Node("Truck/Datasets/Park/MDF/Spare").ChildMalNodeList.Count(x => x.Name == "CAN 1"), Is.EqualTo(1));
-            string cfg = File.ReadAllText(Path.Combine(_directory, "datalog.cfg"));
+            string cfg = File.ReadAllText(PathTo("datalog.cfg"));
             StringAssert.Contains("<group>\r\n          name='Slow'\r\n          sampletype=periodic\r\n          samplerate=0.01\r\n"
                 + "          <signal>\r\n            name='Load'\r\n          </signal>\r\n        </group>\r\n      </timelog>\r\n      <trace>\r\n        name='Trace'", cfg);
             StringAssert.Contains("name='Spare'\r\n        datafile='MDF'\r\n        traceinternalevents=0\r\n        <bus>\r\n          bustype=can\r\n          chnum=1\r\n", cfg);

@@ -10,7 +10,7 @@ using NUnit.Framework;
 namespace EldeLio.Tests.Editing
 {
     /// <summary>The user's edits through the example host on its sample project (example/sample/editing.xml).</summary>
-    public class EditingTests
+    public class EditingTests : DirectoryTests
     {
         private static string Sample(string fileName, [CallerFilePath] string thisFile = "")
         {
@@ -59,31 +59,23 @@ namespace EldeLio.Tests.Editing
         [Test]
         public void AddedNodesOfEachFamilyAreExportedAndOpenAgain()
         {
-            string directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            try
-            {
-                string cfg = Path.Combine(directory, "datalog.cfg"), saved = Path.Combine(directory, "project.xml"), again = Path.Combine(directory, "again.cfg");
-                Run(Program.Load(Sample("editing.xml")), "add", "Logger", "ConnectorCanFd", "CAN FD",
-                    "add", "Logger/CAN FD 02/InternalBusStatistic 1", "BusStatisticSignalLoad", "Load", "add", "Logger", "ConnectorEthFront", "LAN",
-                    "add", "Logger/Triggers", "TriggerLevel", "Level", "add", "Logger/Triggers/Level", "TriggerLevelLevel", "Level 1",
-                    "add", "Logger", "Displays", "Displays", "add", "Logger/Displays", "Display openABK", "Cockpit",
-                    "add", "Logger/Datasets", "DatasetRingbuffer", "Ring", "add", "Logger/Datasets/Ring", "DatasetRingbuffer FileFormat MDF4.1", "MDF",
-                    "export", cfg, "save", saved);
-                Run(Program.Load(saved), "export", again);
+            string cfg = PathTo("datalog.cfg"), saved = PathTo("project.xml"), again = PathTo("again.cfg");
+            Run(Program.Load(Sample("editing.xml")), "add", "Logger", "ConnectorCanFd", "CAN FD",
+                "add", "Logger/CAN FD 02/InternalBusStatistic 1", "BusStatisticSignalLoad", "Load", "add", "Logger", "ConnectorEthFront", "LAN",
+                "add", "Logger/Triggers", "TriggerLevel", "Level", "add", "Logger/Triggers/Level", "TriggerLevelLevel", "Level 1",
+                "add", "Logger", "Displays", "Displays", "add", "Logger/Displays", "Display openABK", "Cockpit",
+                "add", "Logger/Datasets", "DatasetRingbuffer", "Ring", "add", "Logger/Datasets/Ring", "DatasetRingbuffer FileFormat MDF4.1", "MDF",
+                "export", cfg, "save", saved);
+            Run(Program.Load(saved), "export", again);
 
-                string text = File.ReadAllText(cfg);
-                foreach (string section in new[] { "alias='CAN FD 02'\r\n      canfd=1", "alias='LAN'\r\n      ip=0.0.0.0/0\r\n      dhcpc=0",
-                    "type=busstatistic\r\n    subtype=load", "<level>\r\n      num=1", "<abk>\r\n      name='Cockpit'",
-                    "name='Ring'", "endless=1\r\n    </settings>\r\n    <datafiles>\r\n      <mdf41>\r\n        name='MDF'" })
-                {
-                    StringAssert.Contains(section, text);
-                }
-                Assert.That(File.ReadAllText(again), Is.EqualTo(text));
-            }
-            finally
+            string text = File.ReadAllText(cfg);
+            foreach (string section in new[] { "alias='CAN FD 02'\r\n      canfd=1", "alias='LAN'\r\n      ip=0.0.0.0/0\r\n      dhcpc=0",
+                "type=busstatistic\r\n    subtype=load", "<level>\r\n      num=1", "<abk>\r\n      name='Cockpit'",
+                "name='Ring'", "endless=1\r\n    </settings>\r\n    <datafiles>\r\n      <mdf41>\r\n        name='MDF'" })
             {
-                Directory.Delete(directory, true);
+                StringAssert.Contains(section, text);
             }
+            Assert.That(File.ReadAllText(again), Is.EqualTo(text));
         }
 
         [Test]
@@ -102,23 +94,16 @@ namespace EldeLio.Tests.Editing
         public void RenamedSignalAndTriggerAreRenamedInEveryReferenceOfTheExport()
         {
             var configuration = Program.Load(Sample("editing.xml"));
-            string cfg = Path.GetTempFileName();
-            try
-            {
-                Run(configuration, "rename", "Logger/Formulas/Speed", "Velocity", "rename", "Logger/Triggers/Start", "Go", "export", cfg);
+            string cfg = PathTo("datalog.cfg");
+            Run(configuration, "rename", "Logger/Formulas/Speed", "Velocity", "rename", "Logger/Triggers/Start", "Go", "export", cfg);
 
-                string text = File.ReadAllText(cfg);
-                StringAssert.Contains("term='Velocity' * 2\r\n", text);
-                StringAssert.Contains("term='Velocity' > 10\r\n", text);
-                StringAssert.Contains("name=\"Speed\"\r\n        text=\"Speed is \" + 'Velocity'.value\r\n", text);
-                StringAssert.Contains("start='Go'\r\n", text);
-                StringAssert.DoesNotContain("'Speed'", text);
-                StringAssert.DoesNotContain("'Start'", text);
-            }
-            finally
-            {
-                File.Delete(cfg);
-            }
+            string text = File.ReadAllText(cfg);
+            StringAssert.Contains("term='Velocity' * 2\r\n", text);
+            StringAssert.Contains("term='Velocity' > 10\r\n", text);
+            StringAssert.Contains("name=\"Speed\"\r\n        text=\"Speed is \" + 'Velocity'.value\r\n", text);
+            StringAssert.Contains("start='Go'\r\n", text);
+            StringAssert.DoesNotContain("'Speed'", text);
+            StringAssert.DoesNotContain("'Start'", text);
         }
 
         [Test]
@@ -173,40 +158,26 @@ namespace EldeLio.Tests.Editing
         [Test]
         public void DisplayWarningMessageExportsItsParameterChildren()
         {
-            string cfg = Path.GetTempFileName();
-            try
-            {
-                const string message = "Logger/Displays/Display/Messages/Overheat";
-                Run(Program.Load(Sample("editing.xml")), "add", "Logger", "Displays", "Displays", "add", "Logger/Displays", "Display LANTAVIO", "Display",
-                    "add", "Logger/Displays/Display", "DisplayMessages", "Messages", "add", "Logger/Displays/Display/Messages", "DisplayMessageWarning", "Overheat",
-                    "add", message, "DisplayMessageWarningParameter", "Temp", "set", message + "/Temp", "value", "95",
-                    "set", message, "NotificationTrigger", "Start", "export", cfg);
+            string cfg = PathTo("datalog.cfg");
+            const string message = "Logger/Displays/Display/Messages/Overheat";
+            Run(Program.Load(Sample("editing.xml")), "add", "Logger", "Displays", "Displays", "add", "Logger/Displays", "Display LANTAVIO", "Display",
+                "add", "Logger/Displays/Display", "DisplayMessages", "Messages", "add", "Logger/Displays/Display/Messages", "DisplayMessageWarning", "Overheat",
+                "add", message, "DisplayMessageWarningParameter", "Temp", "set", message + "/Temp", "value", "95",
+                "set", message, "NotificationTrigger", "Start", "export", cfg);
 
-                StringAssert.Contains("      <hid_limitwarning>\r\n        priority=1\r\n        <parameter>\r\n          name='Temp'\r\n          value='95'\r\n" +
-                    "        </parameter>\r\n      </hid_limitwarning>\r\n    </actions>\r\n", File.ReadAllText(cfg));
-            }
-            finally
-            {
-                File.Delete(cfg);
-            }
+            StringAssert.Contains("      <hid_limitwarning>\r\n        priority=1\r\n        <parameter>\r\n          name='Temp'\r\n          value='95'\r\n" +
+                "        </parameter>\r\n      </hid_limitwarning>\r\n    </actions>\r\n", File.ReadAllText(cfg));
         }
 
         [Test]
         public void SwitchedOffFormulaIsNotExportedAndKeepsItsComment()
         {
             var configuration = Program.Load(Sample("editing.xml"));
-            string cfg = Path.GetTempFileName();
-            try
-            {
-                Run(configuration, "set", "Logger/Formulas/Double speed", "Active", "false", "set", "Logger/Formulas/Double speed", "Comment", "spare", "export", cfg);
+            string cfg = PathTo("datalog.cfg");
+            Run(configuration, "set", "Logger/Formulas/Double speed", "Active", "false", "set", "Logger/Formulas/Double speed", "Comment", "spare", "export", cfg);
 
-                Assert.That(Node(configuration, "Logger/Formulas/Double speed").Comment, Is.EqualTo("spare"));
-                StringAssert.DoesNotContain("'Double speed'", File.ReadAllText(cfg));
-            }
-            finally
-            {
-                File.Delete(cfg);
-            }
+            Assert.That(Node(configuration, "Logger/Formulas/Double speed").Comment, Is.EqualTo("spare"));
+            StringAssert.DoesNotContain("'Double speed'", File.ReadAllText(cfg));
         }
 
         [Test]

@@ -7,7 +7,7 @@ using NUnit.Framework;
 namespace EldeLio.Tests.Editing
 {
     /// <summary>Nodes that work with others: links to connectors and diagnostic jobs, flags the user switches on them.</summary>
-    public class NodeCombinationTests
+    public class NodeCombinationTests : DirectoryTests
     {
         private const string Project = @"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
@@ -39,24 +39,10 @@ namespace EldeLio.Tests.Editing
   </node>
 </project>";
 
-        private string _directory;
-
         [SetUp]
-        public void CreateDirectory()
+        public void WriteProject()
         {
-            _directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            File.WriteAllText(Path.Combine(_directory, "project.xml"), Project);
-        }
-
-        [TearDown]
-        public void DeleteDirectory()
-        {
-            Directory.Delete(_directory, true);
-        }
-
-        private string PathTo(string name)
-        {
-            return Path.Combine(_directory, name);
+            File.WriteAllText(PathTo("project.xml"), Project);
         }
 
         [Test]

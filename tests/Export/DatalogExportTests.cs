@@ -13,7 +13,7 @@ namespace EldeLio.Tests.Export
     /// The sections of datalog.cfg, each family exported by Logger.DoMainConfigExport from a small project that the example
     /// host loads; the sub-configuration and the container through the example's actions.
     /// </summary>
-    public class DatalogExportTests
+    public class DatalogExportTests : DirectoryTests
     {
         private const string Can01 = @"
       <node typeName=""ConnectorCan"" name=""CAN 01"">
@@ -73,23 +73,9 @@ namespace EldeLio.Tests.Export
         </node>
       </node>";
 
-        private string _directory;
-
-        [SetUp]
-        public void CreateDirectory()
-        {
-            _directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-        }
-
-        [TearDown]
-        public void DeleteDirectory()
-        {
-            Directory.Delete(_directory, true);
-        }
-
         private IMalNode Load(string systemContent)
         {
-            string path = Path.Combine(_directory, "project.xml");
+            string path = PathTo("project.xml");
             File.WriteAllText(path, @"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
     <node typeName=""SystemLoggerArcos15"" name=""Logger"">" + systemContent + @"
@@ -260,9 +246,9 @@ namespace EldeLio.Tests.Export
         public void SubConfigurationTakesTheChosenNodesAndRefersToTheMainByAlias()
         {
             Load(Can01 + Dataset);
-            var configuration = Program.Load(Path.Combine(_directory, "project.xml"));
-            string include = Path.Combine(_directory, "trace.cfginclude");
-            string main = Path.Combine(_directory, "datalog.cfg");
+            var configuration = Program.Load(PathTo("project.xml"));
+            string include = PathTo("trace.cfginclude");
+            string main = PathTo("datalog.cfg");
 
             Assert.That(Program.Run(configuration, new[] { "subconfig", include, "Logger/Datasets/Dataset 1/MDF/Trace 1", "export", main }), Is.EqualTo(0));
 
@@ -279,8 +265,8 @@ namespace EldeLio.Tests.Export
         public void SubConfigurationContainerPacksTheIncludeWithTheToolConfiguration()
         {
             Load(Can01 + Dataset);
-            string project = Path.Combine(_directory, "project.xml"), include = Path.Combine(_directory, "trace.cfginclude");
-            string container = Path.Combine(_directory, "trace.ccmi"), main = Path.Combine(_directory, "datalog.cfg");
+            string project = PathTo("project.xml"), include = PathTo("trace.cfginclude");
+            string container = PathTo("trace.ccmi"), main = PathTo("datalog.cfg");
 
             Assert.That(Program.Run(Program.Load(project), new[] { "subconfig", include, "Logger/Datasets/Dataset 1/MDF/Trace 1" }), Is.EqualTo(0));
             Assert.That(Program.Run(Program.Load(project), new[] { "subconfig", container, "Logger/Datasets/Dataset 1/MDF/Trace 1", "export", main }), Is.EqualTo(0));
@@ -297,9 +283,9 @@ namespace EldeLio.Tests.Export
         [Test]
         public void ContainerUnpacksToTheFilesItsStructureLists()
         {
-            string database = Path.Combine(_directory, "vehicle.dbc");
+            string database = PathTo("vehicle.dbc");
             File.WriteAllText(database, "VERSION \"\"\r\n");
-            string certificate = Path.Combine(_directory, "ecu.pem");
+            string certificate = PathTo("ecu.pem");
             File.WriteAllText(certificate, "certificate");
             var system = Load(Can01.Replace(@"<node typeName=""CanEcuConfiguration"" name=""Database"">", $@"<node typeName=""ExternalFiles"" name=""Files"">
           <node typeName=""ExternalFileCANdb"" name=""vehicle.dbc""><parameter name=""fileLocation"" type=""string"">{database}</parameter></node>
@@ -312,7 +298,7 @@ namespace EldeLio.Tests.Export
           <parameter name=""encryptionMode"" type=""int"">0</parameter>
         </node>
       </node>");
-            string container = Path.Combine(_directory, "datalog.ccmc");
+            string container = PathTo("datalog.ccmc");
             string current = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Path.GetTempPath();
             try

@@ -9,25 +9,11 @@ using NUnit.Framework;
 
 namespace EldeLio.Tests.Native
 {
-    public class FormulaValidationTests
+    public class FormulaValidationTests : DirectoryTests
     {
-        private string _directory;
-
-        [SetUp]
-        public void CreateDirectory()
-        {
-            _directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-        }
-
-        [TearDown]
-        public void DeleteDirectory()
-        {
-            Directory.Delete(_directory, true);
-        }
-
         private IMalNode LoadFormulas(params string[] terms)
         {
-            string path = Path.Combine(_directory, "project.xml");
+            string path = PathTo("project.xml");
             File.WriteAllText(path, $@"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
     <node typeName=""SystemLoggerArcos15"" name=""Logger 1"">

@@ -8,27 +8,13 @@ using NUnit.Framework;
 
 namespace EldeLio.Tests.Native
 {
-    public class ScriptSyntaxCheckTests
+    public class ScriptSyntaxCheckTests : DirectoryTests
     {
-        private string _directory;
-
-        [SetUp]
-        public void CreateDirectory()
-        {
-            _directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-        }
-
-        [TearDown]
-        public void DeleteDirectory()
-        {
-            Directory.Delete(_directory, true);
-        }
-
         /// <summary>A project with a script of the given text (and a calculated signal "Speed"), loaded by the example host.</summary>
         private MalConfiguration Load(string scriptText, bool withSpeed = true)
         {
             string speed = withSpeed ? @"<node typeName=""FormulaPacket"" name=""Speed""><parameter name=""term"" type=""string"">1</parameter></node>" : string.Empty;
-            string path = Path.Combine(_directory, "project.xml");
+            string path = PathTo("project.xml");
             File.WriteAllText(path, $@"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
     <node typeName=""SystemLoggerArcos15"" name=""Logger 1"">
@@ -75,7 +61,7 @@ namespace EldeLio.Tests.Native
             const string text = "double limit = 3.5;\nSIGNAL 'Double' (\"km/h\", 100, limit * 2);\nON EVENT tick CYCLE (100) { if ('Double' > limit) print(\"fast\"); }";
             var configuration = Load(text, false);
             var script = Script(configuration);
-            string cfg = Path.Combine(_directory, "datalog.cfg");
+            string cfg = PathTo("datalog.cfg");
 
             Assert.That(MalPlugIn.CallHook(script, "CheckConfiguration"), Is.EqualTo(ConfigurationState.Ok));
             var signal = (IMalChannel)script.ChildMalNodeList.Single(x => x.TypeName == "ScriptSignals").ChildMalNodeList.Single();

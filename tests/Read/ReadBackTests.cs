@@ -16,25 +16,11 @@ namespace EldeLio.Tests.Read
     /// (run as a user runs it, with the XETK user files switched on in the registry of its own home), and a datalog.cfg
     /// read by DatalogConfigurationReader.
     /// </summary>
-    public class ReadBackTests
+    public class ReadBackTests : DirectoryTests
     {
-        private string _directory;
-
-        [SetUp]
-        public void CreateDirectory()
-        {
-            _directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-        }
-
-        [TearDown]
-        public void DeleteDirectory()
-        {
-            Directory.Delete(_directory, true);
-        }
-
         private string Project()
         {
-            string path = Path.Combine(_directory, "project.xml");
+            string path = PathTo("project.xml");
             File.WriteAllText(path, $@"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
     <node typeName=""SystemLoggerArcos15"" name=""Logger"">
@@ -42,14 +28,14 @@ namespace EldeLio.Tests.Read
         <parameter name=""num"" type=""ushort"">1</parameter>
         <parameter name=""BaudRate"" type=""double"">500000</parameter>
         <node typeName=""ExternalFiles"" name=""Files"">
-          <node typeName=""ExternalFileCANdb"" name=""vehicle.dbc""><parameter name=""fileLocation"" type=""string"">{_directory}/vehicle.dbc</parameter></node>
+          <node typeName=""ExternalFileCANdb"" name=""vehicle.dbc""><parameter name=""fileLocation"" type=""string"">{TestDirectory}/vehicle.dbc</parameter></node>
         </node>
         <node typeName=""CanEcuConfiguration"" name=""ECUs"">
           <node typeName=""CanEcu"" name=""Engine"">
             <node typeName=""CanProtocolXcp"" name=""XCP"">
               <parameter name=""xetkScriptName"" type=""string"">xetk_lua</parameter>
               <parameter name=""xetkScriptBase64"" type=""string"">G0x1YQ==</parameter>
-              <parameter name=""xetkFilesCsvCpuDesc"" type=""string"">{_directory}/cpu.xml</parameter>
+              <parameter name=""xetkFilesCsvCpuDesc"" type=""string"">{TestDirectory}/cpu.xml</parameter>
             </node>
           </node>
         </node>
@@ -70,8 +56,8 @@ namespace EldeLio.Tests.Read
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
-            startInfo.EnvironmentVariables["HOME"] = Path.Combine(_directory, "home");
-            startInfo.EnvironmentVariables["TMPDIR"] = Directory.CreateDirectory(Path.Combine(_directory, "tmp")).FullName;
+            startInfo.EnvironmentVariables["HOME"] = PathTo("home");
+            startInfo.EnvironmentVariables["TMPDIR"] = Directory.CreateDirectory(PathTo("tmp")).FullName;
             using (var process = Process.Start(startInfo))
             {
                 process.StandardOutput.ReadToEnd();
@@ -101,16 +87,16 @@ namespace EldeLio.Tests.Read
         [Test]
         public void OpenedContainerExportsTheSameCfgAndCarriesItsFilesOn()
         {
-            string registryKey = Path.Combine(_directory, "home", ".mono", "registry", "CurrentUser", "software", "calvetix", "ipemotion", "datalogconfiguration");
+            string registryKey = Path.Combine(TestDirectory, "home", ".mono", "registry", "CurrentUser", "software", "calvetix", "ipemotion", "datalogconfiguration");
             Directory.CreateDirectory(registryKey);
             File.WriteAllText(Path.Combine(registryKey, "values.xml"), @"<values><value name=""XetkBinaryScriptSupported"" type=""string"">1</value></values>");
-            File.WriteAllText(Path.Combine(_directory, "vehicle.dbc"), "VERSION \"\"\r\n");
-            File.WriteAllText(Path.Combine(_directory, "cpu.xml"), "<cpu/>");
-            string project = Project(), first = Path.Combine(_directory, "first.ccmc"), cfg = Path.Combine(_directory, "again.cfg"), next = Path.Combine(_directory, "next.ccmc");
+            File.WriteAllText(PathTo("vehicle.dbc"), "VERSION \"\"\r\n");
+            File.WriteAllText(PathTo("cpu.xml"), "<cpu/>");
+            string project = Project(), first = PathTo("first.ccmc"), cfg = PathTo("again.cfg"), next = PathTo("next.ccmc");
 
             Assert.That(Example(out string error, project, "container", first), Is.EqualTo(0), error);
-            File.Delete(Path.Combine(_directory, "vehicle.dbc"));
-            File.Delete(Path.Combine(_directory, "cpu.xml"));
+            File.Delete(PathTo("vehicle.dbc"));
+            File.Delete(PathTo("cpu.xml"));
             Assert.That(Example(out error, project, "open", first, "export", cfg, "container", next), Is.EqualTo(0), error);
 
             StringAssert.Contains("  luascript='xetk_lua'\r\n", File.ReadAllText(cfg));
@@ -122,7 +108,7 @@ namespace EldeLio.Tests.Read
         [Test]
         public void OpenRefusesAnEntryOutsideTheTargetFolder()
         {
-            string container = Path.Combine(_directory, "evil.ccmc");
+            string container = PathTo("evil.ccmc");
             using (var tar = new TarOutputStream(new GZipOutputStream(File.Create(container)), Encoding.UTF8))
             {
                 var entry = TarEntry.CreateTarEntry("../evil.txt");
@@ -134,13 +120,13 @@ namespace EldeLio.Tests.Read
 
             Assert.That(Example(out string error, Project(), "open", container), Is.EqualTo(1));
             StringAssert.Contains("Archive entry '../evil.txt' lies outside the destination folder.", error);
-            Assert.That(File.Exists(Path.Combine(_directory, "evil.txt")), Is.False);
+            Assert.That(File.Exists(PathTo("evil.txt")), Is.False);
         }
 
         [Test]
         public void DatalogCfgComesBackBySectionsParametersAndVersions()
         {
-            string cfg = Path.Combine(_directory, "datalog.cfg");
+            string cfg = PathTo("datalog.cfg");
             File.WriteAllText(cfg, "<settings>\r\n  systemname='Logger'\r\n  datapartitionreserve=0.2\r\n  compatible_versions=datalog+2.4.0-2.6.99\r\n" +
                 "  # comment\r\n  <datatransfer>\r\n    <wlan>\r\n      <accesspoint>\r\n        ssid='Workshop'\r\n      </accesspoint>\r\n" +
                 "      <accesspoint>\r\n        ssid='Yard'\r\n      </accesspoint>\r\n    </wlan>\r\n  </datatransfer>\r\n" +

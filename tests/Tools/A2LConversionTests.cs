@@ -8,16 +8,14 @@ using NUnit.Framework;
 namespace EldeLio.Tests.Tools
 {
     /// <summary>The host's Convert command to an Ecu: the converter (stand-in under the plug-in's data path), then the CCMI.</summary>
-    public class A2LConversionTests
+    public class A2LConversionTests : DirectoryTests
     {
         private const string Ecu = "Logger 1/CAN 01/ECUs/ECU 1";
-        private string directory;
 
         [SetUp]
-        public void SetUp()
+        public void WriteProject()
         {
-            directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            File.WriteAllText(Path.Combine(directory, "project.xml"), @"<project version=""18.2.0"">
+            File.WriteAllText(PathTo("project.xml"), @"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
     <node typeName=""SystemLoggerArcos15"" name=""Logger 1"">
       <node typeName=""ConnectorCan"" name=""CAN 01"">
@@ -32,17 +30,11 @@ namespace EldeLio.Tests.Tools
 </project>");
         }
 
-        [TearDown]
-        public void TearDown()
-        {
-            Directory.Delete(directory, true);
-        }
-
         private string Convert(string a2lText, string output, string console)
         {
-            string a2l = Path.Combine(directory, "ecu.a2l");
+            string a2l = PathTo("ecu.a2l");
             File.WriteAllText(a2l, a2lText);
-            var configuration = Program.Load(Path.Combine(directory, "project.xml"));
+            var configuration = Program.Load(PathTo("project.xml"));
             Assert.That(Program.Run(configuration, new[] { "command", Ecu, "Convert", $"{a2l};{output};-i" + (console == null ? "" : ";-o " + console) }),
                 Is.EqualTo(console == null ? 0 : 1));
             return output;
@@ -55,7 +47,7 @@ namespace EldeLio.Tests.Tools
   /begin MOD_PAR """" EPK ""EPK_1.2"" /end MOD_PAR
   /begin MEASUREMENT EngineSpeed ""Engine speed"" UWORD CM_rpm 0 0 0 8000 ECU_ADDRESS 0x1234 /end MEASUREMENT
   /begin MEASUREMENT Coolant ""Coolant temperature"" SWORD CM_degC 0 0 -40 150 /end MEASUREMENT
-/end MODULE /end PROJECT", Path.Combine(directory, "ecu1.ccmi"), null);
+/end MODULE /end PROJECT", PathTo("ecu1.ccmi"), null);
 
             var container = new DataLogContainerReader();
             container.Import(ccmi);
@@ -79,9 +71,9 @@ namespace EldeLio.Tests.Tools
         [Test]
         public void FailedConversionLeavesTheErrorAndTheConvertersOutput()
         {
-            string console = Path.Combine(directory, "console.txt");
+            string console = PathTo("console.txt");
             string output = Convert("/begin PROJECT P \"\" /begin MEASUREMENT X \"\" UBYTE NO 0 0 0 1 /end PROJECT",
-                Path.Combine(directory, "ecu1.cfginclude"), console);
+                PathTo("ecu1.cfginclude"), console);
 
             Assert.That(File.Exists(output), Is.False);
             StringAssert.Contains("/end PROJECT does not close /begin MEASUREMENT", File.ReadAllText(console));

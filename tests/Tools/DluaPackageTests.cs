@@ -14,22 +14,8 @@ using NUnit.Framework;
 namespace EldeLio.Tests.Tools
 {
     /// <summary>Update packages (.dlua, tar.bz2): datalog.dlu names each file with its md5 sum; the tar holds bare file names.</summary>
-    public class DluaPackageTests
+    public class DluaPackageTests : DirectoryTests
     {
-        private string directory;
-
-        [SetUp]
-        public void SetUp()
-        {
-            directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-        }
-
-        [TearDown]
-        public void TearDown()
-        {
-            Directory.Delete(directory, true);
-        }
-
         private static Dictionary<string, string> Entries(string dlua)
         {
             var entries = new Dictionary<string, string>();
@@ -53,9 +39,9 @@ namespace EldeLio.Tests.Tools
         [Test]
         public void DisplayFirmwarePackageListsTheFirmwareWithItsMd5()
         {
-            string firmware = Path.Combine(directory, "display-fw.bin");
+            string firmware = PathTo("display-fw.bin");
             File.WriteAllText(firmware, "firmware 1.4.2");
-            File.WriteAllText(Path.Combine(directory, "project.xml"), $@"<project version=""18.2.0"">
+            File.WriteAllText(PathTo("project.xml"), $@"<project version=""18.2.0"">
   <node typeName=""DatalogConfiguration"" name=""Configuration"">
     <node typeName=""SystemLoggerArcos15"" name=""Logger 1"">
       <node typeName=""Displays"" name=""Displays"">
@@ -67,8 +53,8 @@ namespace EldeLio.Tests.Tools
     </node>
   </node>
 </project>");
-            IMalNode display = Program.Load(Path.Combine(directory, "project.xml")).ChildMalNodeList[0].ChildMalNodeList[0].ChildMalNodeList[0];
-            string dlua = Path.Combine(directory, "display.dlua");
+            IMalNode display = Program.Load(PathTo("project.xml")).ChildMalNodeList[0].ChildMalNodeList[0].ChildMalNodeList[0];
+            string dlua = PathTo("display.dlua");
 
             // what the display's button FuncCreateEmbuSysFwDlua does with the file the user chose
             Assert.That(MalPlugIn.CallHook(display, "CreateEmbuSysFwDlua", dlua, display), Is.Empty);
@@ -83,20 +69,20 @@ namespace EldeLio.Tests.Tools
         [Test]
         public void KeyPackageStoresTheKeyFileWithoutItsFolder()
         {
-            Directory.CreateDirectory(Path.Combine(directory, "out"));
-            File.WriteAllText(Path.Combine(directory, "out", "key.asc"), "KEY");
+            Directory.CreateDirectory(PathTo("out"));
+            File.WriteAllText(Path.Combine(TestDirectory, "out", "key.asc"), "KEY");
             string current = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = directory;
+            Environment.CurrentDirectory = TestDirectory;
             try
             {
-                DluaCreation.CreateDluaKeyFile(Path.Combine(directory, "key.dlua"), Path.Combine(directory, "out", "key.asc"));
+                DluaCreation.CreateDluaKeyFile(PathTo("key.dlua"), Path.Combine(TestDirectory, "out", "key.asc"));
             }
             finally
             {
                 Environment.CurrentDirectory = current;
             }
 
-            Dictionary<string, string> entries = Entries(Path.Combine(directory, "key.dlua"));
+            Dictionary<string, string> entries = Entries(PathTo("key.dlua"));
             Assert.That(entries.Keys, Is.EqualTo(new[] { "datalog.dlu", "key.asc" }));
             StringAssert.Contains($"filename=key.asc\r\n      md5sum={Md5("KEY")}\r\n", entries["datalog.dlu"]);
         }
