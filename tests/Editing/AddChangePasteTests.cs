@@ -100,6 +100,17 @@ namespace EldeLio.Tests.Editing
                 File.ReadAllText(PathTo("datalog.cfg")));
         }
 
+        /// <summary>A bus trace goes only below a file format that writes one: it stays with an MDF 4.1 file turned ATFX.</summary>
+        [Test]
+        public void BusTraceStaysBelowTheFileFormatsThatWriteOne()
+        {
+            string output = RunAndExport("change", "Truck/Datasets/Park/MDF", "Dataset FileFormat ATFX",
+                "add", "Truck/Datasets/Park", "Dataset FileFormat GPX", "GPX", "add", "Truck/Datasets/Park/GPX", "BusTrace", "Trace");
+
+            StringAssert.Contains("add Truck/Datasets/Park/GPX/Trace (BusTrace) refused\n", output);
+            Assert.That(Node("Truck/Datasets/Park/MDF").ChildMalNodeList.Select(x => x.Name), Is.EqualTo(new[] { "Timelog" }));
+        }
+
         /// <summary>A signal group goes below the timelog it is pasted on; a bus trace channel lands on the channel of its name.</summary>
         [Test]
         public void PasteGoesBelowTheTargetOrOntoTheNodeItNames()

@@ -9,20 +9,21 @@ namespace CALVETIX.IPEmotion.Host
         /// <summary>
         /// Pastes a copy of the source, made as the project loader makes nodes, onto the target: the target's PasteNotification
         /// may return the node where the paste lands instead or the copy itself (nothing is pasted); else the copy goes below
-        /// the target. The node landed on takes the copy's settings: the parameters the node description gives its TypeName
-        /// (not the plug-in's own, such as ids and link targets). Returns the node pasted to, null for none.
+        /// the target if the host's add check (MalPlugIn.MayAdd) lets it in. The node landed on takes the copy's settings: the
+        /// parameters the node description gives its TypeName (not the plug-in's own, such as ids and link targets). Returns the
+        /// node pasted to, null for none.
         /// </summary>
         public static IMalNode Paste(IMalNode source, IMalNode target)
         {
             MalNode copy = MalProject.Copy((MalNode)source);
             var landing = (IMalNode)MalPlugIn.CallHook(target, "PasteNotification", copy);
-            if (landing == null)
+            if (landing == null && copy.PlugIn.MayAdd(target, copy.TypeName))
             {
                 ((MalNode)target).Insert(copy, target.ChildMalNodeList.Count);
                 copy.Subtree().ToList().ForEach(x => copy.PlugIn.CreateExtension((MalNode)x));
                 return copy;
             }
-            if (landing == copy)
+            if (landing == copy || landing == null)
             {
                 return null;
             }

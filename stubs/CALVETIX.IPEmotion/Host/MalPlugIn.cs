@@ -42,6 +42,8 @@ namespace CALVETIX.IPEmotion.Host
     {
         /// <summary>Per TypeName the parent's predicate that the host asks before adding a node of it (&lt;add typeName=".." predicate=".."/&gt;).</summary>
         private readonly Dictionary<string, string> addPredicates = new Dictionary<string, string>();
+        /// <summary>Per TypeName the classes one of which the parent's extension must be or derive from (&lt;add typeName=".." parents=".."/&gt;).</summary>
+        private readonly Dictionary<string, Type[]> addParents = new Dictionary<string, Type[]>();
         private readonly Dictionary<string, MalNodeDescription> descriptions = new Dictionary<string, MalNodeDescription>();
         private readonly Dictionary<Type, List<KeyValuePair<string, object>>> classDefaults = new Dictionary<Type, List<KeyValuePair<string, object>>>();
         private readonly Dictionary<Type, Dictionary<string, Type>> classTypes = new Dictionary<Type, Dictionary<string, Type>>();
@@ -54,7 +56,15 @@ namespace CALVETIX.IPEmotion.Host
             XElement root = XDocument.Load(descriptionPath).Root;
             foreach (XElement element in root.Elements("add"))
             {
-                addPredicates.Add((string)element.Attribute("typeName"), (string)element.Attribute("predicate"));
+                if (element.Attribute("predicate") != null)
+                {
+                    addPredicates.Add((string)element.Attribute("typeName"), (string)element.Attribute("predicate"));
+                }
+                if (element.Attribute("parents") != null)
+                {
+                    addParents.Add((string)element.Attribute("typeName"), ((string)element.Attribute("parents")).Split(' ')
+                        .Select(x => Assembly.GetType(x) ?? throw new ArgumentException($"No plug-in class '{x}'.")).ToArray());
+                }
             }
             foreach (XElement element in root.Elements("node"))
             {
@@ -185,11 +195,13 @@ namespace CALVETIX.IPEmotion.Host
 
         /// <summary>
         /// The host's check before it adds a node of the TypeName below the parent: the parent's ValidateAddComponent and the
-        /// predicate the description names for the TypeName, where the parent has them; a false refuses.
+        /// predicate the description names for the TypeName, where the parent has them; a false refuses. A TypeName for which
+        /// the description names parents goes only below those.
         /// </summary>
         public bool MayAdd(IMalNode parent, string typeName)
         {
-            return CallHook(parent, "ValidateAddComponent", typeName) as bool? != false
+            return (!addParents.TryGetValue(typeName, out Type[] parents) || parents.Any(x => x.IsInstanceOfType(parent.Extension)))
+                && CallHook(parent, "ValidateAddComponent", typeName) as bool? != false
                 && (!addPredicates.TryGetValue(typeName, out string predicate) || CallHook(parent, predicate, typeName) as bool? != false);
         }
 
