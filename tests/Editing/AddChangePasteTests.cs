@@ -124,5 +124,15 @@ namespace EldeLio.Tests.Editing
                 + "          <signal>\r\n            name='Load'\r\n          </signal>\r\n        </group>\r\n      </timelog>\r\n      <trace>\r\n        name='Trace'", cfg);
             StringAssert.Contains("name='Spare'\r\n        datafile='MDF'\r\n        traceinternalevents=0\r\n        <bus>\r\n          bustype=can\r\n          chnum=1\r\n", cfg);
         }
+
+        /// <summary>A pasted node is set up as a loaded one: a bus trace pasted below another file format exports its bus.</summary>
+        [Test]
+        public void PastedBusTraceExportsItsBus()
+        {
+            RunAndExport("add", "Truck/Datasets/Park", "Dataset FileFormat Vector BLF", "BLF", "paste", "Truck/Datasets/Park/MDF/Trace", "Truck/Datasets/Park/BLF");
+
+            StringAssert.Contains("name='Trace'\r\n        datafile='BLF'\r\n        traceinternalevents=0\r\n        timestampformat=relative\r\n"
+                + "        <bus>\r\n          bustype=can\r\n          chnum=1\r\n", File.ReadAllText(PathTo("datalog.cfg")));
+        }
     }
 }

@@ -9,7 +9,8 @@ namespace CALVETIX.IPEmotion.Host
         /// <summary>
         /// Pastes a copy of the source, made as the project loader makes nodes, onto the target: the target's PasteNotification
         /// may return the node where the paste lands instead or the copy itself (nothing is pasted); else the copy goes below
-        /// the target if the host's add check (MalPlugIn.MayAdd) lets it in. The node landed on takes the copy's settings: the
+        /// the target if the host's add check (MalPlugIn.MayAdd) lets it in, and its nodes are set up as loaded ones
+        /// (InitAfterLoad on each, after their extensions are made). The node landed on takes the copy's settings: the
         /// parameters the node description gives its TypeName (not the plug-in's own, such as ids and link targets). Returns the
         /// node pasted to, null for none.
         /// </summary>
@@ -21,6 +22,7 @@ namespace CALVETIX.IPEmotion.Host
             {
                 ((MalNode)target).Insert(copy, target.ChildMalNodeList.Count);
                 copy.Subtree().ToList().ForEach(x => copy.PlugIn.CreateExtension((MalNode)x));
+                copy.Subtree().ToList().ForEach(x => MalPlugIn.CallHook(x, "InitAfterLoad"));
                 return copy;
             }
             if (landing == copy || landing == null)
