@@ -106,6 +106,20 @@ namespace EldeLio.Tests.Editing
             StringAssert.DoesNotContain("'Start'", text);
         }
 
+        /// <summary>The calctables exported are those of the formula as it stands: a renamed LIN formula's term names its calctable.</summary>
+        [Test]
+        public void RenamedFormulaExportsItsCalctableUnderItsNewName()
+        {
+            var configuration = Program.Load(Sample("editing.xml"));
+            string cfg = PathTo("datalog.cfg");
+            Run(configuration, "set", "Logger/Formulas/Double speed", "term", "LIN(\"Speed\";0;0;100;50)",
+                "rename", "Logger/Formulas/Double speed", "Scaled", "export", cfg);
+
+            string text = File.ReadAllText(cfg);
+            StringAssert.Contains("<calcdefines>\r\n  <calctable>\r\n    name='Scaled_calctable_0'\r\n", text);
+            StringAssert.Contains("term=calctable(\"'Scaled_calctable_0'\",'Speed')\r\n", text);
+        }
+
         [Test]
         public void RefusedSetLeavesTheValue()
         {

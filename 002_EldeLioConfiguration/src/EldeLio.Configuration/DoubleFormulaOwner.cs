@@ -18,8 +18,11 @@ namespace EldeLio
         {
             get
             {
-                List<FormulaSyntaxConverter.Calctable> tables = FormulaHandler.Calctables;
-                tables.AddRange(FormulaHandler2.Calctables);
+                List<FormulaSyntaxConverter.Calctable> tables = base.Calctables;
+                if (!string.IsNullOrEmpty(FormulaHandler2.DoExport()))
+                {
+                    tables.AddRange(FormulaHandler2.Calctables);
+                }
 
                 return tables;
             }

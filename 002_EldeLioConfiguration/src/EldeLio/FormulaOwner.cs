@@ -77,8 +77,23 @@ namespace EldeLio
             set { MalNode.SetParameter(FormulaStringParameterName + "_backup", value); }
         }
 
-        /// <summary>The calctables of the formula, written to the calcdefines section.</summary>
-        public virtual List<FormulaSyntaxConverter.Calctable> Calctables => FormulaHandler.Calctables;
+        /// <summary>
+        /// The calctables of the formula as it stands at the export (its current name and term), written to the calcdefines
+        /// section when its term is written: the formula is valid, or its last valid export stands in. A node without the
+        /// formula parameter keeps the calctables of its handler.
+        /// </summary>
+        public virtual List<FormulaSyntaxConverter.Calctable> Calctables
+        {
+            get
+            {
+                if (!MalNode.HasParameterValue(FormulaStringParameterName))
+                {
+                    return FormulaHandler.Calctables;
+                }
+                bool termWritten = string.IsNullOrEmpty(FormulaHandler.ValidateFormula(Formula, false)) || !string.IsNullOrEmpty(BackupFormula);
+                return termWritten && !string.IsNullOrEmpty(FormulaHandler.DoExport()) ? FormulaHandler.Calctables : new List<FormulaSyntaxConverter.Calctable>();
+            }
+        }
 
         public virtual ConfigurationState CheckFormula()
         {
