@@ -1288,6 +1288,7 @@ namespace EldeLio.Configuration.HelperClasses
                                             break;
                                         }
                                     }
+                                    break;
                                 }
                             }
                         }
