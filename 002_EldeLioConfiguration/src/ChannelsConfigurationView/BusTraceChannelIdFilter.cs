@@ -12,8 +12,8 @@ namespace EldeLio
     {
         public void InitAfterParentInit()
         {
-            LowerFrameId    = LowerIdentifier;
-            UpperFrameId    = UpperIdentifier;
+            LowerFrameId    = ConvertFromSpecialToGeneral(LowerIdentifier);
+            UpperFrameId    = ConvertFromSpecialToGeneral(UpperIdentifier);
         }
 
         #region "Properties"
