@@ -115,7 +115,9 @@ namespace EldeLio
 
             var count = 0;
 
-            GetElementCount(_cfgContainer, ref count);
+            var node = Find(path);
+            if (node != null)
+                GetElementCount(node, ref count);
 
             return count;
         }
