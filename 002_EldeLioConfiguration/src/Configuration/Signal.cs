@@ -97,13 +97,13 @@ namespace EldeLio
                     result = value > 0.5 ? (uint)1 : (uint)0;
                     break;
                 case CALVETIX.Shared.Types.DataType.UInt8:
-                    result = value > byte.MaxValue ? byte.MaxValue : Convert.ToByte(value);
+                    result = value > byte.MaxValue ? byte.MaxValue : value < 0 ? (byte)0 : Convert.ToByte(value);
                     break;
                 case CALVETIX.Shared.Types.DataType.Int8:
                     result = (byte)(value > sbyte.MaxValue ? sbyte.MaxValue : value < sbyte.MinValue ? sbyte.MinValue : Convert.ToSByte(value));
                     break;
                 case CALVETIX.Shared.Types.DataType.UInt16:
-                    result = value > ushort.MaxValue ? ushort.MaxValue : Convert.ToUInt16(value);
+                    result = value > ushort.MaxValue ? ushort.MaxValue : value < 0 ? (ushort)0 : Convert.ToUInt16(value);
                     break;
                 case CALVETIX.Shared.Types.DataType.Int16:
                     {
@@ -112,10 +112,10 @@ namespace EldeLio
                         break;
                     }
                 case CALVETIX.Shared.Types.DataType.UInt64:
-                    result = value > ulong.MaxValue ? ulong.MaxValue : Convert.ToUInt64(value);
+                    result = value > ulong.MaxValue ? ulong.MaxValue : value < 0 ? 0ul : Convert.ToUInt64(value);
                     break;
                 case CALVETIX.Shared.Types.DataType.UInt32:
-                    result = value > uint.MaxValue ? uint.MaxValue : Convert.ToUInt32(value);
+                    result = value > uint.MaxValue ? uint.MaxValue : value < 0 ? 0u : Convert.ToUInt32(value);
                     break;
                 case CALVETIX.Shared.Types.DataType.Int32:
                     { var doubleValueInt = value > int.MaxValue ? int.MaxValue : value < int.MinValue ? int.MinValue : Convert.ToInt32(value);
@@ -864,7 +864,8 @@ namespace EldeLio
             multiplexerValue = 0;
             foreach (var filterItem2 in filterList)
             {
-                uint filterValueAtStartBit = (uint)filterItem2.FilterValue << (8 * filterItem2.FilterIndex - multiplexerStartBit);
+                int shift = 8 * filterItem2.FilterIndex - multiplexerStartBit;
+                uint filterValueAtStartBit = shift >= 0 ? (uint)filterItem2.FilterValue << shift : (uint)filterItem2.FilterValue >> -shift;
                 multiplexerValue |= filterValueAtStartBit;
             }
         }
