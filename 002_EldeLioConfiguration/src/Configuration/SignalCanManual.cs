@@ -401,7 +401,7 @@ namespace EldeLio
             var binPhysMax = GetMaxRangeForBitCount(newBitCount);
             var binPhysMinMax = GetMinMaxRangeForBitCount(newBitCount);
 
-            if (signal.BinaryMin == 0)
+            if (!signal.DataType.IsNumberSigned())
             {
                 signal.BinaryMin = 0;
                 signal.BinaryMax = binPhysMax;
