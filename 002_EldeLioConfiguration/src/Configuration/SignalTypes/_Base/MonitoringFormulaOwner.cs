@@ -258,6 +258,16 @@ namespace EldeLio
             this.FormulaHandler2.ValidateFormula(false);
             base.InitAfterLoad();
         }
+
+        /// <summary>
+        /// The CleanupBeforeUserDelete
+        /// </summary>
+        public override void CleanupBeforeUserDelete()
+        {
+            this.FormulaHandler2.RemoveFormulaIfNecessary();
+
+            base.CleanupBeforeUserDelete();
+        }
         #endregion
 
         #region Formula related functions
