@@ -95,8 +95,7 @@ namespace EldeLio
       if (((IMalNode)MalNode.MalSystem).ChildMalNodeList.Where(x => x.Extension is Connector).ToList().Any(x => x.Name == newName))
         return Properties.Resources.ErrorNotAllowedEqualNames;
 
-      base.ValidationPropertyName(newName);
-      return string.Empty;
+      return base.ValidationPropertyName(newName);
     }
 
     public void NotificationPropertyName(string newValue)
