@@ -136,7 +136,7 @@ namespace EldeLio
                 {
                     if (children != excludePath)// exclude paths leading from a -> b -> a
                     {
-                        int ret = ChildLevelOfNode(level, children, node);
+                        int ret = ChildLevelOfNode(level, children, excludePath);
                         if (ret != -1)
                         {
                             return ret;
