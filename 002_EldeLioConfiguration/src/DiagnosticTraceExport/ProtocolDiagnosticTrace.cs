@@ -204,7 +204,7 @@ namespace EldeLio
                     continue;
                 }
 
-                if (!link.TraceJob)
+                if (!link.TraceJob || link.LinkTargetNode is null)
                 {
                     continue;
                 }
