@@ -319,8 +319,7 @@ namespace EldeLio
                 return Resources.ErrorNotAllowedEqualNames;
             }
 
-            base.ValidationPropertyName(newName);
-            return string.Empty;
+            return base.ValidationPropertyName(newName);
         }
 
         public void NotificationPropertyName(string newName)
