@@ -182,9 +182,7 @@ namespace EldeLio
             }
 
             // base checks
-            base.ValidationPropertyName(newName);
-
-            return string.Empty;
+            return base.ValidationPropertyName(newName);
         }
 
         public string ValidationParameterNum(UInt16 newNum)
