@@ -1,3 +1,4 @@
+using System.Linq;
 using EldeLio.Configuration.HelperClasses;
 using CALVETIX.IPEmotion.Acquisition.MalApi;
 using Properties = EldeLio.Configuration.Properties;
@@ -18,7 +19,7 @@ namespace EldeLio
          if (major == 15)
          {
             var instance = 1;
-            foreach (var child in MalNode.ChildMalNodeList)
+            foreach (var child in MalNode.ChildMalNodeList.ToList())
             {
                MalNode.RemoveComponent(child);
                MalNode.AddComponent("AudioInLed" + instance);
