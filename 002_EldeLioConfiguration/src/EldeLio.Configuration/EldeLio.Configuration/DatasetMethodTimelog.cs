@@ -306,10 +306,16 @@ namespace EldeLio
                 ((TimelogSignalGroup)group.Extension).DoExport(iw, nodes);
             }
 
+            HashSet<IMalNode> streamNodes = new HashSet<IMalNode>();
             foreach (IMalNode streamSignalLink in MalNode.ChildMalNodeList.Where(x => x.Extension is DatasetVideoStream).SelectMany(stream => stream.ChildMalNodeList).Where(x => x is IMalChannelLink && x.Extension is DatasetVideoStreamSignal)
                 .Where(x => nodes.Contains(x) && x.Active && x.ParentMalNode.Active && activeSignals.Contains(((IMalChannelLink)x).LinkedChannel)).ToList())
             {
-                ((DatasetVideoStream)streamSignalLink.ParentMalNode.Extension).DoExport(iw, nodes);
+                streamNodes.Add(streamSignalLink.ParentMalNode);
+            }
+
+            foreach (IMalNode stream in streamNodes)
+            {
+                ((DatasetVideoStream)stream.Extension).DoExport(iw, nodes);
             }
 
             HashSet<IMalNode> triggerGroupNodes = new HashSet<IMalNode>();
