@@ -1047,7 +1047,7 @@ namespace EldeLio.Configuration.HelperClasses
         {
             // concatenates StdOut and StdErr and is used to generate ComparisonInfo
             var output = "";
-            var errorCode = 0;
+            var errorCode = -1;
 
             try
             {
