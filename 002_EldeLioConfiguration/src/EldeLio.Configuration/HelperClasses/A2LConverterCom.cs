@@ -143,7 +143,7 @@ namespace EldeLio.Configuration.HelperClasses
       for (int i = 2; i < args.Length; i++)
       {
         if (args[i].StartsWith("-xetk:"))
-          resultList.Add(args[i].Substring(10));
+          resultList.Add(args[i].Substring(6));
       }
       return resultList;
     }
