@@ -66,6 +66,9 @@ namespace EldeLio {
                             }
                             gpg = ((SecOcCertificates)certificatesNode.Extension).GpgHelper.CreateGpg();
                             if (gpg == null) {
+                                File.Delete(tempFilename);
+                                File.Delete(passwordFilename);
+                                warning = $"Encryption could not be initialized; certificate '{filename}' was not exported.";
                                 continue;
                             }
                         }
