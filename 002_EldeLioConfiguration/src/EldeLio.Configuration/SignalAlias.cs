@@ -11,7 +11,7 @@ namespace EldeLio {
 
         public override void InitAfterUserCreate() {
             if (PersistenceActive) {
-                MalNode.WriteParameterValue("persistenceHandler", (byte)MalNode.ReadParameterValue("persistence", 0));
+                MalNode.WriteParameterValue("persistenceHandler", (byte)MalNode.ReadParameterValue("persistence", (byte)0));
                 return;
             }
             if (SourceChannelNode != null && SourceChannelNode.HasParameterValue("persistence")) {
@@ -21,7 +21,7 @@ namespace EldeLio {
 
         public override void InitAfterLoad() {
             if (PersistenceActive) {
-                MalNode.WriteParameterValue("persistenceHandler", (byte)MalNode.ReadParameterValue("persistence", 0));
+                MalNode.WriteParameterValue("persistenceHandler", (byte)MalNode.ReadParameterValue("persistence", (byte)0));
                 return;
             }
             if (SourceChannelNode != null && SourceChannelNode.HasParameterValue("persistence")) {
@@ -147,11 +147,11 @@ namespace EldeLio {
 
         public void NotificationPersistanceActive(bool newValue) {
             if (newValue) {
-                MalNode.WriteParameterValue("persistenceHandler", (byte)MalNode.ReadParameterValue("persistence", 0));
+                MalNode.WriteParameterValue("persistenceHandler", (byte)MalNode.ReadParameterValue("persistence", (byte)0));
                 return;
             }
             if (SourceChannelNode  != null) {
-                MalNode.WriteParameterValue("persistenceHandler", (byte)SourceChannelNode.ReadParameterValue("persistence", 0));
+                MalNode.WriteParameterValue("persistenceHandler", (byte)SourceChannelNode.ReadParameterValue("persistence", (byte)0));
             }
         }
 
