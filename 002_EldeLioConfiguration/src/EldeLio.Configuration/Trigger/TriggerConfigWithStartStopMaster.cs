@@ -40,7 +40,7 @@ namespace EldeLio
             var masterInactive = false;
             if (Mode == TriggerConfigMode.Master)
             {
-                var masters = GetSelectableMasters(MalNode);
+                var masters = GetSelectableMasters(MalNode) ?? new System.Collections.Generic.List<IMalNode>();
 
                 masterEmpty = string.IsNullOrEmpty(Master);
                 masterMissing = !masterEmpty && !masters.Any(x => x.Name.Equals(Master));
