@@ -2285,7 +2285,7 @@ namespace EldeLio.Configuration.HelperClasses
                         return new SyntaxConverterErrorMessage(SyntaxConverterErrorCode.AmbiguousOperandName, currentArgument.Text);
                     }
 
-                    if (validMethodsReference.Count == 0)
+                    if (validMethodsReference.Count == 0 && this._validationResources.DataFiles != null)
                     {
                         var validMethodNames = this._validationResources.DataFiles.FindAll(x => x.Item1 == currentArgument.Text);
                         if (validMethodNames.Count == 1)
