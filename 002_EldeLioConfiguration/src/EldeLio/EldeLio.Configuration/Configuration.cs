@@ -362,7 +362,7 @@ namespace EldeLio
         public override void CleanupBeforeUserDelete()
         {
             List<IMalNode> triggerList = GetTriggerList();
-            var linkedTriggerList = triggerList.Where(x => x.TypeName == LinkedTriggerTypeName).ToList();
+            var linkedTriggerList = triggerList.Where(x => x.TypeName == LinkedTriggerTypeName && x.Name == MalNode.Name).ToList();
 
             foreach (var trigger in linkedTriggerList)
             {
