@@ -1604,7 +1604,7 @@ namespace EldeLio.Configuration.HelperClasses
         /// <returns>converted value (native type)</returns>
         public override double GetPhysicalValue(byte[] rawValueBuffer, int offset)
         {
-            return this.GetLinearizedValue(BitConverter.ToDouble(rawValueBuffer, offset));
+            return this.GetPhysicalValue(BitConverter.ToDouble(rawValueBuffer, offset));
         }
 
         /// <summary>
