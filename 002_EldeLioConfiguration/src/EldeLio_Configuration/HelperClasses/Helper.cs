@@ -19,7 +19,7 @@ namespace EldeLio.Configuration.HelperClasses
     {
         public static List<IMalNode> PriorityChildItems(IMalNode node)
         {
-            return node.ChildMalNodeList.Where(x => x.HasParameterValue("priority") && !((LoggerObject)x.Extension).DeletionRequested && !x.HasParameterValue("noPrioritySorting")).ToList();
+            return node.ChildMalNodeList.Where(x => x.HasParameterValue("priority") && (x.Extension != null) && !((LoggerObject)x.Extension).DeletionRequested && !x.HasParameterValue("noPrioritySorting")).ToList();
 
         }
 
