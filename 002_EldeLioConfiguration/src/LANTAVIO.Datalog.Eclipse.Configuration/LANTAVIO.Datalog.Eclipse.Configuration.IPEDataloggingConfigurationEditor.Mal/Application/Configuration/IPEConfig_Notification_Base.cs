@@ -148,33 +148,50 @@ namespace EldeLio
             var scriptExpression = string.Empty;
             var startIndex = 0;
 
-            foreach (var validDatasetKey in validDatasetKeys)
+            while (startIndex < oldName.Length)
             {
-                string stringToBeReplaced = string.Format("{0}{1}{2}", "<", validDatasetKey.Key, ">");
-                int indexOfString = oldName.IndexOf(stringToBeReplaced, StringComparison.Ordinal);
+                string stringToBeReplaced = null;
+                int indexOfString = -1;
 
-                if (indexOfString >= 0)
+                foreach (var validDatasetKey in validDatasetKeys)
                 {
-                    if (indexOfString == 0)
+                    string candidate = string.Format("{0}{1}{2}", "<", validDatasetKey.Key, ">");
+                    int candidateIndex = oldName.IndexOf(candidate, startIndex, StringComparison.Ordinal);
+                    if (candidateIndex >= 0 && (indexOfString < 0 || candidateIndex < indexOfString))
                     {
-                        scriptExpression = string.Format("PARAMETER_VALUE(\"{0}\")", validDatasetKey.Key);
-                        startIndex = stringToBeReplaced.Length;
-                    }
-                    else if (indexOfString > startIndex)
-                    {
-                        if (string.IsNullOrEmpty(scriptExpression))
-                        {
-                            scriptExpression = string.Format("TEXT(\"{0}\")", oldName.Substring(startIndex, indexOfString - startIndex));
-                        }
-                        else
-                        {
-                            scriptExpression += string.Format(" + TEXT(\"{0}\")", oldName.Substring(startIndex, indexOfString - startIndex));
-                        }
-
-                        scriptExpression += string.Format(" + PARAMETER_VALUE(\"{0}\")", validDatasetKey.Key);
-                        startIndex = indexOfString + stringToBeReplaced.Length;
+                        indexOfString = candidateIndex;
+                        stringToBeReplaced = candidate;
                     }
                 }
+
+                if (indexOfString < 0)
+                {
+                    break;
+                }
+
+                if (indexOfString > startIndex)
+                {
+                    if (string.IsNullOrEmpty(scriptExpression))
+                    {
+                        scriptExpression = string.Format("TEXT(\"{0}\")", oldName.Substring(startIndex, indexOfString - startIndex));
+                    }
+                    else
+                    {
+                        scriptExpression += string.Format(" + TEXT(\"{0}\")", oldName.Substring(startIndex, indexOfString - startIndex));
+                    }
+                }
+
+                var keyText = stringToBeReplaced.Substring(1, stringToBeReplaced.Length - 2);
+                if (string.IsNullOrEmpty(scriptExpression))
+                {
+                    scriptExpression = string.Format("PARAMETER_VALUE(\"{0}\")", keyText);
+                }
+                else
+                {
+                    scriptExpression += string.Format(" + PARAMETER_VALUE(\"{0}\")", keyText);
+                }
+
+                startIndex = indexOfString + stringToBeReplaced.Length;
             }
 
             if (startIndex < oldName.Length)
