@@ -75,8 +75,7 @@ namespace EldeLio
                 }
             }
 
-            base.ValidationPropertyName(newName);
-            return string.Empty;
+            return base.ValidationPropertyName(newName);
         }
 
         public void NotificationPropertyName(string newName)
