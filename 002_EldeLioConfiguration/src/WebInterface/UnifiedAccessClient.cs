@@ -83,7 +83,7 @@ namespace WebInterface
         public bool Detect()
         {
             _failureCountForbidden = 0;
-            var loggerIpAddrList = _loggerIpAddrList;
+            var loggerIpAddrList = new List<string>(_loggerIpAddrList);
 
             if (!string.IsNullOrEmpty(LoggerIpAddress) && loggerIpAddrList.Contains(LoggerIpAddress))
             {
