@@ -331,7 +331,7 @@ namespace EldeLio
                 }
             }
 
-            atfxTimelogs[0].SetParameter("StorageRate", storageRate);
+            atfxTimelogTriggers[0].SetParameter("StorageRate", storageRate);
             atfxTimelogTriggers[0].SetParameter("StorageMode", 0);
             atfxTimelogTriggers[0].ParentMalNode.AddStatusInformation(Resources.InformationTimelogTriggerGroupsMerged);
         }
@@ -632,7 +632,7 @@ namespace EldeLio
                 x.ParentExtension is Logger).ToList();
             var datasetSpecialProjectSettingsNodes = Datasets.GetAllSpecialDatasetCommentNodesOfDataset(datasetNode);
 
-            if (projectSettingsNodes.Count > 0 || untemplatedProjectSettingsNodes.Count == 1 || datasetSpecialProjectSettingsNodes.Count > 0)
+            if (projectSettingsNodes.Count > 0 || untemplatedProjectSettingsNodes.Count > 0 || datasetSpecialProjectSettingsNodes.Count > 0)
             {
                 iw.WriteOpenTag("metadata");
                 iw.WriteOpenTag("comments");
