@@ -1111,6 +1111,7 @@ namespace EldeLio
             "ConnectorEthOpenAbk",
             "ConnectorEthOpenAbkBarros",
             "ConnectorEthManual",
+            "ConnectorEthFeature",
             "ConnectorEthFeatureBarros",
             "ConnectorEthPlp"
         };
