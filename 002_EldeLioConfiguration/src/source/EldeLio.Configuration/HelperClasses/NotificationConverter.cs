@@ -183,6 +183,11 @@ namespace EldeLio.Configuration.HelperClasses
                 NotificationElement el;
                 do
                 {
+                    if (i + 1 >= validatedElements.Count)
+                    {
+                        return GetErrorMessage(ValidationError.InvalidOperand, string.Empty, element.Text);
+                    }
+
                     el = validatedElements[++i];
                     if (el.IsOperand())
                     {
