@@ -71,9 +71,7 @@ namespace EldeLio
       if(GetTriggerList().Any(x => x != MalNode && x.Name == newName))
         return Properties.Resources.ErrorNotAllowedEqualNames;
 
-      base.ValidationPropertyName(newName);
-
-      return string.Empty;
+      return base.ValidationPropertyName(newName);
     }
 
     public virtual void NotificationPropertyName(string newName)
