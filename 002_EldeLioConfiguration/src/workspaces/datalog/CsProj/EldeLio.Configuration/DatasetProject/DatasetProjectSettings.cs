@@ -497,7 +497,9 @@ namespace EldeLio
                 postfix = prepostfix;
             }
 
-            while (parameters.Any(param => stringToExport.Contains($"{prefix}{param.Key}{postfix}")))
+            var passes = 0;
+            while (passes++ < parameters.Count &&
+                   parameters.Any(param => stringToExport.Contains($"{prefix}{param.Key}{postfix}")))
             {
                 foreach (var param in parameters)
                 {
