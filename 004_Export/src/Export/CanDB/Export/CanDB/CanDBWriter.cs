@@ -22,6 +22,8 @@ namespace CALVETIX.Export.CanDB
         private const int CODEPAGE_ANSI_LATIN_1 = 1252;
         //Conform with CALVETIX application notes from 25.01.2016
         private const string CANDB_VERSION = "VERSION \"HIPBNYYYYYYYYYYYYYYYYYYYYYYYYYYY\"";
+        //Message short names of all nodes of the network currently written
+        private Dictionary<string, CanMessage> networkMsgShortNames = new Dictionary<string, CanMessage>();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="CanDBWriter"  /> class.
@@ -59,7 +61,7 @@ namespace CALVETIX.Export.CanDB
 
         internal void Write(CanDBCanNode node, string networkName)
         {
-            Dictionary<string, CanMessage> msgShortNames = new Dictionary<string, CanMessage>();
+            Dictionary<string, CanMessage> msgShortNames = networkMsgShortNames;
             Dictionary<string, CanDBSignal> signalShortNames = new Dictionary<string, CanDBSignal>();
 
             foreach (CanMessage canMsg in node.TxCanMessageList)
@@ -274,6 +276,7 @@ namespace CALVETIX.Export.CanDB
             try
             {
                 AdaptedNameMessageList = new List<string>();
+                networkMsgShortNames = new Dictionary<string, CanMessage>();
 
                 string networkName = CanDbOutputHelpers.GetConformIdentifier(canDb.NetworkName);
                 if (!networkName.Equals(canDb.NetworkName))
