@@ -130,7 +130,7 @@ namespace CALVETIX.Export.CanDB
 				signals.Add(signal);
                 if (signal.SamplingRate > 0.0)
                 {
-					sampleRate = Math.Max(sampleRate, signal.SamplingRate);
+					SampleRate = Math.Max(sampleRate, signal.SamplingRate);
                 }
 				rVal = true;
 			}
@@ -148,7 +148,7 @@ namespace CALVETIX.Export.CanDB
 					signal.CanID = canID;
 					signals.Add(signal);
 					if (signal.SamplingRate > 0.0)
-						sampleRate = signal.SamplingRate;
+						SampleRate = signal.SamplingRate;
 					bitsUsed += CanDbOutputHelpers.GetBitLength(signal.DataFormat.DataType);
 
 					rVal = true;
