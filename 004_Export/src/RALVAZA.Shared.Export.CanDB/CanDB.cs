@@ -616,7 +616,7 @@ namespace CALVETIX.Export.CanDB
                     return;
             }
 
-            for (int i = rangeMin; i < rangeMax; i++)
+            for (int i = rangeMin; i != rangeMax; i = unchecked(i + 1))
             {
                 if (!Entries.ContainsKey(i))
                 {
