@@ -581,6 +581,7 @@ namespace UninstallHelper
                 }
                 foreach (XmlNode nodeNode in fileNode.ChildNodes)
                 {
+                    if (nodeNode.NodeType == XmlNodeType.Comment) continue;
                     if (nodeNode.Attributes == null || nodeNode.Attributes.Count < 1)
                     {
                         WriteDebugLine("XmlConfigArea-no attribute: " + nodeNode.Name);
@@ -888,10 +889,10 @@ namespace UninstallHelper
                     XmlNode node = doc.SelectSingleNode(nodePath);
                     if (node != null)
                     {
-                        node.ParentNode.RemoveChild(node);
                         XmlNode targetNode = doc.SelectSingleNode(args[4]);
                         if (targetNode != null)
                         {
+                            node.ParentNode.RemoveChild(node);
                             targetNode.AppendChild(node);
                         }
                         else
