@@ -56,6 +56,12 @@ namespace EldeLio
             base.InitAfterLoad();
         }
 
+        public override void CleanupBeforeUserDelete()
+        {
+            FormulaHandler2.RemoveFormulaIfNecessary();
+            base.CleanupBeforeUserDelete();
+        }
+
         [ExcludeFromCodeCoverage]
         public override ConfigurationState CheckFormula()
         {
