@@ -86,15 +86,20 @@ namespace EldeLio.Tests.Editing
             Assert.That(Node("Truck/Datasets/Drive").ChildMalNodeList.Select(x => x.Name), Is.EqualTo(new[] { "MDF" }));
         }
 
-        /// <summary>Only a file format of the same class; an MDF 4.1 file turned ATFX keeps one signal group with every signal.</summary>
+        /// <summary>
+        /// Only a file format of the same class; an MDF 4.1 file turned ATFX keeps one signal group with every signal,
+        /// at the signal groups' rate (a trigger group's rate goes to the trigger group).
+        /// </summary>
         [Test]
         public void ChangeToAnotherClassIsRefusedAndToAtfxMergesTheSignalGroups()
         {
-            string output = RunAndExport("change", "Truck/Datasets/Drive/MDF", "Dataset FileFormat Vector BLF",
+            string output = RunAndExport("add", "Truck/Datasets/Drive/MDF/Timelog", "TimelogTriggerGroup", "Events",
+                "set", "Truck/Datasets/Drive/MDF/Timelog/Events", "StorageRate", "50",
+                "change", "Truck/Datasets/Drive/MDF", "Dataset FileFormat Vector BLF",
                 "change", "Truck/Datasets/Drive/MDF", "Dataset FileFormat ATFX");
 
             StringAssert.Contains("change Truck/Datasets/Drive/MDF refused: The component cannot be changed to this type.\n", output);
-            Assert.That(Node("Truck/Datasets/Drive/MDF/Timelog").ChildMalNodeList.Select(x => x.Name), Is.EqualTo(new[] { "Fast" }));
+            Assert.That(Node("Truck/Datasets/Drive/MDF/Timelog").ChildMalNodeList.Select(x => x.Name), Is.EqualTo(new[] { "Fast", "Events" }));
             StringAssert.Contains("<timelog>\r\n        name='Timelog'\r\n        datafile='MDF'\r\n        samplerate=0.01\r\n"
                 + "        <signal>\r\n          name='Speed'\r\n        </signal>\r\n        <signal>\r\n          name='Load'\r\n        </signal>\r\n      </timelog>",
                 File.ReadAllText(PathTo("datalog.cfg")));

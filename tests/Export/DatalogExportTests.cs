@@ -223,6 +223,28 @@ namespace EldeLio.Tests.Export
                 "  </dataset>\r\n</datasets>\r\n");
         }
 
+        [Test, Timeout(60000)]
+        public void EveryProjectSettingsOfTheLoggerGoesIntoTheDatasetsMetadata()
+        {
+            string settings = @"
+      <node typeName=""DatasetProjectSettings"" name=""Plant"">
+        <node typeName=""DatasetProjectParameter"" name=""Site"">
+          <parameter name=""ParameterKey"" type=""string"">Site</parameter>
+          <parameter name=""ParameterValue"" type=""string"">Hall &lt;Site&gt;</parameter>
+        </node>
+      </node>
+      <node typeName=""DatasetProjectSettings"" name=""Team"">
+        <node typeName=""DatasetProjectParameter"" name=""Shift"">
+          <parameter name=""ParameterKey"" type=""string"">Shift</parameter>
+          <parameter name=""ParameterValue"" type=""string"">Night</parameter>
+        </node>
+      </node>";
+
+            string cfg = Export(Can01 + settings + Dataset.Replace("name=\"Dataset 1\"", "name=\"Run &lt;Site&gt;\""));
+
+            AssertInOrder(cfg, "name='Run Hall ", "<metadata>", "key='Site'", "key='Shift'", "</metadata>");
+        }
+
         [Test]
         public void DisplaysComeLastWithTheirSignals()
         {
@@ -317,6 +339,35 @@ namespace EldeLio.Tests.Export
                 "<devconf_file><filename>datalog.cfg</filename><type>datalog</type><subtype>CFG</subtype><toolconf_file><filename>datalog.isf</filename><type>IPEMOTION</type>");
             StringAssert.StartsWith("<settings>\r\n  systemname='Logger'\r\n", entries["deviceconf/datalog/datalog.cfg"]);
             Assert.That(entries["certificates/ecu.pw.txt"], Is.EqualTo("secret\n"));
+        }
+
+        [Test]
+        public void NoContainerIsWrittenWithACertificateThatCannotBeEncrypted()
+        {
+            string certificate = PathTo("ecu.pem");
+            File.WriteAllText(certificate, "certificate");
+            File.WriteAllText(PathTo("key.asc"), "key");
+            var system = Load(Can01 + $@"
+      <node typeName=""SecOCCertificates"" name=""Certificates"">
+        <node typeName=""SecOCCertificate"" name=""ECU"">
+          <parameter name=""filename"" type=""string"">{certificate}</parameter>
+          <parameter name=""password"" type=""string"">secret</parameter>
+          <parameter name=""encryptionMode"" type=""int"">2</parameter>
+          <parameter name=""customKeyFile"" type=""string"">{PathTo("key.asc")}</parameter>
+        </node>
+      </node>");
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", TestDirectory); // gpg is not found
+            try
+            {
+                StringAssert.Contains("'ecu.pem' was not exported", ((Logger)system.Extension).ExportContainer(PathTo("datalog.ccmc")));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+
+            Assert.That(File.Exists(PathTo("datalog.ccmc")), Is.False);
         }
 
         private static System.Collections.Generic.Dictionary<string, string> ReadTarGz(string file)

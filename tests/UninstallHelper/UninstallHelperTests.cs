@@ -69,7 +69,7 @@ namespace EldeLio.Tests.UninstallHelper
         public void XmlConfigMergesSettingsIntoApplicationDataFile()
         {
             string cfg = WriteFile("cfg.xml",
-                "<Settings><ApplicationData><Folder name='IPEmotion'><File name='Preferences'>" +
+                "<Settings><ApplicationData><Folder name='IPEmotion'><File name='Preferences'><!-- merged on update -->" +
                 "<Node name='Preferences'>" +
                 "<Value name='Language'>de-DE</Value>" +
                 "<Value name='Old' operation='remove' />" +
@@ -84,6 +84,17 @@ namespace EldeLio.Tests.UninstallHelper
             Assert.That(preferences.Element("Language").Value, Is.EqualTo("de-DE"));
             Assert.That(preferences.Element("Old"), Is.Null);
             Assert.That(preferences.Element("Recent").Elements("File").Select(e => e.Value), Is.EqualTo(new[] { "a.xml", "b.xml" }));
+        }
+
+        [Test]
+        public void XmlMoveMovesTheNodeOnlyWhereTheTargetExists()
+        {
+            string file = WriteFile(Path.Combine("config", "a.xml"), "<Config><Old><Item>1</Item></Old><New /></Config>");
+
+            Run("/XML_MOVE", Path.Combine(tmp, "config"), "*.xml", "/Config/Old/Item", "/Config/New");
+            Run("/XML_MOVE", Path.Combine(tmp, "config"), "*.xml", "/Config/New/Item", "/Config/Missing");
+
+            Assert.That(XElement.Load(file).Element("New").Element("Item").Value, Is.EqualTo("1"));
         }
 
         [Test]
