@@ -61,14 +61,13 @@ namespace CALVETIX.Export.CanDB
 
         internal void Write(CanDBCanNode node, string networkName)
         {
-            Dictionary<string, CanMessage> msgShortNames = networkMsgShortNames;
             Dictionary<string, CanDBSignal> signalShortNames = new Dictionary<string, CanDBSignal>();
 
             foreach (CanMessage canMsg in node.TxCanMessageList)
             {
-                bool isUnique = CreateUniqueMessageName(canMsg, msgShortNames);
+                bool isUnique = CreateUniqueMessageName(canMsg, networkMsgShortNames);
 
-                msgShortNames.Add(canMsg.ShortName, canMsg);
+                networkMsgShortNames.Add(canMsg.ShortName, canMsg);
 
                 if (isUnique)
                 {
