@@ -321,29 +321,29 @@ namespace EldeLio
         {
             if (!string.IsNullOrEmpty(name))
             {
-                var compuTalbeData1 = this.CompuTableList.Find(x => x.Name == name);
+                var compuTableData1 = this.CompuTableList.Find(x => x.Name == name);
 
-                if (compuTalbeData1 != null)
+                if (compuTableData1 != null)
                 {
-                    return compuTalbeData1;
+                    return compuTableData1;
                 }
             }
             else
             {
-                var compuTalbeData2 = this.CompuTableList.Find(x => x.CompareTo(interpolationTable));
+                var compuTableData2 = this.CompuTableList.Find(x => x.CompareTo(interpolationTable));
 
-                if (compuTalbeData2 != null)
+                if (compuTableData2 != null)
                 {
-                    return compuTalbeData2;
+                    return compuTableData2;
                 }
             }
 
-            var compuTalbeData = new CompuMethodCompuTable(interpolationTable);
-            this.CompuTableList.Add(compuTalbeData);
-            compuTalbeData.Name = string.IsNullOrEmpty(name) ? "computable_" +
-                this.CompuTableList.IndexOf(compuTalbeData) : name;
+            var compuTableData = new CompuMethodCompuTable(interpolationTable);
+            this.CompuTableList.Add(compuTableData);
+            compuTableData.Name = string.IsNullOrEmpty(name) ? "computable_" +
+                this.CompuTableList.IndexOf(compuTableData) : name;
 
-            return compuTalbeData;
+            return compuTableData;
         }
 
         /// <summary>

@@ -478,31 +478,31 @@ namespace EldeLio
                 }
                 else
                 {
-                    string fileExt = string.Empty;
-                    string fileName = Path.GetExtension(((IMalEcu)busEcu).A2LFile);
-                    if (!string.IsNullOrEmpty(fileName))
+                    string externalFileTypeName = string.Empty;
+                    string fileExtension = Path.GetExtension(((IMalEcu)busEcu).A2LFile);
+                    if (!string.IsNullOrEmpty(fileExtension))
                     {
-                        switch (fileName.ToUpperInvariant())
+                        switch (fileExtension.ToUpperInvariant())
                         {
                             case ".ARXML":
-                                fileExt = "ExternalFileAUTOSAR";
+                                externalFileTypeName = "ExternalFileAUTOSAR";
                                 break;
                             case ".DBC":
-                                fileExt = "ExternalFileCANdb";
+                                externalFileTypeName = "ExternalFileCANdb";
                                 break;
                             case ".LDF":
-                                fileExt = "ExternalFileLDF";
+                                externalFileTypeName = "ExternalFileLDF";
                                 break;
                             case ".XML":
                                 if (busEcu.ChildMalNodeList.All(x => !(x is IMalProtocolUds)))
                                 {
-                                    fileExt = "ExternalFileFIBEX";
+                                    externalFileTypeName = "ExternalFileFIBEX";
                                 }
                                 break;
                             default:
                                 break;
                         }
-                        if (!string.IsNullOrEmpty(fileExt))
+                        if (!string.IsNullOrEmpty(externalFileTypeName))
                         {
                             if (extFilesNode == null)
                             {
@@ -517,7 +517,7 @@ namespace EldeLio
                                 }
                             }
 
-                            IMalNode newExtFile = extFilesNode.AddComponent(fileExt);
+                            IMalNode newExtFile = extFilesNode.AddComponent(externalFileTypeName);
                             if (newExtFile != null)
                             {
                                 ((ExternalFile)newExtFile.Extension).FileLocation = Path.Combine(((IMalEcu)busEcu).SourcePath, ((IMalEcu)busEcu).A2LFile);

@@ -125,11 +125,11 @@ namespace EldeLio
             if (con == null)
                 return Resources.ErrorCanDbExportFailed;
 
-            IMalNodeEx exEx = MalNode as IMalNodeEx;
-            if (exEx == null)
+            IMalNodeEx malNodeEx = MalNode as IMalNodeEx;
+            if (malNodeEx == null)
                 return Resources.ErrorCanDbExportFailed;
 
-            string s = exEx.DoExportToCanDb(fileName, typeName, con.BaudRate);
+            string s = malNodeEx.DoExportToCanDb(fileName, typeName, con.BaudRate);
             if (!String.IsNullOrEmpty(s))
                 return s;
 

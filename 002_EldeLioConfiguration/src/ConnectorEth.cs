@@ -131,14 +131,14 @@ namespace EldeLio
         /// <returns>The validition result.</returns>
         public bool CheckNetmask()
         {
-            uint num = Netmask;
-            if (num == 0u || num == uint.MaxValue)
+            uint netmask = Netmask;
+            if (netmask == 0u || netmask == uint.MaxValue)
             {
                 return true;
             }
 
-            uint num2 = ~num;
-            return ((num2 + 1u) & num2) != 0u;
+            uint hostMask = ~netmask;
+            return ((hostMask + 1u) & hostMask) != 0u;
         }
 
         /// <summary>Check invalid IPs.</summary>
@@ -905,11 +905,11 @@ namespace EldeLio
             var warningDhcpAddrInRange = DhcpServerEnabled && IpAddress >= DhcpServerRangeMin && IpAddress <= DhcpServerRangeMax;
             configurationState          |= ManageWarningStatus(LoggerObject.UniqueStatusId.WarningEthDhcpAddrInRange, Properties.Resources.WarningEthDhcpAddrInRange, warningDhcpAddrInRange);
 
-            var warningDhcpMinRangeValid = DhcpServerEnabled && ((IpAddress & Netmask) != (DhcpServerRangeMin & Netmask));
-            configurationState          |= ManageWarningStatus(LoggerObject.UniqueStatusId.WarningEthDhcpMinRangeNotValid, Properties.Resources.WarningEthDhcpMinRangeNotValid, warningDhcpMinRangeValid);
+            var warningDhcpMinRangeNotValid = DhcpServerEnabled && ((IpAddress & Netmask) != (DhcpServerRangeMin & Netmask));
+            configurationState          |= ManageWarningStatus(LoggerObject.UniqueStatusId.WarningEthDhcpMinRangeNotValid, Properties.Resources.WarningEthDhcpMinRangeNotValid, warningDhcpMinRangeNotValid);
 
-            var warningDhcpMaxRangeValid = DhcpServerEnabled && ((IpAddress & Netmask) != (DhcpServerRangeMax & Netmask));
-            configurationState          |= ManageWarningStatus(LoggerObject.UniqueStatusId.WarningEthDhcpMaxRangeNotValid, Properties.Resources.WarningEthDhcpMaxRangeNotValid, warningDhcpMaxRangeValid);
+            var warningDhcpMaxRangeNotValid = DhcpServerEnabled && ((IpAddress & Netmask) != (DhcpServerRangeMax & Netmask));
+            configurationState          |= ManageWarningStatus(LoggerObject.UniqueStatusId.WarningEthDhcpMaxRangeNotValid, Properties.Resources.WarningEthDhcpMaxRangeNotValid, warningDhcpMaxRangeNotValid);
 
             return configurationState;
         }

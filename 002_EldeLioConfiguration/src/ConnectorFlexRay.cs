@@ -47,12 +47,12 @@ namespace EldeLio
 
             MalNode.SetCurrentOperation(Resources.CurrentOperationExportingFlexRay);
 
-            int baudRate;
+            int baudRatePrescaler;
             switch (Convert.ToUInt32(fr.BaudRate))
             {
-                case 2500000: baudRate = 2; break;
-                case 5000000: baudRate = 1; break;
-                default: baudRate = 0; break;
+                case 2500000: baudRatePrescaler = 2; break;
+                case 5000000: baudRatePrescaler = 1; break;
+                default: baudRatePrescaler = 0; break;
             }
 
             int wakeupChannel;
@@ -97,7 +97,7 @@ namespace EldeLio
             iw.WriteParameter("extern_offset_control", 0, DatalogParameterType.Integer);
             iw.WriteParameter("extern_rate_control", 0, DatalogParameterType.Integer);
             iw.WriteParameter("sample_point_position", 0, DatalogParameterType.Integer);
-            iw.WriteParameter("baudrate_prescaler", baudRate, DatalogParameterType.Integer);
+            iw.WriteParameter("baudrate_prescaler", baudRatePrescaler, DatalogParameterType.Integer);
             iw.WriteParameter("cluster_drift_damping", fr.ClusterDriftDamping, DatalogParameterType.Integer);
             iw.WriteParameter("max_drift", fr.MaxDrift, DatalogParameterType.Integer);
             iw.WriteParameter("extern_offset_correction", fr.ExternOffsetCorrection, DatalogParameterType.Integer);

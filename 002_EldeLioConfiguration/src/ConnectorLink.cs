@@ -44,10 +44,10 @@ namespace EldeLio
                 filteredNodes.Add(possibleTargetNode);
             }
 
-            var sequenceNumber = filteredNodes.Where(x => ((LoggerObject)x.Extension).Guid == LinkTargetGuid).ToList();
+            var targetByGuid = filteredNodes.Where(x => ((LoggerObject)x.Extension).Guid == LinkTargetGuid).ToList();
 
-            if (sequenceNumber.Count == 1)
-                return sequenceNumber[0];
+            if (targetByGuid.Count == 1)
+                return targetByGuid[0];
 
             if(filteredNodes.Count == 1)
                 return filteredNodes[0]; // If it is only possible to link to one node regarding the rest of the line

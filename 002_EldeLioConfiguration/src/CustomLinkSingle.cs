@@ -109,10 +109,10 @@ namespace EldeLio
         public static void TargetLinkInitAfterUserCreate(IMalNode malNode)
         {
             List<IMalNode> sources = ((ISingleCustomLink)malNode.Extension).GetSourceNodesForTarget(malNode);
-            IMalNode ownLinks = FindSourceLink(sources, malNode);
-            if (ownLinks != null)
+            IMalNode sourceNode = FindSourceLink(sources, malNode);
+            if (sourceNode != null)
             {
-                CreateLink(ownLinks, malNode);
+                CreateLink(sourceNode, malNode);
             }
         }
 
@@ -132,11 +132,11 @@ namespace EldeLio
             }
             else
             {
-                foreach (IMalNode children in node.ChildMalNodeList)
+                foreach (IMalNode child in node.ChildMalNodeList)
                 {
-                    if (children != excludePath)// exclude paths leading from a -> b -> a
+                    if (child != excludePath)// exclude paths leading from a -> b -> a
                     {
-                        int ret = ChildLevelOfNode(level, children, excludePath);
+                        int ret = ChildLevelOfNode(level, child, excludePath);
                         if (ret != -1)
                         {
                             return ret;
@@ -190,10 +190,10 @@ namespace EldeLio
             ISingleCustomLink nodeCode = linkCode; //required to be a property of linkCode                
             List<IMalNode> sources = nodeCode.GetSourceNodesForTarget(baseMalNode);
             sources = SortNodesAfterTreeProximity(baseMalNode, sources); //required for CalibrationChannelCommentGroup only
-            IMalNode ownLinks = FindSourceLink(sources, linkCode);
-            if (ownLinks != null)
+            IMalNode sourceNode = FindSourceLink(sources, linkCode);
+            if (sourceNode != null)
             {
-                CreateLink(ownLinks, nodeCode);
+                CreateLink(sourceNode, nodeCode);
             }
         }
 
@@ -208,10 +208,10 @@ namespace EldeLio
             if (!LinkEstablished(malNode))
             {
                 List<IMalNode> sources = target.GetSourceNodesForTarget(malNode);
-                IMalNode ownLinks = FindSourceLink(sources, malNode);
-                if (ownLinks != null)
+                IMalNode sourceNode = FindSourceLink(sources, malNode);
+                if (sourceNode != null)
                 {
-                    CreateLink(ownLinks, malNode);
+                    CreateLink(sourceNode, malNode);
                 }
             }
         }
@@ -222,8 +222,8 @@ namespace EldeLio
             {
                 return;
             }
-            List<IMalNode> posibleTargets = ((ISingleCustomLinkSource)changedSource.Extension).GetPossibleTargetNodesForSource(changedSource);
-            List<IMalNode> ownLinks = FindTargetLinks(changedSource, posibleTargets);
+            List<IMalNode> possibleTargets = ((ISingleCustomLinkSource)changedSource.Extension).GetPossibleTargetNodesForSource(changedSource);
+            List<IMalNode> ownLinks = FindTargetLinks(changedSource, possibleTargets);
             if (ownLinks == null)
             {
                 return;
@@ -253,8 +253,8 @@ namespace EldeLio
         /// </summary>
         public static void DisconnectLinks(IMalNode removedSource)
         {
-            List<IMalNode> posibleTargets = ((ISingleCustomLinkSource)removedSource.Extension).GetPossibleTargetNodesForSource(removedSource);
-            List<IMalNode> ownLinks = FindTargetLinks(removedSource, posibleTargets);
+            List<IMalNode> possibleTargets = ((ISingleCustomLinkSource)removedSource.Extension).GetPossibleTargetNodesForSource(removedSource);
+            List<IMalNode> ownLinks = FindTargetLinks(removedSource, possibleTargets);
             if (ownLinks.Count != 0)
             {
                 ownLinks.ForEach(ResetLink);

@@ -318,10 +318,10 @@ namespace EldeLio
                 foreach (var newTriggerLink in mdf4xTimelogTrigger.ChildMalNodeList)
                 {
                     // Merge the active state into the matching trigger link of the first trigger group node
-                    var tmpTriggerGroup = atfxTimelogTriggers[0].ChildMalNodeList.Find(x => x.Name == newTriggerLink.Name);
-                    if (tmpTriggerGroup != null)
+                    var atfxTriggerLinkNode = atfxTimelogTriggers[0].ChildMalNodeList.Find(x => x.Name == newTriggerLink.Name);
+                    if (atfxTriggerLinkNode != null)
                     {
-                        var atfxTriggerLink = tmpTriggerGroup.Extension as TimelogTriggerGroupLink;
+                        var atfxTriggerLink = atfxTriggerLinkNode.Extension as TimelogTriggerGroupLink;
                         var mdf4xTriggerLink = newTriggerLink.Extension as TimelogTriggerGroupLink;
                         if (atfxTriggerLink != null && mdf4xTriggerLink != null)
                         {

@@ -139,10 +139,10 @@ namespace EldeLio
             ConfigurationState cfgState = ConfigurationState.Ok;
 
             var activeChannels = this.MalNode.MalSystem.GetActiveChannelList();
-            bool hasActiveAudioInSignal = this.MalNode.GetChildListOfType(typeof(DatasetAudioStreamSignal).Name, true)
+            bool hasNoActiveAudioInSignal = this.MalNode.GetChildListOfType(typeof(DatasetAudioStreamSignal).Name, true)
                 .Count(x => (((LoggerObject)x.Extension).IsLinkedToSubConfig && ((IMalChannelLink)x).LinkedChannel == null) || (x.Active && activeChannels.Contains(((IMalChannelLink)x).LinkedChannel))) == 0;
 
-            cfgState |= this.ManageWarningStatus(UniqueStatusId.WarningNoLinkedAudioChannel, global::EldeLio.Configuration.Properties.Resources.WarningNoLinkedAudioChannel, hasActiveAudioInSignal);
+            cfgState |= this.ManageWarningStatus(UniqueStatusId.WarningNoLinkedAudioChannel, global::EldeLio.Configuration.Properties.Resources.WarningNoLinkedAudioChannel, hasNoActiveAudioInSignal);
 
             return cfgState;
         }

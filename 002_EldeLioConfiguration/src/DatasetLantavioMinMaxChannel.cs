@@ -13,8 +13,8 @@ namespace EldeLio
             if (nodes == null || nodes.Count == 0)
                 return;
 
-            var musiChannels = nodes[0].MalSystem.GetActiveChannelList();
-            var subNodes = nodes.Where(x => musiChannels.Contains(((IMalChannelLink)x).LinkedChannel)).ToList();
+            var activeChannels = nodes[0].MalSystem.GetActiveChannelList();
+            var subNodes = nodes.Where(x => activeChannels.Contains(((IMalChannelLink)x).LinkedChannel)).ToList();
             var canSignalsWithExportOrder = subNodes.Where(x => ((IMalChannelLink)x).LinkedChannel.Extension is SignalCanManual).OrderBy(x => ((SignalCanManual)((IMalChannelLink)x).LinkedChannel.Extension).ExportOrder).ToList();
 
             var otherSignals = subNodes.Where(x => !(((IMalChannelLink)x).LinkedChannel.Extension is SignalCanManual)).ToList();

@@ -161,12 +161,12 @@ namespace EldeLio
 
             if(state == ConfigurationState.Ok)
             {
-                List<IMalNode> tmp = MalNode.GetChildListOfType("TimelogSignalGroup", true)
+                List<IMalNode> groupsWithoutStoredSignals = MalNode.GetChildListOfType("TimelogSignalGroup", true)
                                                 .Where(signalGroup => signalGroup.Active && !signalGroup.ChildMalNodeList.Any(x => x.Extension.IsLinkedToSubConfig || (!x.Extension.IsLinkedToSubConfig && x.Active))).ToList();
-                tmp.AddRange(MalNode.GetChildListOfType("DatasetVideoStream", true)
+                groupsWithoutStoredSignals.AddRange(MalNode.GetChildListOfType("DatasetVideoStream", true)
                         .Where(videoStream => videoStream.Active && !videoStream.ChildMalNodeList.Any(signalLink => signalLink.Active)).ToList());
 
-                foreach (IMalNode sigGroup in tmp)
+                foreach (IMalNode sigGroup in groupsWithoutStoredSignals)
                 {
                     sigGroup.AddStatusInformation(Configuration.Properties.Resources.InformationContainsNoStoredSignals);
                 }

@@ -286,9 +286,9 @@ namespace EldeLio
 
         private ConfigurationState CheckNameUnique()
         {
-            var isNamingRuleOk = !string.IsNullOrEmpty(ValidationPropertyName(MalNode.Name));
+            var isNamingRuleViolated = !string.IsNullOrEmpty(ValidationPropertyName(MalNode.Name));
             return ManageErrorStatus(UniqueStatusId.ErrorNotAllowedEqualNames,
-                Configuration.Properties.Resources.ErrorProjectSettingsNameNotValid, isNamingRuleOk);
+                Configuration.Properties.Resources.ErrorProjectSettingsNameNotValid, isNamingRuleViolated);
         }
 
         public override string ValidationPropertyName(string newName)

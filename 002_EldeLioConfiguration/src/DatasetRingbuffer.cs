@@ -287,13 +287,13 @@ namespace EldeLio
                 return;
             }
 
-            DatasetRingbuffer _this = datasetNode.Extension as DatasetRingbuffer;
-            if (_this == null)
+            DatasetRingbuffer ringbuffer = datasetNode.Extension as DatasetRingbuffer;
+            if (ringbuffer == null)
             {
                 return;
             }
 
-            if (!_this.CanExport())
+            if (!ringbuffer.CanExport())
             {
                 return;
             }
@@ -306,16 +306,16 @@ namespace EldeLio
             iw.WriteParameter("alias", datasetNode, DatalogParameterType.StringWithoutInvComma);
             iw.WriteParameter("type", ((Dataset.FileEncodingTypes)(byte)datasetNode.GetParameter("type")).ToString(), DatalogParameterType.StringWithoutInvComma);
 
-            _this.DoExportTriggerConfig(iw);
+            ringbuffer.DoExportTriggerConfig(iw);
             iw.WriteParameter("methodfilenameformat", ((Dataset.MethodfilenameformatTypes)(byte)datasetNode.GetParameter("methodfilenameformat")).ToString(), DatalogParameterType.StringWithoutInvComma);
             iw.WriteParameter("protocolfilenameformat", ((Dataset.ProtocolfilenameformatTypes)(byte)datasetNode.GetParameter("protocolfilenameformat")).ToString(), DatalogParameterType.StringWithoutInvComma);
             iw.WriteParameter("structure", ((Dataset.StructureTypes)(byte)datasetNode.GetParameter("structure")).ToString(), DatalogParameterType.StringWithoutInvComma);
             iw.WriteParameter("appendendtime", datasetNode, DatalogParameterType.YesNo);
             iw.WriteParameter("compressionlevel", datasetNode, DatalogParameterType.Integer);
-            Dataset.DoTryExportStorageTargetMode(iw, _this.StorageTargetMode, _this.CustomStorageTarget);
-            Dataset.DoTryExportStorageTargetMode(iw, _this.StorageTargetModeExt1, _this.CustomStorageTargetExt1);
-            Dataset.DoTryExportStorageTargetMode(iw, _this.StorageTargetModeExt2, _this.CustomStorageTargetExt2);
-            Dataset.DoTryExportStorageTargetMode(iw, _this.StorageTargetModeExt3, _this.CustomStorageTargetExt3);
+            Dataset.DoTryExportStorageTargetMode(iw, ringbuffer.StorageTargetMode, ringbuffer.CustomStorageTarget);
+            Dataset.DoTryExportStorageTargetMode(iw, ringbuffer.StorageTargetModeExt1, ringbuffer.CustomStorageTargetExt1);
+            Dataset.DoTryExportStorageTargetMode(iw, ringbuffer.StorageTargetModeExt2, ringbuffer.CustomStorageTargetExt2);
+            Dataset.DoTryExportStorageTargetMode(iw, ringbuffer.StorageTargetModeExt3, ringbuffer.CustomStorageTargetExt3);
             iw.WriteParameter("endless", true, DatalogParameterType.Bool);
             iw.WriteCloseTag("settings");
 

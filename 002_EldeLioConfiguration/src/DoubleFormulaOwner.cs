@@ -67,13 +67,13 @@ namespace EldeLio
         {
             ConfigurationState state = ConfigurationState.Ok;
 
-            uint maltes;
+            uint errCode;
             string validationResult =
-              FormulaHandler.ValidateFormulaWithReturnCode(out maltes, false);
+              FormulaHandler.ValidateFormulaWithReturnCode(out errCode, false);
 
-            uint maltes2;
+            uint errCode2;
             string validationResult2 =
-              FormulaHandler2.ValidateFormulaWithReturnCode(out maltes2, false);
+              FormulaHandler2.ValidateFormulaWithReturnCode(out errCode2, false);
 
             bool blnValidationResultIsNotNull = !string.IsNullOrEmpty(validationResult);
             bool blnValidationResult2IsNotNull = !string.IsNullOrEmpty(validationResult2);
@@ -84,13 +84,13 @@ namespace EldeLio
             bool blnBackupFormulaIsNullOrEmpty = string.IsNullOrEmpty(BackupFormula);
             // Term creation fails? (scripting error)
             bool wrongFormula1 = blnBackupFormulaIsNullOrEmpty &&
-                                 maltes == TermCreationFailedCode;
+                                 errCode == TermCreationFailedCode;
 
             state |= ManageErrorStatus(LoggerObject.UniqueStatusId.ErrorGeneralExternalReferenceNotFound, Resources.ErrorCreationOfCfgTermFailed, wrongFormula1);
 
             // Term creation fails? (scripting error)
             bool wrongFormula2 = blnBackupFormulaIsNullOrEmpty &&
-                                 maltes2 == TermCreationFailedCode;
+                                 errCode2 == TermCreationFailedCode;
 
             state |= ManageErrorStatus(LoggerObject.UniqueStatusId.ErrorGeneralExternalReferenceNotFound, Resources.ErrorCreationOfCfgTermFailed, wrongFormula2);
 

@@ -120,8 +120,8 @@ namespace EldeLio
                 fileName = readers[0];
             }
 
-            var reader = (Logger)this.MalNode.MalSystem.Extension;
-            var dataLogWriterReader = reader.GetDataLogContainerReader(fileName);
+            var logger = (Logger)this.MalNode.MalSystem.Extension;
+            var dataLogWriterReader = logger.GetDataLogContainerReader(fileName);
             if (dataLogWriterReader == null) return;
 
             if (!File.Exists(Path.Combine(dataLogWriterReader.GetPathDatabase, ((IMalEcu)MalNode).A2LFile))) return;

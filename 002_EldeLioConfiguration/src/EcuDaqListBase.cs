@@ -166,25 +166,25 @@ namespace EldeLio
                 return;
             }
 
-            var ecuSignalStatusGroupnodes = ecuSignalStatusGroupNode.GetChildListOfType(typeName, false).Where(x => ((EcuSignalStatusDaqList)x.Extension).LinkedDaqListNode == this.MalNode || x.GetParameter("LinkedDaqList").ToString() == this.MalNode.Name).ToList();
+            var statusSignalNodes = ecuSignalStatusGroupNode.GetChildListOfType(typeName, false).Where(x => ((EcuSignalStatusDaqList)x.Extension).LinkedDaqListNode == this.MalNode || x.GetParameter("LinkedDaqList").ToString() == this.MalNode.Name).ToList();
 
-            switch (ecuSignalStatusGroupnodes.Count)
+            switch (statusSignalNodes.Count)
             {
                 case 0:
-                    IMalNode ecuSignalStatusGroupnode = ecuSignalStatusGroupNode.AddComponent(typeName);
-                    if (ecuSignalStatusGroupnode != null)
+                    IMalNode statusSignalNode = ecuSignalStatusGroupNode.AddComponent(typeName);
+                    if (statusSignalNode != null)
                     {
-                        ((Signal)ecuSignalStatusGroupnode.Extension).ProgrammaticNodeNameChange = true;
-                        ecuSignalStatusGroupnode.Name = string.Format("{0} {1} {2}", ecuSignalStatusGroupnode.ParentMalNode.ParentMalNode.ParentMalNode.Name, this.MalNode.Name, ((EcuSignalStatus)ecuSignalStatusGroupnode.Extension).StatusType);
-                        ((Signal)ecuSignalStatusGroupnode.Extension).ProgrammaticNodeNameChange = false;
-                        ecuSignalStatusGroupnode.WriteParameterValue("LinkedDaqList", this.MalNode.Name);
-                        ((EcuSignalStatusDaqList)ecuSignalStatusGroupnode.Extension).LinkedDaqListNode = this.MalNode;
+                        ((Signal)statusSignalNode.Extension).ProgrammaticNodeNameChange = true;
+                        statusSignalNode.Name = string.Format("{0} {1} {2}", statusSignalNode.ParentMalNode.ParentMalNode.ParentMalNode.Name, this.MalNode.Name, ((EcuSignalStatus)statusSignalNode.Extension).StatusType);
+                        ((Signal)statusSignalNode.Extension).ProgrammaticNodeNameChange = false;
+                        statusSignalNode.WriteParameterValue("LinkedDaqList", this.MalNode.Name);
+                        ((EcuSignalStatusDaqList)statusSignalNode.Extension).LinkedDaqListNode = this.MalNode;
                     }
 
                     break;
                 case 1:
-                    ecuSignalStatusGroupnodes[0].WriteParameterValue("LinkedDaqList", this.MalNode.Name);
-                    ((EcuSignalStatusDaqList)ecuSignalStatusGroupnodes[0].Extension).LinkedDaqListNode = this.MalNode;
+                    statusSignalNodes[0].WriteParameterValue("LinkedDaqList", this.MalNode.Name);
+                    ((EcuSignalStatusDaqList)statusSignalNodes[0].Extension).LinkedDaqListNode = this.MalNode;
                     break;
             }
         }

@@ -209,16 +209,15 @@ namespace EldeLio
 
         public static void DoExportStations(DatalogConfigurationWriter iw, System.Collections.Generic.List<IMalNode> nodes)
         {
-            System.Collections.Generic.List<IMalNode> connectorNodes = nodes.Where(x => x.Extension is EcuProtocolDlt && ((EcuProtocolDlt)x.Extension).CanExport()).ToList();
+            System.Collections.Generic.List<IMalNode> dltNodes = nodes.Where(x => x.Extension is EcuProtocolDlt && ((EcuProtocolDlt)x.Extension).CanExport()).ToList();
 
-            if (connectorNodes.Count <= 0)
+            if (dltNodes.Count <= 0)
                 return;
 
             iw.WriteOpenTag("dlt");
-            foreach (var node in connectorNodes)
+            foreach (var node in dltNodes)
             {
-                EcuProtocolDlt connector = (EcuProtocolDlt)node.Extension;
-                connector.DoExport(iw);
+                ((EcuProtocolDlt)node.Extension).DoExport(iw);
             }
             iw.WriteCloseTag("dlt");
         }

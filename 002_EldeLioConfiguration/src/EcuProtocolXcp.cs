@@ -367,25 +367,25 @@ namespace EldeLio
         {
             var retval = ConfigurationState.Ok;
 
-            var fileExists = LoggerObject.RegistryOption_XetkBinaryScriptSupported && !string.IsNullOrEmpty(XetkScriptFile) && !File.Exists(XetkScriptFile);
-            retval |= ManageWarningStatus(UniqueStatusId.WarningXetkScriptDoesNotExist, Resources.WarningXetkScriptFileDoesNotExist, fileExists);
+            var fileMissing = LoggerObject.RegistryOption_XetkBinaryScriptSupported && !string.IsNullOrEmpty(XetkScriptFile) && !File.Exists(XetkScriptFile);
+            retval |= ManageWarningStatus(UniqueStatusId.WarningXetkScriptDoesNotExist, Resources.WarningXetkScriptFileDoesNotExist, fileMissing);
 
             foreach (var fileName in XetkCpuDescriptionFilesList)
             {
-                fileExists = LoggerObject.RegistryOption_XetkBinaryScriptSupported && !string.IsNullOrEmpty(fileName) && !File.Exists(fileName);
-                retval |= ManageWarningStatus(UniqueStatusId.WarningXetkCpuDescriptionFileMissing, string.Format(Resources.WarningXetkFileMissing, fileName), fileExists);
+                fileMissing = LoggerObject.RegistryOption_XetkBinaryScriptSupported && !string.IsNullOrEmpty(fileName) && !File.Exists(fileName);
+                retval |= ManageWarningStatus(UniqueStatusId.WarningXetkCpuDescriptionFileMissing, string.Format(Resources.WarningXetkFileMissing, fileName), fileMissing);
             }
 
             foreach (var fileName in XetkCpuTypeFilesList)
             {
-                fileExists = LoggerObject.RegistryOption_XetkBinaryScriptSupported && !string.IsNullOrEmpty(fileName) && !File.Exists(fileName);
-                retval |= ManageWarningStatus(UniqueStatusId.WarningXetkCpuTypeFileMissing, string.Format(Resources.WarningXetkFileMissing, fileName), fileExists);
+                fileMissing = LoggerObject.RegistryOption_XetkBinaryScriptSupported && !string.IsNullOrEmpty(fileName) && !File.Exists(fileName);
+                retval |= ManageWarningStatus(UniqueStatusId.WarningXetkCpuTypeFileMissing, string.Format(Resources.WarningXetkFileMissing, fileName), fileMissing);
             }
 
             foreach (var fileName in XetkScriptConfigFilesList)
             {
-                fileExists = LoggerObject.RegistryOption_XetkBinaryScriptSupported && !string.IsNullOrEmpty(fileName) && !File.Exists(fileName);
-                retval |= ManageWarningStatus(UniqueStatusId.WarningXetkXetkCfgFileMissing, string.Format(Resources.WarningXetkFileMissing, fileName), fileExists);
+                fileMissing = LoggerObject.RegistryOption_XetkBinaryScriptSupported && !string.IsNullOrEmpty(fileName) && !File.Exists(fileName);
+                retval |= ManageWarningStatus(UniqueStatusId.WarningXetkXetkCfgFileMissing, string.Format(Resources.WarningXetkFileMissing, fileName), fileMissing);
             }
 
             return retval;

@@ -87,12 +87,12 @@ namespace EldeLio
             ConfigurationState retVal = ConfigurationState.Ok;
 
             // evaluate formula
-            string exp = this.ScriptExpressionHandler.ValidateScriptExpression();
-            bool errExists = !string.IsNullOrEmpty(exp);
+            string validationError = this.ScriptExpressionHandler.ValidateScriptExpression();
+            bool errExists = !string.IsNullOrEmpty(validationError);
 
             retVal |= this.ManageErrorStatus(
                 LoggerObject.UniqueStatusId.ErrorFormulaInvalid,
-                exp,
+                validationError,
                 errExists);
 
             return retVal;

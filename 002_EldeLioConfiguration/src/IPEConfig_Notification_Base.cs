@@ -546,7 +546,7 @@ namespace EldeLio
         /// <param name="e">Reference changed event arguments.</param>
         public static void OperandReferenceChanged(IMalSystem malSystem, ReferenceChangedEventArgs e)
         {
-            var lsProofs = ((IMalNode)malSystem).ChildMalNodeList.Where(x => x.TypeName == "Mails" || x.TypeName == "LogfileMessages").ToList();
+            var notificationContainers = ((IMalNode)malSystem).ChildMalNodeList.Where(x => x.TypeName == "Mails" || x.TypeName == "LogfileMessages").ToList();
 
             var displaysNode = ((IMalNode)malSystem).GetFirstChildOfType("Displays", false);
             if (displaysNode != null)
@@ -557,14 +557,14 @@ namespace EldeLio
                     var displayMessagesNode = displayNode.GetFirstChildOfType("DisplayMessages", false);
                     if (displayMessagesNode != null)
                     {
-                        lsProofs.Add(displayMessagesNode);
+                        notificationContainers.Add(displayMessagesNode);
                     }
                 }
             }
 
-            foreach (var proofNode in lsProofs)
+            foreach (var containerNode in notificationContainers)
             {
-                var lsNotifications = proofNode.ChildMalNodeList.Where(x => x.Extension is NotificationBase).ToList();
+                var lsNotifications = containerNode.ChildMalNodeList.Where(x => x.Extension is NotificationBase).ToList();
                 foreach (var notification in lsNotifications)
                 {
                     var notificationNode = (NotificationBase)notification.Extension;

@@ -172,10 +172,10 @@ namespace EldeLio
         link.OnPreSaveEvent(link, new EventArgs());
       }
 
-      var activeMessages = MalNode.ChildMalNodeList.Where(x => (bool)x.ReadParameterValue("_Active", false)).ToList();
+      var activeSignalLinks = MalNode.ChildMalNodeList.Where(x => (bool)x.ReadParameterValue("_Active", false)).ToList();
 
-      var ordered = activeMessages.Where(x => x.HasParameterValue("_ExportOrder")).OrderBy(x => (uint)x.GetParameter("_ExportOrder")).ToList();
-      ordered.AddRange(activeMessages.Where(x => !x.HasParameterValue("_ExportOrder")));
+      var ordered = activeSignalLinks.Where(x => x.HasParameterValue("_ExportOrder")).OrderBy(x => (uint)x.GetParameter("_ExportOrder")).ToList();
+      ordered.AddRange(activeSignalLinks.Where(x => !x.HasParameterValue("_ExportOrder")));
 
       foreach (var childNode in ordered.Select(x => x.Extension).Cast<LoggerObject>())
       {

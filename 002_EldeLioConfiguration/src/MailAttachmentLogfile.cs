@@ -50,9 +50,9 @@ namespace EldeLio
         {
             var state = ConfigurationState.Ok;
 
-            bool foo = (byte)MalNode.GetParameter("type") == 1 && string.IsNullOrEmpty(MalNode.GetParameter("dataset_name").ToString());
+            bool datasetNameMissing = (byte)MalNode.GetParameter("type") == 1 && string.IsNullOrEmpty(MalNode.GetParameter("dataset_name").ToString());
 
-            state |= ManageWarningStatus(UniqueStatusId.WarningNoLinkedDataset, Resources.WarningNoLinkedDataset, foo);
+            state |= ManageWarningStatus(UniqueStatusId.WarningNoLinkedDataset, Resources.WarningNoLinkedDataset, datasetNameMissing);
 
             return state;
         }

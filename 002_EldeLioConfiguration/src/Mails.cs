@@ -25,16 +25,16 @@ namespace EldeLio
             // #907
             if (major == 15)
             {
-                foreach (IMalNode computeNode in MalNode.ChildMalNodeList.Where(x=>x.TypeId == "31434145-0022-0008-3143-414520202020").ToList())
+                foreach (IMalNode oldMailNode in MalNode.ChildMalNodeList.Where(x=>x.TypeId == "31434145-0022-0008-3143-414520202020").ToList())
                 {
                     var _newNode = MalNode.AddComponent("Mail");
-                    _newNode.Active = computeNode.Active;
-                    _newNode.Name = computeNode.Name;
-                    _newNode.Comment = computeNode.Comment;
-                    _newNode.SetParameter("text", computeNode.ReadParameterValue("text", string.Empty).ToString());
-                    _newNode.SetParameter("RecipientList", computeNode.ReadParameterValue("RecipientList", string.Empty).ToString());
-                    _newNode.SetParameter("MailTrigger", computeNode.ReadParameterValue("MailTrigger", string.Empty).ToString());
-                    MalNode.RemoveComponent(computeNode);
+                    _newNode.Active = oldMailNode.Active;
+                    _newNode.Name = oldMailNode.Name;
+                    _newNode.Comment = oldMailNode.Comment;
+                    _newNode.SetParameter("text", oldMailNode.ReadParameterValue("text", string.Empty).ToString());
+                    _newNode.SetParameter("RecipientList", oldMailNode.ReadParameterValue("RecipientList", string.Empty).ToString());
+                    _newNode.SetParameter("MailTrigger", oldMailNode.ReadParameterValue("MailTrigger", string.Empty).ToString());
+                    MalNode.RemoveComponent(oldMailNode);
                 }
             }
             MalNode.Active = true;

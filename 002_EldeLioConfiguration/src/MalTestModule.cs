@@ -8,29 +8,29 @@ namespace EldeLio
 {
     public class MalTestModule : LoggerObject
     {
-        private int count1;
-        private int count2;
-        private int count3;
+        private int countInitAfterUserCreate;
+        private int countInitAfterLoad;
+        private int countCleanupBeforeUserDelete;
 
         public int CountInitAfterUserCreate
         {
-            get { return this.count1; }
+            get { return this.countInitAfterUserCreate; }
 
-            private set { this.count1 = value; }
+            private set { this.countInitAfterUserCreate = value; }
         }
 
         public int CountInitAfterLoad
         {
-            get { return this.count2; }
+            get { return this.countInitAfterLoad; }
 
-            private set { this.count2 = value; }
+            private set { this.countInitAfterLoad = value; }
         }
 
         public int CountCleanupBeforeUserDelete
         {
-            get { return this.count3; }
+            get { return this.countCleanupBeforeUserDelete; }
 
-            private set { this.count3 = value; }
+            private set { this.countCleanupBeforeUserDelete = value; }
         }
 
         public override void InitAfterUserCreate()

@@ -67,8 +67,8 @@ namespace EldeLio
             ConfigurationState retState = ConfigurationState.Ok;
 
             // at least one job must be active
-            var atLeastOneActive = !MalNode.ChildMalNodeList.Any(link => (link.Active && ((DiagnosticTraceChannel)link.Extension).LinkActive));
-            retState |= ManageWarningStatus(UniqueStatusId.WarningAtLeastOneJobMustBeSetActive, Configuration.Properties.Resources.WarningAtLeastOneJobMustBeSetActive, atLeastOneActive);
+            var noJobActive = !MalNode.ChildMalNodeList.Any(link => (link.Active && ((DiagnosticTraceChannel)link.Extension).LinkActive));
+            retState |= ManageWarningStatus(UniqueStatusId.WarningAtLeastOneJobMustBeSetActive, Configuration.Properties.Resources.WarningAtLeastOneJobMustBeSetActive, noJobActive);
 
             // no linked job must be inactive
             var atLeastOneInactive = MalNode.ChildMalNodeList.Any(link => (!link.Active && ((DiagnosticTraceChannel)link.Extension).LinkActive));

@@ -175,9 +175,9 @@ namespace EldeLio
                         newST.Name = item.Name;
                         newST.Comment = item.Comment;
                         newST.ExternalSource = item.ExternalSource;
-                        foreach (var fa in newST.GetParameterList())
+                        foreach (var parameterName in newST.GetParameterList())
                         {
-                            newST.SetParameter(fa, item.GetParameter(fa));
+                            newST.SetParameter(parameterName, item.GetParameter(parameterName));
                         }
                         newST.SetParameter("definedScript", MalNode.Name);
                         TransferScriptTriggerReferences(item, newST);
@@ -365,14 +365,14 @@ namespace EldeLio
             string res = string.Empty;
             try
             {
-                var reader = ReadFederXmlScript(filename, out XmlDocument xml);
-                if (string.IsNullOrEmpty(reader))
+                var readError = ReadFederXmlScript(filename, out XmlDocument xml);
+                if (string.IsNullOrEmpty(readError))
                 {
                     res = ImportFederScriptExchangeXml(xml);
                 }
                 else
                 {
-                    res = reader;
+                    res = readError;
                 }
             }
             catch (Exception e)
@@ -462,19 +462,19 @@ namespace EldeLio
 
         private void AddInputSignals(XmlDocument xml, XmlNode xmlSignalsInput, IEnumerable<LoggerObject> sigItems, bool writeDirect)
         {
-            foreach (var uS in sigItems)
+            foreach (var signalItem in sigItems)
             {
                 var sigInput = xml.CreateElement("signalInput");
                 xmlSignalsInput.AppendChild(sigInput);
                 if (writeDirect)
                 {
                     var sn = xml.CreateElement("reference");
-                    sn.InnerText = uS.MalNode.Name;
+                    sn.InnerText = signalItem.MalNode.Name;
                     sigInput.AppendChild(sn);
                 }
                 else
                 {
-                    WriteFullSignalPath(xml, sigInput, uS);
+                    WriteFullSignalPath(xml, sigInput, signalItem);
                 }
             }
         }
@@ -487,9 +487,9 @@ namespace EldeLio
             var fmtCanId = "{3}";
             if (conn == null || ecu == null) return false;
             var connName = conn.Name;
-            var ecuName = ecu.A2LFile;
+            var a2lFileName = ecu.A2LFile;
             uint frAddr;
-            string crAddr;
+            string messageName;
             string msgSender;
             string msgSource;
             if (sig is SignalCanDb)
@@ -497,7 +497,7 @@ namespace EldeLio
                 var m = ((SignalCanDb)sig).MalNode.ParentMalNode as IMalMessageCanDb;
                 if (m == null) return false;
                 frAddr = m.CanID;
-                crAddr = m.Name;
+                messageName = m.Name;
                 msgSender = m.Sender;
             }
             else if (sig is SignalLin)
@@ -505,7 +505,7 @@ namespace EldeLio
                 var m = sig.MalNode.ParentMalNode as IMalMessageCanDb;
                 if (m == null) return false;
                 frAddr = m.CanID;
-                crAddr = m.Name;
+                messageName = m.Name;
                 msgSender = m.Sender;
             }
             else if (sig is SignalFlexRay)
@@ -514,7 +514,7 @@ namespace EldeLio
                 if (msg == null) return false;
                 frAddr = msg.FrameID;
                 fmtCanId += $"_{msg.BaseCycle}_{msg.CycleRepetition}";
-                crAddr = msg.Name;
+                messageName = msg.Name;
                 msgSender = msg.Sender;
             }
             else if (sig is SignalSomeIp)
@@ -524,7 +524,7 @@ namespace EldeLio
                 if (msg == null || trans == null) return false;
                 fmtCanId = "0x{3:X}";
                 frAddr = trans.Ip4Address;
-                crAddr = msg.Name;
+                messageName = msg.Name;
                 msgSender = "";
             }
             else
@@ -532,11 +532,11 @@ namespace EldeLio
                 return false;
             }
             msgSource = connName;
-            if (crAddr.Length == 0)
+            if (messageName.Length == 0)
             {
                 return false;
             }
-            var srcString = string.Format(string.Format("{0}/{1}/{2}/{3}/{4}/{5}", "{0}", "{1}", "{2}", fmtCanId, "{4}", "{5}"), sn, msgSender, crAddr, frAddr, msgSource, ecuName);
+            var srcString = string.Format(string.Format("{0}/{1}/{2}/{3}/{4}/{5}", "{0}", "{1}", "{2}", fmtCanId, "{4}", "{5}"), sn, msgSender, messageName, frAddr, msgSource, a2lFileName);
             sigInput.AppendChild(xml.CreateElement("reference")).InnerText = srcString;
             return true;
         }

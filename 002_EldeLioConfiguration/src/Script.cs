@@ -542,14 +542,14 @@ namespace EldeLio
 
             menuSpecialFunc.MenuItems.Add(snippetShutdown);
 
-            var snippetAbkLightinng = new MalScriptMenuSnippet
+            var snippetAbkLighting = new MalScriptMenuSnippet
             {
                 Name = ScriptEditorResources.Menu_SpecialFunc_AbkLighting
             };
 
-            snippetAbkLightinng.Click = () => "hid_SetBacklight(<Brightness (in %) [float]>);";
+            snippetAbkLighting.Click = () => "hid_SetBacklight(<Brightness (in %) [float]>);";
 
-            menuSpecialFunc.MenuItems.Add(snippetAbkLightinng);
+            menuSpecialFunc.MenuItems.Add(snippetAbkLighting);
 
             var menuBusPowerOut = new MalScriptSubMenuItem
             {
@@ -697,12 +697,12 @@ namespace EldeLio
 
             root.MenuItems.Add(menuSignal);
 
-            var menuSignalScripSignal = new MalScriptSubMenuItem
+            var menuSignalScriptSignal = new MalScriptSubMenuItem
             {
                 Name = ScriptEditorResources.Menu_Signal_ScriptSignal
             };
 
-            menuSignal.MenuItems.Add(menuSignalScripSignal);
+            menuSignal.MenuItems.Add(menuSignalScriptSignal);
 
             var snippetScriptSignalSampleRate = new MalScriptMenuSnippet
             {
@@ -711,7 +711,7 @@ namespace EldeLio
 
             snippetScriptSignalSampleRate.Click = () => "SIGNAL <SignalName> (<SampleRate [int]>, <Expression>);";
 
-            menuSignalScripSignal.MenuItems.Add(snippetScriptSignalSampleRate);
+            menuSignalScriptSignal.MenuItems.Add(snippetScriptSignalSampleRate);
 
             var snippetScriptSignalUnit = new MalScriptMenuSnippet
             {
@@ -720,7 +720,7 @@ namespace EldeLio
 
             snippetScriptSignalUnit.Click = () => "SIGNAL <SignalName> (<Unit [string]>, <SampleRate [int]>, <Expression>);";
 
-            menuSignalScripSignal.MenuItems.Add(snippetScriptSignalUnit);
+            menuSignalScriptSignal.MenuItems.Add(snippetScriptSignalUnit);
 
             var snippetDigitalScriptSignal = new MalScriptMenuSnippet
             {

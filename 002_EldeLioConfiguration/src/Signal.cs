@@ -964,8 +964,8 @@ namespace EldeLio
                 return string.Empty;
             }
 
-            ushort doubleValue;
-            if (!ushort.TryParse(newValue, out doubleValue))
+            ushort signalNumber;
+            if (!ushort.TryParse(newValue, out signalNumber))
             {
                 return Configuration.Properties.Resources.notUInt16;
             }
@@ -981,9 +981,9 @@ namespace EldeLio
 
         public void NotificationSignalnumber(string newValue)
         {
-            if (ushort.TryParse(newValue, out ushort doubleValue))
+            if (ushort.TryParse(newValue, out ushort signalNumber))
             {
-                MalNode.WriteParameterValue("signalnumber", doubleValue.ToString());
+                MalNode.WriteParameterValue("signalnumber", signalNumber.ToString());
             }
         }
 
@@ -1096,17 +1096,17 @@ namespace EldeLio
                 MalNode.AddStatusInformation(Properties.Resources.InformationVTabNotSupported);
             }
 
-            var noNeedToCheckScaling = false;
+            var scalingNotSupported = false;
             if ((int)((IMalChannel)MalNode).DataType == (int)CALVETIX.Shared.Types.DataType.ByteArray || (int)((IMalChannel)MalNode).DataType == (int)CALVETIX.Shared.Types.DataType.AsciiString)
             {
-                noNeedToCheckScaling = false;
+                scalingNotSupported = false;
             }
             else
             {
                 ComputeMethodManager manager = new ComputeMethodManager();
-                noNeedToCheckScaling = manager.Update((IMalChannel)MalNode) == null;
+                scalingNotSupported = manager.Update((IMalChannel)MalNode) == null;
             }
-            return ManageErrorStatus(LoggerObject.UniqueStatusId.ErrorScalingModeNotSupported, Properties.Resources.ErrorScalingModeNotSupported, noNeedToCheckScaling);
+            return ManageErrorStatus(LoggerObject.UniqueStatusId.ErrorScalingModeNotSupported, Properties.Resources.ErrorScalingModeNotSupported, scalingNotSupported);
         }
 
         public override ConfigurationState CheckConfiguration()

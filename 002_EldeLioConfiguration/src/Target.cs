@@ -63,21 +63,21 @@ namespace EldeLio
         public void PatchAfterLoad(int major, int minor, int revision)
         {
             // Patching of transfer datasets
-            IMalNode datsetGroup = null;
+            IMalNode datasetGroup = null;
             List<IMalNode> oldDatasetLinks = MalNode.ChildMalNodeList.Where(x => x.TypeId == "31434145-0022-0034-3143-414520202020").ToList();
 
             if (oldDatasetLinks.Count > 0)
             {
-                datsetGroup = MalNode.ChildMalNodeList.Find(x => x.TypeName == "TargetDatasetGroup") ?? MalNode.AddComponent("TargetDatasetGroup");
-                if (datsetGroup != null)
+                datasetGroup = MalNode.ChildMalNodeList.Find(x => x.TypeName == "TargetDatasetGroup") ?? MalNode.AddComponent("TargetDatasetGroup");
+                if (datasetGroup != null)
                 {
-                    datsetGroup.Visible = MalNode.Visible;
+                    datasetGroup.Visible = MalNode.Visible;
                     foreach (IMalNode oldDatasetLink in oldDatasetLinks)
                     {
-                        IMalNode datasetLink = datsetGroup.ChildMalNodeList.Find(x => x.Name == oldDatasetLink.Name);
+                        IMalNode datasetLink = datasetGroup.ChildMalNodeList.Find(x => x.Name == oldDatasetLink.Name);
                         if (datasetLink == null)
                         {
-                            datasetLink = datsetGroup.AddComponent("TargetDatasetLink");
+                            datasetLink = datasetGroup.AddComponent("TargetDatasetLink");
                             datasetLink.Name = oldDatasetLink.Name;
                         }
                         if (datasetLink != null && oldDatasetLink.HasParameterValue("transmit"))
@@ -158,9 +158,9 @@ namespace EldeLio
             #region Non-Endless and Endless Datasets
 
             // patch 'endless_datasets' amd 'nonendless_datasets'
-            if (datsetGroup != null)
+            if (datasetGroup != null)
             {
-                TargetDatasetGroup targetDatasetGroup = datsetGroup.Extension as TargetDatasetGroup;
+                TargetDatasetGroup targetDatasetGroup = datasetGroup.Extension as TargetDatasetGroup;
                 if (targetDatasetGroup != null)
                 {
                     targetDatasetGroup.NonEndlessDatasets = NonEndlessDatasets;
@@ -171,9 +171,9 @@ namespace EldeLio
                 MalNode.RemoveParameterValue("endless_datasets");
 
                 // move parameters for endless snapshot
-                datsetGroup.SetParameter("snapshot_only_marked", MalNode.GetParameter("snapshot_only_marked"));
+                datasetGroup.SetParameter("snapshot_only_marked", MalNode.GetParameter("snapshot_only_marked"));
                 MalNode.RemoveParameterValue("snapshot_only_marked");
-                datsetGroup.SetParameter("snapshot_unmark", MalNode.GetParameter("snapshot_unmark"));
+                datasetGroup.SetParameter("snapshot_unmark", MalNode.GetParameter("snapshot_unmark"));
                 MalNode.RemoveParameterValue("snapshot_unmark");
             }
             #endregion

@@ -109,9 +109,9 @@ namespace EldeLio
         public ConfigurationState CheckStateOfCustomLinks()
         {
             ConfigurationState state = ConfigurationState.Ok;
-            bool warnHwOffNewActive = MalNode.ChildMalNodeList.Any(link => !link.Active && ((CustomLink)link.Extension).LinkActive);
+            bool transmittedTargetInactive = MalNode.ChildMalNodeList.Any(link => !link.Active && ((CustomLink)link.Extension).LinkActive);
 
-            state |= ManageWarningStatus(UniqueStatusId.WarningTransmittedDatasetInactive, EldeLio.Configuration.Properties.Resources.WarningTransmittedDatasetInactive, warnHwOffNewActive);
+            state |= ManageWarningStatus(UniqueStatusId.WarningTransmittedDatasetInactive, EldeLio.Configuration.Properties.Resources.WarningTransmittedDatasetInactive, transmittedTargetInactive);
             return state;
         }
 

@@ -149,13 +149,13 @@ namespace EldeLio
             }
 
             var linkedNodes = nodes.Where(x => ((IMalChannelLink)x).LinkedChannel != null && ((IMalChannelLink)x).LinkedChannel.Active).ToList();
-            var magicNodes = linkedNodes.Where(x => ((IMalChannelLink)x).LinkedChannel.Extension is SignalCanManual).OrderBy(x=>((SignalCanManual)((IMalChannelLink)x).LinkedChannel.Extension).ExportOrder).ToList();
-            magicNodes.AddRange(linkedNodes.Where(x=> !(((IMalChannelLink)x).LinkedChannel.Extension is SignalCanManual)));
+            var orderedNodes = linkedNodes.Where(x => ((IMalChannelLink)x).LinkedChannel.Extension is SignalCanManual).OrderBy(x=>((SignalCanManual)((IMalChannelLink)x).LinkedChannel.Extension).ExportOrder).ToList();
+            orderedNodes.AddRange(linkedNodes.Where(x=> !(((IMalChannelLink)x).LinkedChannel.Extension is SignalCanManual)));
 
             var subConfigNodes = nodes.Where(x => ((LoggerObject)x.Extension).IsLinkedToSubConfig && ((IMalChannelLink)x).LinkedChannel == null).ToList();
-            magicNodes.AddRange(subConfigNodes);
+            orderedNodes.AddRange(subConfigNodes);
 
-            foreach (var malNode in magicNodes)
+            foreach (var malNode in orderedNodes)
             {
                 var channelExtension = malNode.Extension as TimelogSignalGroupChannelLink;
                 if (channelExtension != null)

@@ -169,11 +169,11 @@ namespace EldeLio
 
       if(usedTriggerGroupList.Count > 0)
       {
-        List<string> triggerGroupRellyList = GetTriggerList().Where(x => x.TypeName == "TriggerGroup" || x.TypeName == "ScriptTriggerGroup")
+        List<string> existingTriggerGroupNames = GetTriggerList().Where(x => x.TypeName == "TriggerGroup" || x.TypeName == "ScriptTriggerGroup")
                                                              .Select(x => x.Name)
                                                              .ToList();
 
-        linkedMissingTriggerGroupList = usedTriggerGroupList.Where(x => !triggerGroupRellyList.Contains(x)).ToList();
+        linkedMissingTriggerGroupList = usedTriggerGroupList.Where(x => !existingTriggerGroupNames.Contains(x)).ToList();
 
         isWarning = linkedMissingTriggerGroupList.Count > 0;
       }

@@ -79,16 +79,16 @@ namespace EldeLio
         {
             ConfigurationState state = ConfigurationState.Ok;
 
-            bool topFormulaExists = false;
-            bool bottomOperandExists = false;
+            bool topFormulaInvalid = false;
+            bool bottomFormulaInvalid = false;
 
             string Err_TopFormula = FormulaHandler.ValidateFormula(false);
             string Err_BottomFormula = FormulaHandler2.ValidateFormula(false);
-            topFormulaExists = !string.IsNullOrEmpty(Err_TopFormula);
-            bottomOperandExists = Mode == 1 && !string.IsNullOrEmpty(Err_BottomFormula);
+            topFormulaInvalid = !string.IsNullOrEmpty(Err_TopFormula);
+            bottomFormulaInvalid = Mode == 1 && !string.IsNullOrEmpty(Err_BottomFormula);
 
-            state |= ManageErrorStatus(UniqueStatusId.ErrorFormulaTopInvalid, Err_TopFormula, topFormulaExists);
-            state |= ManageErrorStatus(UniqueStatusId.ErrorFormulaBottomInvalid, Err_BottomFormula, bottomOperandExists);
+            state |= ManageErrorStatus(UniqueStatusId.ErrorFormulaTopInvalid, Err_TopFormula, topFormulaInvalid);
+            state |= ManageErrorStatus(UniqueStatusId.ErrorFormulaBottomInvalid, Err_BottomFormula, bottomFormulaInvalid);
 
 
             return state;

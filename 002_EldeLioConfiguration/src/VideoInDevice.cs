@@ -68,14 +68,14 @@ namespace EldeLio
 
         private void InitVideoInSignalChildNodes()
         {
-            List<IMalNode> list1 = ((IMalNode) this.MalNode.MalSystem).GetChildListOfType("VideoInSignal", true).Where<IMalNode>((Func<IMalNode, bool>) (x => x.ParentExtension != this)).ToList<IMalNode>();
-            int num = ((IEnumerable<int>) (list1.Select<IMalNode, Match>((Func<IMalNode, Match>) (o => Regex.Match(o.Name, "(\\d+)$"))).Where<Match>((Func<Match, bool>) (match => match.Success)).Select<Match, int>((Func<Match, int>) (match => int.Parse(match.ToString()))).Concat<int>((IEnumerable<int>) new int[1] { 0 }).ToArray<int>())).Max();
-            List<IMalNode> list2 = this.MalNode.GetChildListOfType("VideoInSignal", true);
-            for (int index = 0; index < list2.Count; ++index)
+            List<IMalNode> otherVideoSignals = ((IMalNode) this.MalNode.MalSystem).GetChildListOfType("VideoInSignal", true).Where<IMalNode>((Func<IMalNode, bool>) (x => x.ParentExtension != this)).ToList<IMalNode>();
+            int lastNumber = ((IEnumerable<int>) (otherVideoSignals.Select<IMalNode, Match>((Func<IMalNode, Match>) (o => Regex.Match(o.Name, "(\\d+)$"))).Where<Match>((Func<Match, bool>) (match => match.Success)).Select<Match, int>((Func<Match, int>) (match => int.Parse(match.ToString()))).Concat<int>((IEnumerable<int>) new int[1] { 0 }).ToArray<int>())).Max();
+            List<IMalNode> ownVideoSignals = this.MalNode.GetChildListOfType("VideoInSignal", true);
+            for (int index = 0; index < ownVideoSignals.Count; ++index)
             {
                 int camera = index + 1;
-                IMalNode malNode = list2[index];
-                malNode.Name = string.Format(malNode.Name + " {0:00}", (object) ++num);
+                IMalNode malNode = ownVideoSignals[index];
+                malNode.Name = string.Format(malNode.Name + " {0:00}", (object) ++lastNumber);
                 malNode.SetParameter("camera", (object) camera);
                 if (this is VideoInDeviceEthAxisF44)
                     ((VideoInSignal) malNode.Extension).UpdateUrl();

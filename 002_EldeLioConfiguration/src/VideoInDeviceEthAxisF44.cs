@@ -25,15 +25,15 @@ namespace EldeLio
             {
                 foreach (VideoInSignal extension in this.MalNode.ChildExtensionList.OfType<VideoInSignal>())
                 {
-                    int num1 = extension.Url.IndexOf("resolution", StringComparison.Ordinal);
-                    if (num1 != -1)
+                    int resolutionIndex = extension.Url.IndexOf("resolution", StringComparison.Ordinal);
+                    if (resolutionIndex != -1)
                     {
-                        int num2 = extension.Url.IndexOf("=", num1, StringComparison.Ordinal);
-                        int num3 = extension.Url.IndexOf("&", num1, StringComparison.Ordinal);
-                        if (num3 == -1)
-                            num3 = extension.Url.Length;
-                        if (num2 != -1)
-                            extension.Resolution = extension.Url.Substring(num2 + 1, num3 - (num2 + 1));
+                        int equalsIndex = extension.Url.IndexOf("=", resolutionIndex, StringComparison.Ordinal);
+                        int valueEnd = extension.Url.IndexOf("&", resolutionIndex, StringComparison.Ordinal);
+                        if (valueEnd == -1)
+                            valueEnd = extension.Url.Length;
+                        if (equalsIndex != -1)
+                            extension.Resolution = extension.Url.Substring(equalsIndex + 1, valueEnd - (equalsIndex + 1));
                     }
                 }
             }

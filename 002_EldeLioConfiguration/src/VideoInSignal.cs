@@ -284,41 +284,41 @@ namespace EldeLio
         {
             if (!this.CanExport())
                 return string.Empty;
-            VideoboxDevice extension1 = this.DeviceNode.Extension as VideoboxDevice;
-            VideoInDeviceUsb extension2 = this.DeviceNode.Extension as VideoInDeviceUsb;
-            VideoInDevice extension3 = this.DeviceNode.Extension as VideoInDevice;
-            VideoInDeviceEth extension4 = this.DeviceNode.Extension as VideoInDeviceEth;
-            VideoInDeviceEthCustom extension5 = this.DeviceNode.Extension as VideoInDeviceEthCustom;
-            VideoInDeviceEthAxisF44 extension6 = this.DeviceNode.Extension as VideoInDeviceEthAxisF44;
+            VideoboxDevice videoboxDevice = this.DeviceNode.Extension as VideoboxDevice;
+            VideoInDeviceUsb usbDevice = this.DeviceNode.Extension as VideoInDeviceUsb;
+            VideoInDevice videoInDevice = this.DeviceNode.Extension as VideoInDevice;
+            VideoInDeviceEth ethDevice = this.DeviceNode.Extension as VideoInDeviceEth;
+            VideoInDeviceEthCustom ethCustomDevice = this.DeviceNode.Extension as VideoInDeviceEthCustom;
+            VideoInDeviceEthAxisF44 axisF44Device = this.DeviceNode.Extension as VideoInDeviceEthAxisF44;
             this.MalNode.SetCurrentOperation(EldeLio.Configuration.Properties.Resources.CurrentOperationExportingVideo);
             iw.WriteOpenTag("video");
             iw.WriteParameter("name", (object) this.MalNode.Name, DatalogParameterType.String);
             iw.WriteParameter("namespace", (object) this.NamespacePath, DatalogParameterType.StringWithoutInvComma);
             iw.WriteParameter("desc", (object) this.MalNode.Comment, DatalogParameterType.String);
             iw.WriteParameter("camtype", (object) this.CamType, DatalogParameterType.StringWithoutInvComma);
-            if (extension4 != null)
+            if (ethDevice != null)
             {
                 iw.WriteParameter("ip", this.DeviceNode, DatalogParameterType.IpV4Addr);
                 iw.WriteParameter("port", this.DeviceNode, DatalogParameterType.Integer);
-                if (extension5 != null || extension6 != null)
+                if (ethCustomDevice != null || axisF44Device != null)
                     iw.WriteParameter("url", this.MalNode, DatalogParameterType.StringWithoutInvComma);
             }
-            if (extension3 != null)
+            if (videoInDevice != null)
             {
                 iw.WriteParameter("width", this.DeviceNode, DatalogParameterType.Integer);
                 iw.WriteParameter("height", this.DeviceNode, DatalogParameterType.Integer);
             }
             iw.WriteParameter("signalnumber", this.MalNode, DatalogParameterType.StringWithoutInvComma);
-            if (extension1 != null)
+            if (videoboxDevice != null)
             {
-                iw.WriteParameter("num", (object) extension1.ChannelNumber, DatalogParameterType.Integer);
-                iw.WriteParameter("channel", (object) extension1.Channel, DatalogParameterType.StringWithoutInvComma);
-                iw.WriteParameter("resolution", (object) extension1.Resolution, DatalogParameterType.StringWithoutInvComma);
+                iw.WriteParameter("num", (object) videoboxDevice.ChannelNumber, DatalogParameterType.Integer);
+                iw.WriteParameter("channel", (object) videoboxDevice.Channel, DatalogParameterType.StringWithoutInvComma);
+                iw.WriteParameter("resolution", (object) videoboxDevice.Resolution, DatalogParameterType.StringWithoutInvComma);
                 iw.WriteParameter("compression", this.DeviceNode, DatalogParameterType.Integer);
                 iw.WriteParameter("rotation", this.DeviceNode, DatalogParameterType.Integer);
                 iw.WriteParameter("mirror", this.DeviceNode, DatalogParameterType.Bool);
             }
-            if (extension2 != null)
+            if (usbDevice != null)
             {
                 iw.WriteParameter("usb_num", (object) ((VideoModuleUsb) this.ModuleNode.Extension).ChannelNumber, DatalogParameterType.Integer);
                 bool flag = (bool) this.DeviceNode.GetParameter("autofocus");

@@ -15,18 +15,16 @@ namespace EldeLio
 
         private void AutoAssignChannelNumber()
         {
-            ushort num1 = 1;
-            ushort num2;
-            while (num1 <= (ushort) 60000)
+            ushort channelNumber = 1;
+            while (channelNumber <= (ushort) 60000)
             {
-                if (!this.MalNode.ParentMalNode.ChildMalNodeList.Select<IMalNode, VideoModuleUsb>((System.Func<IMalNode, VideoModuleUsb>) (x => x.Extension as VideoModuleUsb)).Any<VideoModuleUsb>((System.Func<VideoModuleUsb, bool>) (y => y != null && y.ChannelNumber == num1 && !y.InitializeChannelNumber)))
+                if (!this.MalNode.ParentMalNode.ChildMalNodeList.Select<IMalNode, VideoModuleUsb>((System.Func<IMalNode, VideoModuleUsb>) (x => x.Extension as VideoModuleUsb)).Any<VideoModuleUsb>((System.Func<VideoModuleUsb, bool>) (y => y != null && y.ChannelNumber == channelNumber && !y.InitializeChannelNumber)))
                 {
-                    this.ChannelNumber = num1;
+                    this.ChannelNumber = channelNumber;
                     this.InitializeChannelNumber = false;
                     break;
                 }
-                num2 = num1;
-                num1 = (ushort) ((uint) num2 + 1U);
+                channelNumber = (ushort) ((uint) channelNumber + 1U);
             }
         }
 

@@ -64,29 +64,29 @@ namespace EldeLio
 			if (malDaqListXcp.IsPredefined)
 			{
 				IMalDaqListXcpPredefined malDaqListXcpPredefined = (IMalDaqListXcpPredefined)this.DaqListNode;
-				int num = -1;
-				int num2 = -1;
+				int odtNumber = -1;
+				int odtPosition = -1;
 				foreach (IMalOdt malOdt in malDaqListXcpPredefined.OdtList)
 				{
-					num2 = 0;
+					odtPosition = 0;
 					foreach (IMalOdtEntry malOdtEntry in malOdt.OdtEntryList)
 					{
 						if (malOdtEntry.Address == malSignalXcp.Address && malOdtEntry.AddressExt == malSignalXcp.AddressExt)
 						{
-							num = malOdt.Number;
+							odtNumber = malOdt.Number;
 							break;
 						}
-						num2 += malOdtEntry.Size;
-						int num3 = num2 % ((IMalProtocolXcp)this.ProtocolNode).GranularityOdtEntrySizeDaq;
-						num2 += num3;
+						odtPosition += malOdtEntry.Size;
+						int granularityRemainder = odtPosition % ((IMalProtocolXcp)this.ProtocolNode).GranularityOdtEntrySizeDaq;
+						odtPosition += granularityRemainder;
 					}
-					if (num >= 0)
+					if (odtNumber >= 0)
 					{
 						break;
 					}
 				}
-				iw.WriteParameter("odt_num", num, DatalogParameterType.Integer);
-				iw.WriteParameter("odt_pos", num2, DatalogParameterType.Integer);
+				iw.WriteParameter("odt_num", odtNumber, DatalogParameterType.Integer);
+				iw.WriteParameter("odt_pos", odtPosition, DatalogParameterType.Integer);
 			}
 			else
 			{

@@ -149,24 +149,24 @@ namespace EldeLio
             iw.WriteParameter("a2l_in_webif", MalNode, DatalogParameterType.Bool);
             iw.WriteParameter("a2l_stripped", MalNode, DatalogParameterType.Bool);
             iw.WriteParameter("a2l_invert_measurementnames", MalNode, DatalogParameterType.Bool);
-            var boolArray = MalNode.ChildMalNodeList
+            var activeXcpSlaveLinks = MalNode.ChildMalNodeList
                 .Where(x => x.Active && (bool) x.ReadParameterValue("isXcpSlave", false))
                 .ToArray();
-            if (boolArray.Length == 1)
+            if (activeXcpSlaveLinks.Length == 1)
             {
                 iw.WriteParameter("a2l_transportlayer_instances",
                     a2l_transportlayer_instances.one.ToString(),
                     DatalogParameterType.StringWithoutInvComma);
-                var a2LEthernetChannelname = GetA2LEthernetChannelname(boolArray[0]);
+                var a2LEthernetChannelname = GetA2LEthernetChannelname(activeXcpSlaveLinks[0]);
                 if (!String.IsNullOrEmpty(a2LEthernetChannelname))
                     iw.WriteParameter("a2l_eth_channelname", a2LEthernetChannelname,
                         DatalogParameterType.StringWithoutInvComma);
                 else
                     iw.WriteParameter("a2l_eth_channelnumber",
-                        ((XcpSlaveChannel) boolArray[0].Extension).ChannelNumber,
+                        ((XcpSlaveChannel) activeXcpSlaveLinks[0].Extension).ChannelNumber,
                         DatalogParameterType.Integer);
             }
-            else if (boolArray.Length == MalNode.ChildMalNodeList.Count)
+            else if (activeXcpSlaveLinks.Length == MalNode.ChildMalNodeList.Count)
             {
                 iw.WriteParameter("a2l_transportlayer_instances",
                     a2l_transportlayer_instances.all.ToString(),

@@ -558,19 +558,19 @@ namespace CALVETIX.Export.CanDB
         {
             // map given min/max double values (which are Sensor value range
             // to raw value range here)
-            double mimRaw = scaling.PhysToRaw(min);
+            double minRaw = scaling.PhysToRaw(min);
             double maxRaw = scaling.PhysToRaw(max);
             
             // handle scale s.t. min < max
-            if (mimRaw > maxRaw)
+            if (minRaw > maxRaw)
             {
-                double temp = mimRaw;
-                mimRaw = maxRaw;
+                double temp = minRaw;
+                minRaw = maxRaw;
                 maxRaw = temp;
             }
 
             // a single value ends before the next one (else a value at the type's minimum, e.g. 0, is dropped below)
-            if (mimRaw == maxRaw)
+            if (minRaw == maxRaw)
             {
                 maxRaw += 1;
             }
@@ -581,35 +581,35 @@ namespace CALVETIX.Export.CanDB
             switch (dataType)
             {
                 case DataType.UInt8:
-                    if (mimRaw > byte.MaxValue || maxRaw <= 0) return;
-                    rangeMin = RawToInt32(mimRaw, 0, byte.MaxValue);
+                    if (minRaw > byte.MaxValue || maxRaw <= 0) return;
+                    rangeMin = RawToInt32(minRaw, 0, byte.MaxValue);
                     rangeMax = RawToInt32(maxRaw, 0, byte.MaxValue);
                     break;
                 case DataType.UInt16:
-                    if (mimRaw > ushort.MaxValue || maxRaw <= 0) return;
-                    rangeMin = RawToInt32(mimRaw, 0, ushort.MaxValue);
+                    if (minRaw > ushort.MaxValue || maxRaw <= 0) return;
+                    rangeMin = RawToInt32(minRaw, 0, ushort.MaxValue);
                     rangeMax = RawToInt32(maxRaw, 0, ushort.MaxValue);
                     break;
                 case DataType.UInt32:
                 case DataType.UInt64:
-                    if (mimRaw > uint.MaxValue || maxRaw <= 0) return;
-                    rangeMin = RawUInt32ToInt32(mimRaw, 0, uint.MaxValue);
+                    if (minRaw > uint.MaxValue || maxRaw <= 0) return;
+                    rangeMin = RawUInt32ToInt32(minRaw, 0, uint.MaxValue);
                     rangeMax = RawUInt32ToInt32(maxRaw, 0, uint.MaxValue);
                     break;
                 case DataType.SInt8:
-                    if (mimRaw > sbyte.MaxValue || maxRaw <= sbyte.MinValue) return;
-                    rangeMin = RawToInt32(mimRaw, sbyte.MinValue, sbyte.MaxValue);
+                    if (minRaw > sbyte.MaxValue || maxRaw <= sbyte.MinValue) return;
+                    rangeMin = RawToInt32(minRaw, sbyte.MinValue, sbyte.MaxValue);
                     rangeMax = RawToInt32(maxRaw, sbyte.MinValue, sbyte.MaxValue);
                     break;
                 case DataType.SInt16:
-                    if (mimRaw > short.MaxValue || maxRaw <= short.MinValue) return;
-                    rangeMin = RawToInt32(mimRaw, short.MinValue, short.MaxValue);
+                    if (minRaw > short.MaxValue || maxRaw <= short.MinValue) return;
+                    rangeMin = RawToInt32(minRaw, short.MinValue, short.MaxValue);
                     rangeMax = RawToInt32(maxRaw, short.MinValue, short.MaxValue);
                     break;
                 case DataType.SInt32:
                 case DataType.SInt64:
-                    if (mimRaw > int.MaxValue || maxRaw <= int.MinValue) return;
-                    rangeMin = RawToInt32(mimRaw, int.MinValue, int.MaxValue);
+                    if (minRaw > int.MaxValue || maxRaw <= int.MinValue) return;
+                    rangeMin = RawToInt32(minRaw, int.MinValue, int.MaxValue);
                     rangeMax = RawToInt32(maxRaw, int.MinValue, int.MaxValue);
                     break;
                 default: // no integer data type, so no vtab needed

@@ -65,11 +65,11 @@ namespace CALVETIX.Export.CanDB
 
             foreach (CanMessage canMsg in node.TxCanMessageList)
             {
-                bool isUnique = CreateUniqueMessageName(canMsg, networkMsgShortNames);
+                bool nameAdapted = CreateUniqueMessageName(canMsg, networkMsgShortNames);
 
                 networkMsgShortNames.Add(canMsg.ShortName, canMsg);
 
-                if (isUnique)
+                if (nameAdapted)
                 {
                     MessageNameChanged = true;
                     AdaptedNameMessageList.Add(string.Format(Resources.MESSAGE_NAME_ADAPTED_TO_UNIQUE_NAME, canMsg.Name, canMsg.ShortName));
@@ -83,11 +83,11 @@ namespace CALVETIX.Export.CanDB
 
                 foreach (CanDBSignal cdbSignal in canMsg.Signals)
                 {
-                    isUnique = CreateUniqueSignalName(cdbSignal, signalShortNames);
+                    nameAdapted = CreateUniqueSignalName(cdbSignal, signalShortNames);
 
                     signalShortNames.Add(cdbSignal.ShortName, cdbSignal);
 
-                    if (isUnique)
+                    if (nameAdapted)
                     {
                         SignalNameChanged = true;
                         AdaptedNameMessageList.Add(string.Format(Resources.SIGNAL_NAME_ADAPTED_TO_UNIQUE_NAME, cdbSignal.Name, cdbSignal.ShortName));
@@ -284,10 +284,10 @@ namespace CALVETIX.Export.CanDB
                 Dictionary<string, CanDBCanNode> nodeShortNames = new Dictionary<string, CanDBCanNode>();
                 foreach (CanDBCanNode canNode in canDb.Nodes)
                 {
-                    bool isUnique = CreateUniqueNodeName(canNode, nodeShortNames);
+                    bool nameAdapted = CreateUniqueNodeName(canNode, nodeShortNames);
                     nodeShortNames.Add(canNode.ShortName, canNode);
 
-                    if (isUnique)
+                    if (nameAdapted)
                     {
                         AdaptedNameMessageList.Add(string.Format(Resources.NODE_NAME_ADAPTED_TO_UNIQUE_NAME, canNode.Name, canNode.ShortName));
 

@@ -274,26 +274,26 @@ namespace UninstallHelper
                 {
                     try
                     {
-                        string ngenPath = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
-                        if (!ngenPath.EndsWith(Path.DirectorySeparatorChar.ToString())) ngenPath += Path.DirectorySeparatorChar;
-                        ngenPath += @"Microsoft.NET";
-                        ngenPath += Path.DirectorySeparatorChar;
-                        ngenPath += @"Framework";
-                        ngenPath += Path.DirectorySeparatorChar;
-                        string frameworkPath;
+                        string frameworkRootPath = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
+                        if (!frameworkRootPath.EndsWith(Path.DirectorySeparatorChar.ToString())) frameworkRootPath += Path.DirectorySeparatorChar;
+                        frameworkRootPath += @"Microsoft.NET";
+                        frameworkRootPath += Path.DirectorySeparatorChar;
+                        frameworkRootPath += @"Framework";
+                        frameworkRootPath += Path.DirectorySeparatorChar;
+                        string ngenExePath;
                         if (args.Length > 1)
                         {
-                            frameworkPath = ngenPath + args[1];
+                            ngenExePath = frameworkRootPath + args[1];
                         }
                         else
                         {
-                            frameworkPath = ngenPath + @"v4.0.30319";
+                            ngenExePath = frameworkRootPath + @"v4.0.30319";
                         }
-                        frameworkPath += Path.DirectorySeparatorChar;
-                        frameworkPath += @"ngen.exe";
-                        if (File.Exists(frameworkPath))
+                        ngenExePath += Path.DirectorySeparatorChar;
+                        ngenExePath += @"ngen.exe";
+                        if (File.Exists(ngenExePath))
                         {
-                            System.Diagnostics.ProcessStartInfo processInfo = new System.Diagnostics.ProcessStartInfo(frameworkPath, "queue continue");
+                            System.Diagnostics.ProcessStartInfo processInfo = new System.Diagnostics.ProcessStartInfo(ngenExePath, "queue continue");
                             processInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                             processInfo.UseShellExecute = true;
                             System.Diagnostics.Process.Start(processInfo);

@@ -104,17 +104,17 @@ namespace WebInterface
 
         public bool WaitRestart(TimeSpan timespan)
         {
-            var stopWatch = DateTime.Now;
-            var timeoutInSeconds = stopWatch.Add(timespan);
+            var start = DateTime.Now;
+            var timeout = start.Add(timespan);
 
             Task.Factory.StartNew(() => Task.Delay(TimeSpan.FromSeconds(TimeoutInSeconds)).Wait()).Wait();
 
-            while (DateTime.Now < timeoutInSeconds)
+            while (DateTime.Now < timeout)
             {
                 if (GetHeartbeat(true) != null)
                 {
                     _datalogConfiguration.MalNode.TraceInformation(_datalogConfiguration.MalNode.Name +
-                        ": Logger operational: " + (DateTime.Now - stopWatch));
+                        ": Logger operational: " + (DateTime.Now - start));
 
                     return true;
                 }
@@ -302,12 +302,12 @@ namespace WebInterface
         {
             var url = string.Format("http://{0}/unified_access/config", LoggerIpAddress);
 
-            var slashPath = DateTime.Now.ToString(CultureInfo.InvariantCulture);
+            var boundarySuffix = DateTime.Now.ToString(CultureInfo.InvariantCulture);
             var response = new HttpResponseMessage();
 
             try
             {
-                using (var formDataContent = new MultipartFormDataContent("Upload----" + slashPath))
+                using (var formDataContent = new MultipartFormDataContent("Upload----" + boundarySuffix))
                 using (var content = new StreamContent(File.OpenRead(fileName)))
                 {
                     content.Headers.Add("Content-Type", "application/octet-stream");
@@ -354,20 +354,20 @@ namespace WebInterface
         public GeneralValues GetGeneral()
         {
             var url = string.Format("http://{0}/unified_access/general", LoggerIpAddress);
-            var callTask = new HttpResponseMessage();
+            var response = new HttpResponseMessage();
 
             try
             {
-                callTask = _httpClient.GetAsync(new Uri(url)).Result;
-                callTask.EnsureSuccessStatusCode();
-                var result = callTask.Content.ReadAsStringAsync().Result;
+                response = _httpClient.GetAsync(new Uri(url)).Result;
+                response.EnsureSuccessStatusCode();
+                var result = response.Content.ReadAsStringAsync().Result;
                 var generalValues = JsonConvert.DeserializeObject<GeneralValues>(result);
 
                 return generalValues;
             }
             catch (Exception e)
             {
-                ReportFailure(Resources.WebInterfaceRequestForbidden, url, e, callTask);
+                ReportFailure(Resources.WebInterfaceRequestForbidden, url, e, response);
             }
 
             return null;
@@ -376,20 +376,20 @@ namespace WebInterface
         public Hardware GetHardware()
         {
             var url = string.Format("http://{0}/unified_access/hardware", LoggerIpAddress);
-            var callTask = new HttpResponseMessage();
+            var response = new HttpResponseMessage();
 
             try
             {
-                callTask = _httpClient.GetAsync(new Uri(url)).Result;
-                callTask.EnsureSuccessStatusCode();
-                var result = callTask.Content.ReadAsStringAsync().Result;
-                var generalValues = JsonConvert.DeserializeObject<List<HardwareValues>>(result);
+                response = _httpClient.GetAsync(new Uri(url)).Result;
+                response.EnsureSuccessStatusCode();
+                var result = response.Content.ReadAsStringAsync().Result;
+                var hardwareValues = JsonConvert.DeserializeObject<List<HardwareValues>>(result);
 
-                return new Hardware(generalValues);
+                return new Hardware(hardwareValues);
             }
             catch (Exception e)
             {
-                ReportFailure(Resources.WebInterfaceRequestHardwareForbidden, url, e, callTask);
+                ReportFailure(Resources.WebInterfaceRequestHardwareForbidden, url, e, response);
             }
 
             return null;
@@ -398,20 +398,20 @@ namespace WebInterface
         public Licences GetLicenses()
         {
             var url = string.Format("http://{0}/unified_access/licenses", LoggerIpAddress);
-            var callTask = new HttpResponseMessage();
+            var response = new HttpResponseMessage();
 
             try
             {
-                callTask = _httpClient.GetAsync(new Uri(url)).Result;
-                callTask.EnsureSuccessStatusCode();
-                var result = callTask.Content.ReadAsStringAsync().Result;
-                var generalValues = JsonConvert.DeserializeObject<List<LicenceValues>>(result);
+                response = _httpClient.GetAsync(new Uri(url)).Result;
+                response.EnsureSuccessStatusCode();
+                var result = response.Content.ReadAsStringAsync().Result;
+                var licenceValues = JsonConvert.DeserializeObject<List<LicenceValues>>(result);
 
-                return new Licences(generalValues);
+                return new Licences(licenceValues);
             }
             catch (Exception e)
             {
-                ReportFailure(Resources.WebInterfaceRequestLicensesForbidden, url, e, callTask);
+                ReportFailure(Resources.WebInterfaceRequestLicensesForbidden, url, e, response);
             }
 
             return null;

@@ -41,8 +41,8 @@ namespace EldeLio.Configuration.HelperClasses
     {
       if (node == null)
         return new A2LConverterComResult(cmd, -1, "MalNode must not be null", "", "");
-      Ecu actor = node.Extension as Ecu;
-      if (actor == null)
+      Ecu ecu = node.Extension as Ecu;
+      if (ecu == null)
         return new A2LConverterComResult(cmd, -1, "MalNode.Extension must be of type Ecu", "", "");
       string[] args;
       string errMsg = GetArgsFromData(data, out args);
@@ -64,7 +64,7 @@ namespace EldeLio.Configuration.HelperClasses
             if (LoggerObject.RegistryOption_XetkBinaryScriptSupported)
               userArgs = GetAdditionalFilesFromArgs(args);
           }
-          result = A2LConverter.ConvertA2LToCfgInclude(node, actor.GetPlugInDatalogVersion(), a2lFile, executableFile, outputType, userArgs, true, "");
+          result = A2LConverter.ConvertA2LToCfgInclude(node, ecu.GetPlugInDatalogVersion(), a2lFile, executableFile, outputType, userArgs, true, "");
           break;
         case A2LConverterCommand.Compare:
           result = A2LConverter.CompareA2Ls(a2lFile, executableFile, true);

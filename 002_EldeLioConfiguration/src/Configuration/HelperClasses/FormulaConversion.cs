@@ -1219,7 +1219,7 @@ namespace EldeLio.Configuration.HelperClasses
 
             double num = double.NaN;
             int numCount = 0;
-            char[] num2 = null;
+            char[] tokenChars = null;
             bool hasComma = false;
             bool hasE = false;
 
@@ -1262,7 +1262,7 @@ namespace EldeLio.Configuration.HelperClasses
                             // Detect FUNC(arg) and turn it into a monoflop with reset option if applicable.
 
                             int bracketDepth = 1; // The bracket after previous function was detected and map: depth->argCountInThisFunction
-                            var argCountAtSquicedBracketDepth = new Dictionary<int, int>();
+                            var argCountAtBracketDepth = new Dictionary<int, int>();
 
                             for (int i = _formulaElements.Count - 1; i >= 0; i--)
                             {
@@ -1271,16 +1271,16 @@ namespace EldeLio.Configuration.HelperClasses
 
                                 if (_formulaElements[i].IsSeparator())
                                 {
-                                    if (argCountAtSquicedBracketDepth.ContainsKey(bracketDepth))
-                                        argCountAtSquicedBracketDepth[bracketDepth]++;
+                                    if (argCountAtBracketDepth.ContainsKey(bracketDepth))
+                                        argCountAtBracketDepth[bracketDepth]++;
                                     else
-                                        argCountAtSquicedBracketDepth.Add(bracketDepth, 1);
+                                        argCountAtBracketDepth.Add(bracketDepth, 1);
                                 }
 
                                 // The previous function call, has been found and only 1 arg was detected?
                                 if (bracketDepth == 0 && i > 0)
                                 {
-                                    if (argCountAtSquicedBracketDepth.ContainsKey(1) && argCountAtSquicedBracketDepth[1] == 1)
+                                    if (argCountAtBracketDepth.ContainsKey(1) && argCountAtBracketDepth[1] == 1)
                                     {
                                         if (_formulaElements[i - 1] is OperatorMonoFlop2)
                                         {
@@ -1305,8 +1305,8 @@ namespace EldeLio.Configuration.HelperClasses
                     case '8':
                     case '9':
                         numCount = 0;
-                        num2 = new char[remainingStringLength + 1];
-                        num2[numCount++] = remainingFormulaStringIPE[ind];
+                        tokenChars = new char[remainingStringLength + 1];
+                        tokenChars[numCount++] = remainingFormulaStringIPE[ind];
                         hasComma = false;
                         hasE = false;
                         ind++;
@@ -1315,68 +1315,68 @@ namespace EldeLio.Configuration.HelperClasses
                             char c = remainingFormulaStringIPE[ind];
                             if (c == '0' || c == '1' || c == '2' || c == '3' || c == '4' || c == '5' || c == '6' || c == '7' || c == '8' || c == '9')
                             {
-                                num2[numCount++] = remainingFormulaStringIPE[ind];
+                                tokenChars[numCount++] = remainingFormulaStringIPE[ind];
                                 continue;
                             }
                             if (c == '.' || c == ',')
                             {
                                 if (hasComma)
                                 {
-                                    num2 = null;
+                                    tokenChars = null;
                                     return ParseResult.E_INVALID_NUMBER;
                                 }
                                 hasComma = true;
-                                num2[numCount++] = '.';
+                                tokenChars[numCount++] = '.';
                                 continue;
                             }
                             if (c == 'E' || c == 'e')
                             {
                                 if (hasE)
                                 {
-                                    num2 = null;
+                                    tokenChars = null;
                                     return ParseResult.E_INVALID_NUMBER;
                                 }
                                 hasE = true;
-                                num2[numCount++] = 'E';
+                                tokenChars[numCount++] = 'E';
                                 continue;
                             }
                             if (c == '-')
                             {
-                                if (num2[numCount - 1] != 'E')
+                                if (tokenChars[numCount - 1] != 'E')
                                 {
                                     break;
                                 }
-                                num2[numCount++] = '-';
+                                tokenChars[numCount++] = '-';
                                 continue;
                             }
-                            if (c != '+' || num2[numCount - 1] != 'E')
+                            if (c != '+' || tokenChars[numCount - 1] != 'E')
                             {
                                 break;
                             }
-                            num2[numCount++] = '+';
+                            tokenChars[numCount++] = '+';
                         }
-                        if (!double.TryParse(Helper.CharArrToString(num2, true), NumberStyles.Any, CultureInfo.InvariantCulture, out num))
+                        if (!double.TryParse(Helper.CharArrToString(tokenChars, true), NumberStyles.Any, CultureInfo.InvariantCulture, out num))
                         {
-                            num2 = null;
+                            tokenChars = null;
                             return ParseResult.E_INVALID_NUMBER;
                         }
-                        num2 = null;
+                        tokenChars = null;
                         formulaElementIPE = new OperandConstantDouble(num);
                         break;
                     case '"':
                         ind++;
                         numCount = ind;
-                        num2 = new char[remainingStringLength];
+                        tokenChars = new char[remainingStringLength];
                         for (; ind < remainingStringLength; ind++)
                         {
                             if (remainingFormulaStringIPE[ind] == '"')
                             {
-                                formulaElementIPE = new OperandVariableDouble(Helper.CharArrToString(num2, true));
-                                num2 = null;
+                                formulaElementIPE = new OperandVariableDouble(Helper.CharArrToString(tokenChars, true));
+                                tokenChars = null;
                                 ind++;
                                 break;
                             }
-                            num2[ind - numCount] = remainingFormulaStringIPE[ind];
+                            tokenChars[ind - numCount] = remainingFormulaStringIPE[ind];
                         }
                         break;
                     // Optional functions starting with '=' or '!'
@@ -1453,8 +1453,8 @@ namespace EldeLio.Configuration.HelperClasses
                         }
                         if (numCount == 0 && ind + 1 < remainingStringLength && remainingFormulaStringIPE[ind + 1] >= '0' && remainingFormulaStringIPE[ind + 1] <= '9')
                         {
-                            num2 = new char[remainingStringLength + 1];
-                            num2[numCount++] = remainingFormulaStringIPE[ind];
+                            tokenChars = new char[remainingStringLength + 1];
+                            tokenChars[numCount++] = remainingFormulaStringIPE[ind];
                             hasComma = false;
                             hasE = false;
                             ind++;
@@ -1463,52 +1463,52 @@ namespace EldeLio.Configuration.HelperClasses
                                 char c = remainingFormulaStringIPE[ind];
                                 if (c == '0' || c == '1' || c == '2' || c == '3' || c == '4' || c == '5' || c == '6' || c == '7' || c == '8' || c == '9')
                                 {
-                                    num2[numCount++] = remainingFormulaStringIPE[ind];
+                                    tokenChars[numCount++] = remainingFormulaStringIPE[ind];
                                     continue;
                                 }
                                 if (c == '.' || c == ',')
                                 {
                                     if (hasComma)
                                     {
-                                        num2 = null;
+                                        tokenChars = null;
                                         return ParseResult.E_INVALID_NUMBER;
                                     }
                                     hasComma = true;
-                                    num2[numCount++] = '.';
+                                    tokenChars[numCount++] = '.';
                                     continue;
                                 }
                                 if (c == 'E' || c == 'e')
                                 {
                                     if (hasE)
                                     {
-                                        num2 = null;
+                                        tokenChars = null;
                                         return ParseResult.E_INVALID_NUMBER;
                                     }
                                     hasE = true;
-                                    num2[numCount++] = 'E';
+                                    tokenChars[numCount++] = 'E';
                                     continue;
                                 }
                                 if (c == '-')
                                 {
-                                    if (num2[numCount - 1] != 'E')
+                                    if (tokenChars[numCount - 1] != 'E')
                                     {
                                         break;
                                     }
-                                    num2[numCount++] = '-';
+                                    tokenChars[numCount++] = '-';
                                     continue;
                                 }
-                                if (c != '+' || num2[numCount - 1] != 'E')
+                                if (c != '+' || tokenChars[numCount - 1] != 'E')
                                 {
                                     break;
                                 }
-                                num2[numCount++] = '+';
+                                tokenChars[numCount++] = '+';
                             }
-                            if (!double.TryParse(Helper.CharArrToString(num2, true), NumberStyles.Any, CultureInfo.InvariantCulture, out num))
+                            if (!double.TryParse(Helper.CharArrToString(tokenChars, true), NumberStyles.Any, CultureInfo.InvariantCulture, out num))
                             {
-                                num2 = null;
+                                tokenChars = null;
                                 return ParseResult.E_INVALID_NUMBER;
                             }
-                            num2 = null;
+                            tokenChars = null;
                             formulaElementIPE = new OperandConstantDouble(num);
                         }
                         else

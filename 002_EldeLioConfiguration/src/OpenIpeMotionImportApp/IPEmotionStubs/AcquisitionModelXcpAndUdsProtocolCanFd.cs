@@ -18,7 +18,7 @@ namespace OpenIpeMotionImportApp.IPEmotionStubs
         private const string PROPERTY_FD_SJW = "FdSjw";
         private const string PROPERTY_FD_SYNC_EDGE = "FdSyncEdge";
         private const string PROPERTY_FD_SENDER_SAMPLE_POINT = "FdSenderSamplePoint";
-        private const string PROPERTY_FD_TRANSCEIVER_DELAY_COMPENASTION = "FdTransceiverDelayCompensation";
+        private const string PROPERTY_FD_TRANSCEIVER_DELAY_COMPENSATION = "FdTransceiverDelayCompensation";
 
         private uint fdTransferBaudrate;
         private byte fdMaxDlc;
@@ -109,7 +109,7 @@ namespace OpenIpeMotionImportApp.IPEmotionStubs
                 case PROPERTY_FD_SJW:
                 case PROPERTY_FD_SYNC_EDGE:
                 case PROPERTY_FD_SENDER_SAMPLE_POINT:
-                case PROPERTY_FD_TRANSCEIVER_DELAY_COMPENASTION:
+                case PROPERTY_FD_TRANSCEIVER_DELAY_COMPENSATION:
                     return true;
                 default:
                     return base.IsPropertyEditable(propertyType);

@@ -8,7 +8,7 @@ namespace OpenIpeMotionImportApp.IPEmotionStubs
     [ExcludeFromCodeCoverage]
     public class KwpOnCanProtocolStub : SignalListStub, IKwpOnCanProtocol, IDiagnosticUnitContainer, ISynchronizableImporterObject
     {
-        private IDiagnostic giagnosticUnit;
+        private IDiagnostic diagnosticUnit;
         private uint ecuAddr;
         private uint testerRxCanID;
         private bool useStartDiagnosticSession;
@@ -113,11 +113,11 @@ namespace OpenIpeMotionImportApp.IPEmotionStubs
         {
             get
             {
-                return this.giagnosticUnit;
+                return this.diagnosticUnit;
             }
             set
             {
-                this.giagnosticUnit = value;
+                this.diagnosticUnit = value;
             }
         }
 

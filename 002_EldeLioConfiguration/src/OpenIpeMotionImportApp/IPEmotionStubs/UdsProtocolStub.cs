@@ -13,7 +13,7 @@ namespace OpenIpeMotionImportApp.IPEmotionStubs
         : SignalListStub
         , IUdsProtocol
     {
-        private IDiagnostic giagnosticUnit;
+        private IDiagnostic diagnosticUnit;
         private uint ecuAddr;
         private uint testerRxCanID;
         private bool useStartDiagnosticSession;
@@ -88,12 +88,12 @@ namespace OpenIpeMotionImportApp.IPEmotionStubs
         {
             get
             {
-                return this.giagnosticUnit;
+                return this.diagnosticUnit;
             }
 
             set
             {
-                this.giagnosticUnit = value;
+                this.diagnosticUnit = value;
             }
         }
 

@@ -101,7 +101,7 @@ namespace OpenIpeMotionImportApp.IPEmotionStubs
 		private const string PROPERTY_USE_NO_VALUE_TIMEOUT = "UseNoValueTimeout";
 		private const string PROPERTY_USE_SEED_AND_KEY = "UseSeedAndKey";
 		private const string PROPERTY_VERSION = "Version";
-		private const string PROPERTY_WAIT_TIME_AFTER_EROR = "WaitTimeAfterError";
+		private const string PROPERTY_WAIT_TIME_AFTER_ERROR = "WaitTimeAfterError";
 		protected const string PROPERTY_TRANSPORT_LAYER_VERSION = "TransportLayerVersion";
 		private const string PROPERTY_MAX_BUS_LOAD = "MaxBusLoad";
 
@@ -460,7 +460,7 @@ namespace OpenIpeMotionImportApp.IPEmotionStubs
 				case PROPERTY_USE_NO_VALUE_TIMEOUT:
 				case PROPERTY_USE_SEED_AND_KEY:
 				case PROPERTY_VERSION:
-				case PROPERTY_WAIT_TIME_AFTER_EROR:
+				case PROPERTY_WAIT_TIME_AFTER_ERROR:
 				case PROPERTY_TRANSPORT_LAYER_VERSION:
 					return true;
 
