@@ -42,7 +42,7 @@ namespace EldeLio
 
         public Boolean SupportsChannelNumber
         {
-            get { return (bool)MalNode.ReadParameterValue("supportsHardwareChannelNumber", (bool)true); }
+            get { return (bool)MalNode.ReadParameterValue("supportsHardwareChannelNumber", true); }
         }
 
         protected List<IMalNode> ConnectorList

@@ -47,8 +47,7 @@ namespace EldeLio
         /// <returns></returns>
         public static IMalNode FindSourceLink(List<IMalNode> sources, ISingleCustomLink target)
         {
-            IMalNode found = sources.Find(x => x.Name == target.LinkName);
-            return found;
+            return sources.Find(x => x.Name == target.LinkName);
         }
 
         /// <summary>

@@ -212,9 +212,7 @@ namespace EldeLio
                 return false;
             }
 
-            var configState = CheckConfiguration();
-
-            return configState == ConfigurationState.Ok;
+            return CheckConfiguration() == ConfigurationState.Ok;
         }
 
         public void DoExport(DatalogConfigurationWriter iw, List<IMalNode> nodes)

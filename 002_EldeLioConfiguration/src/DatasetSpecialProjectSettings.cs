@@ -19,8 +19,7 @@ namespace EldeLio
         {
             get
             {
-                ItemSelectionOptions myReadParameterValue = (ItemSelectionOptions)(sbyte)MalNode.GetParameter("itemSelectionMode");
-                return myReadParameterValue;
+                return (ItemSelectionOptions)(sbyte)MalNode.GetParameter("itemSelectionMode");
             }
             set
             {

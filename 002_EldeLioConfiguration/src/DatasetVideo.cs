@@ -48,8 +48,7 @@ namespace EldeLio
         {
             get
             {
-                string alias = MalNode.ReadParameterValue("alias", string.Empty).ToString();
-                return alias;
+                return MalNode.ReadParameterValue("alias", string.Empty).ToString();
             }
             set { this.MalNode.SetParameter("alias", value); }
         }

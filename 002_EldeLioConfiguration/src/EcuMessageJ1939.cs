@@ -97,7 +97,7 @@ namespace EldeLio
         {
             get
             {
-                return (byte)PduFormat < 240;
+                return PduFormat < 240;
             }
         }
         
@@ -105,7 +105,7 @@ namespace EldeLio
         {
             get
             {
-                return (byte)PduFormat >= 240;
+                return PduFormat >= 240;
             }
         }
 

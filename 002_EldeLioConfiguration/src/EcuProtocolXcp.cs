@@ -526,7 +526,7 @@ namespace EldeLio
                     return string.Empty;
                 }
 
-                return MalNode.ReadParameterValue("xetkFile", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkFile", string.Empty).ToString();
             }
 
             set
@@ -547,7 +547,7 @@ namespace EldeLio
                     return string.Empty;
                 }
 
-                return MalNode.ReadParameterValue("xetkScriptName", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkScriptName", string.Empty).ToString();
             }
 
             private set
@@ -568,7 +568,7 @@ namespace EldeLio
                     return string.Empty;
                 }
 
-                return MalNode.ReadParameterValue("xetkScriptBase64", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkScriptBase64", string.Empty).ToString();
             }
 
             private set
@@ -675,7 +675,7 @@ namespace EldeLio
                     return false;
                 }
 
-                return (bool)MalNode.ReadParameterValue("xetkEpkInFilename", (bool)false);
+                return (bool)MalNode.ReadParameterValue("xetkEpkInFilename", false);
             }
 
             set
@@ -696,7 +696,7 @@ namespace EldeLio
                     return string.Empty;
                 }
 
-                return MalNode.ReadParameterValue("xetkFileCpuDesc", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkFileCpuDesc", string.Empty).ToString();
             }
 
             set
@@ -717,7 +717,7 @@ namespace EldeLio
                     return string.Empty;
                 }
 
-                return MalNode.ReadParameterValue("xetkFilesCsvCpuDesc", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkFilesCsvCpuDesc", string.Empty).ToString();
             }
 
             set
@@ -751,7 +751,7 @@ namespace EldeLio
                     return string.Empty;
                 }
 
-                return MalNode.ReadParameterValue("xetkFileCpuType", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkFileCpuType", string.Empty).ToString();
             }
 
             set
@@ -772,7 +772,7 @@ namespace EldeLio
                     return string.Empty;
                 }
 
-                return MalNode.ReadParameterValue("xetkFilesCsvCpuType", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkFilesCsvCpuType", string.Empty).ToString();
             }
 
             set
@@ -807,7 +807,7 @@ namespace EldeLio
                     return string.Empty;
                 }
 
-                return MalNode.ReadParameterValue("xetkFileConfig", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkFileConfig", string.Empty).ToString();
             }
 
             set
@@ -829,7 +829,7 @@ namespace EldeLio
                     return string.Empty;
                 }
 
-                return MalNode.ReadParameterValue("xetkFilesCsvConfig", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkFilesCsvConfig", string.Empty).ToString();
             }
 
             set
@@ -859,7 +859,7 @@ namespace EldeLio
         {
             get
             {
-                return MalNode.ReadParameterValue("xetkDevice1Name", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkDevice1Name", string.Empty).ToString();
             }
 
             set
@@ -872,7 +872,7 @@ namespace EldeLio
         {
             get
             {
-                return MalNode.ReadParameterValue("xetkDevice2Name", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkDevice2Name", string.Empty).ToString();
             }
 
             set
@@ -885,7 +885,7 @@ namespace EldeLio
         {
             get
             {
-                return MalNode.ReadParameterValue("xetkDevice3Name", (string)string.Empty).ToString();
+                return MalNode.ReadParameterValue("xetkDevice3Name", string.Empty).ToString();
             }
 
             set

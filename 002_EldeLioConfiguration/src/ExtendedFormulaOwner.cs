@@ -45,8 +45,7 @@ namespace EldeLio
         public override string ValidateFormula(string newValue)
         {
             UpdateMeanIsMovingavg();
-            string result = base.ValidateFormula(newValue);
-            return result;
+            return base.ValidateFormula(newValue);
         }
 
         public void NotificationParameterMovingavgdepth(uint newValue)

@@ -38,8 +38,7 @@ namespace EldeLio
       if (child == null)
         return new List<Include> ();
 
-      var includes = child.ChildExtensionList.OfType<Include> ().ToList ();
-      return includes;
+      return child.ChildExtensionList.OfType<Include> ().ToList ();
     }
 
     public override bool CanExport ()

@@ -156,8 +156,7 @@ namespace EldeLio
 
     public override void CleanupBeforeUserDelete()
     {
-      IMalChannelLinkContainer malNode = (IMalChannelLinkContainer)MalNode;
-      malNode.ChannelLinkSelection -= MailSignalLinkSelection;
+      ((IMalChannelLinkContainer)MalNode).ChannelLinkSelection -= MailSignalLinkSelection;
     }
 
     static void MailSignalLinkSelection(Object sender, ChannelLinkSelectionEventArgs e)

@@ -108,7 +108,7 @@ namespace EldeLio
 
         private uint GetMessageCanId(MessageParamName paramName)
         {
-            return (uint)(StartingCanId + GetIdOffset(paramName));
+            return StartingCanId + GetIdOffset(paramName);
         }
 
 

@@ -69,8 +69,7 @@ namespace EldeLio
 
         public ConfigurationState PerformBasicSyntaxCheckElementUpdate()
         {
-            var res = ConfigurationState.Ok | CheckScriptName() | CheckScriptEmpty() | CheckScriptProgramText(true);
-            return res;
+            return ConfigurationState.Ok | CheckScriptName() | CheckScriptEmpty() | CheckScriptProgramText(true);
         }
 
         public override void InitAfterUserCreate()

@@ -277,7 +277,7 @@ namespace EldeLio
                         endBit = (int)startBit; // calculate the end bit
                         break;
                 }
-                return (ushort)Math.Min(Convert.ToUInt16(endBit / 8 + 1), MaxMessageDlc); // calculate the DLCmin
+                return Math.Min(Convert.ToUInt16(endBit / 8 + 1), MaxMessageDlc); // calculate the DLCmin
             }
         }
 

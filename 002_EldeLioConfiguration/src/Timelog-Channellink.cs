@@ -116,8 +116,7 @@ namespace EldeLio
                 case TimelogSignalGroup.TimelogStorageMode.Individual:
                     if (!double.IsNaN(LinkedChannelSampleRate))
                     {
-                        var sampleRate = Math.Round(LinkedChannelSampleRate, 3);
-                        StorageRate = sampleRate;
+                        StorageRate = Math.Round(LinkedChannelSampleRate, 3);
                         if (LinkedChannelCyclic)
                         {
                             SampleType = TimelogSignalGroup.TimelogSampleType.periodic;

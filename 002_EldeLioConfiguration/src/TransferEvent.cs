@@ -173,8 +173,7 @@ namespace EldeLio
                                 break;
                             // Update "TargetInteractive" component:
                             case "TargetInteractive":
-                                var targetInteractive = target;
-                                targetInteractive.Active = displaysDataNode == null ? false : displaysDataNode.Active;
+                                target.Active = displaysDataNode == null ? false : displaysDataNode.Active;
                                 break;
                             case "Target":
                                 var connection = dataTransferConnections.Find(x => x.Name == target.Name);

@@ -453,7 +453,7 @@ namespace EldeLio
     {
       get
       {
-        return (double)MalNode.ReadParameterValue(_paramPostTime, (double)(0.0));
+        return (double)MalNode.ReadParameterValue(_paramPostTime, 0.0);
 
       }
     }
@@ -470,7 +470,7 @@ namespace EldeLio
         {
           return false;
         }
-        return (bool)MalNode.ReadParameterValue(_paramSignalCheckActive, (bool)false);
+        return (bool)MalNode.ReadParameterValue(_paramSignalCheckActive, false);
       }
       set
       {
@@ -562,7 +562,7 @@ namespace EldeLio
         {
           return 30.0;
         }
-        return (double)MalNode.ReadParameterValue(_paramSignalCheckTimeout, (double)(30.0));
+        return (double)MalNode.ReadParameterValue(_paramSignalCheckTimeout, 30.0);
 
       }
       set

@@ -183,11 +183,10 @@ namespace EldeLio
             {
                     return null;
             }
-            var allMethods = Datasets.GetAllIMethodNodesOfDataset(dataset)
+            return Datasets.GetAllIMethodNodesOfDataset(dataset)
                 .Select(x => ((IMethod)x.Extension).MethodMalNode)
                 .Where(x => x != ((IMethod)malNode.Extension).MethodMalNode)
                 .ToList();
-            return allMethods;
         }
         #endregion
 

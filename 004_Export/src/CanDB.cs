@@ -47,7 +47,7 @@ namespace CALVETIX.Export.CanDB
         [XmlIgnore]
         public uint Baudrate
         {
-            get { return (uint)baudrate.Value; }
+            get { return baudrate.Value; }
             set { baudrate.Value = value; }
         }
 

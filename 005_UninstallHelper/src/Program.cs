@@ -1119,8 +1119,7 @@ namespace UninstallHelper
                     return;
                 }
                 string sourcePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                string refPath = sourcePath;
-                if (!refPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                if (!sourcePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 {
                     sourcePath += Path.DirectorySeparatorChar;
                 }
@@ -1249,8 +1248,7 @@ namespace UninstallHelper
                 Directory.CreateDirectory(targetPath);
             }
             FileInfo[] fileInfo = dirInfo.GetFiles(fileFilter);
-            string path = targetPath;
-            if (!path.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            if (!targetPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
                 targetPath += Path.DirectorySeparatorChar;
             }

@@ -339,9 +339,7 @@ namespace WebInterface
                 response = _httpClient.GetAsync(new Uri(url)).Result;
                 response.EnsureSuccessStatusCode();
 
-                var result = response.Content.ReadAsStringAsync().Result;
-
-                return result;
+                return response.Content.ReadAsStringAsync().Result;
             }
             catch (Exception e)
             {
@@ -361,9 +359,7 @@ namespace WebInterface
                 response = _httpClient.GetAsync(new Uri(url)).Result;
                 response.EnsureSuccessStatusCode();
                 var result = response.Content.ReadAsStringAsync().Result;
-                var generalValues = JsonConvert.DeserializeObject<GeneralValues>(result);
-
-                return generalValues;
+                return JsonConvert.DeserializeObject<GeneralValues>(result);
             }
             catch (Exception e)
             {

@@ -490,8 +490,7 @@ namespace WebInterface
 			{
 			    response = _httpClient.GetAsync(new Uri(requestUri)).Result;
 			    response.EnsureSuccessStatusCode();
-			    string result = response.Content.ReadAsStringAsync().Result;
-				return result;
+			    return response.Content.ReadAsStringAsync().Result;
 			}
 			catch (Exception ex)
 			{

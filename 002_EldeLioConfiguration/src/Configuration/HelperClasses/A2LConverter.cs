@@ -385,8 +385,7 @@ namespace EldeLio.Configuration.HelperClasses
             IMalNode malNode, string parameterNameInitalDir, int initialFilterIndex = 0, string defaultFileName = "")
         {
             // Get previously selected directory. 
-            var objDirectory = malNode.ReadParameterValue(parameterNameInitalDir, string.Empty);
-            var strDirectory = objDirectory.ToString();
+            var strDirectory = malNode.ReadParameterValue(parameterNameInitalDir, string.Empty).ToString();
             // Use standard IPE path, if there were no previous selections
             var initialDir = string.IsNullOrEmpty(strDirectory) ? IpeDirImport : strDirectory;
 

@@ -222,8 +222,7 @@ namespace OpenIpeMotionImportApp.IPEmotionStubs
             get
             {
                 OdtEntryCollectionStub collection = new OdtEntryCollectionStub();
-                var tempList = this.GetChildListWithType(typeof(OdtEntryStub), true);
-                foreach (var item in tempList)
+                foreach (var item in this.GetChildListWithType(typeof(OdtEntryStub), true))
                 {
                     collection.Add((OdtEntryStub) item);
                 }
@@ -281,8 +280,7 @@ namespace OpenIpeMotionImportApp.IPEmotionStubs
             if (this == value)
                 return -1;
 
-            int retVal = this.childList.Add(value);
-            return retVal;
+            return this.childList.Add(value);
         }
 
         public void AddRange(IParamObjectList poList)
