@@ -337,7 +337,7 @@ namespace EldeLio
                 return;
             }
 
-            ushort minNumber = 1;
+            ushort minNumber = (ushort)ChannelNumberLimit.Min;
             if (useDefaultNumAsMin)
             {
                 // After import has changed deserialized channel number,
@@ -403,7 +403,7 @@ namespace EldeLio
                 return;
             }
 
-            ushort alwaysCheckAllNumbersStartingWithMin = 1;
+            ushort alwaysCheckAllNumbersStartingWithMin = (ushort)ChannelNumberLimit.Min;
             while (alwaysCheckAllNumbersStartingWithMin < (UInt16)ChannelNumberLimit.Max)
             {
                 int nextChannelNumber = GetNextAvailableChannelNumber(alwaysCheckAllNumbersStartingWithMin);

@@ -98,7 +98,7 @@ namespace EldeLio
             get
             {
                 return (Dataset.StoragetargetMode)
-                    (byte)MalNode.ReadParameterValue("storagetargetMode", (byte)0);
+                    (byte)MalNode.ReadParameterValue("storagetargetMode", (byte)Dataset.StoragetargetMode.@internal);
             }
 
             set
@@ -125,7 +125,7 @@ namespace EldeLio
             get
             {
                 return (Dataset.StoragetargetMode)
-                    (byte)MalNode.ReadParameterValue("storagetargetModeExt1", (byte)99);
+                    (byte)MalNode.ReadParameterValue("storagetargetModeExt1", (byte)Dataset.StoragetargetMode.not_used);
             }
 
             set
@@ -152,7 +152,7 @@ namespace EldeLio
             get
             {
                 return (Dataset.StoragetargetMode)
-                    (byte)MalNode.ReadParameterValue("storagetargetModeExt2", (byte)99);
+                    (byte)MalNode.ReadParameterValue("storagetargetModeExt2", (byte)Dataset.StoragetargetMode.not_used);
             }
 
             set
@@ -179,7 +179,7 @@ namespace EldeLio
             get
             {
                 return (Dataset.StoragetargetMode)
-                    (byte)MalNode.ReadParameterValue("storagetargetModeExt3", (byte)99);
+                    (byte)MalNode.ReadParameterValue("storagetargetModeExt3", (byte)Dataset.StoragetargetMode.not_used);
             }
 
             set

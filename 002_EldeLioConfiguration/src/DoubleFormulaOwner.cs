@@ -9,7 +9,7 @@ namespace EldeLio
 {
     public class DoubleFormulaOwner : FormulaOwner
     {
-        private const uint TermCreationFailedCode = 0xE1000002u;
+        private const uint TermCreationFailedCode = FormulaWorkspaceOwner.ErrorTermCreationFailed;
 
         protected readonly string FormulaStringParameterName2;
         public FormulaHandler FormulaHandler2 { get; protected set; }

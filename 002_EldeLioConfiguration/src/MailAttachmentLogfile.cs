@@ -50,7 +50,7 @@ namespace EldeLio
         {
             var state = ConfigurationState.Ok;
 
-            bool datasetNameMissing = (byte)MalNode.GetParameter("type") == 1 && string.IsNullOrEmpty(MalNode.GetParameter("dataset_name").ToString());
+            bool datasetNameMissing = (LogfileType)(byte)MalNode.GetParameter("type") == LogfileType.dataset && string.IsNullOrEmpty(MalNode.GetParameter("dataset_name").ToString());
 
             state |= ManageWarningStatus(UniqueStatusId.WarningNoLinkedDataset, Resources.WarningNoLinkedDataset, datasetNameMissing);
 

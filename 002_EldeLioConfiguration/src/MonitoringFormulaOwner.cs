@@ -132,7 +132,7 @@ namespace EldeLio
 
             retval |= ManageErrorStatus(this.FormulaHandler.FormulaErrorStatusId, errMsg, hasFormulaErr);
 
-            bool hasNoBackupFormula = string.IsNullOrEmpty(this.BackupFormula) && errCode == 0xE0F80382U;
+            bool hasNoBackupFormula = string.IsNullOrEmpty(this.BackupFormula) && errCode == FormulaWorkspaceOwner.ErrorReferenceNotFound;
             retval |= ManageErrorStatus(LoggerObject.UniqueStatusId.ErrorGeneralExternalReferenceNotFound, Configuration.Properties.Resources.ErrorCreationOfCfgTermFailed, hasNoBackupFormula);
 
             return retval;
@@ -325,10 +325,10 @@ namespace EldeLio
             #endregion
 
             #region Evaluate FormulaHandler 1+2
-            bool hasNoBackupFormula = string.IsNullOrEmpty(this.BackupFormula) && errCode == 0xE0F80382U;
+            bool hasNoBackupFormula = string.IsNullOrEmpty(this.BackupFormula) && errCode == FormulaWorkspaceOwner.ErrorReferenceNotFound;
             retval |= ManageErrorStatus(LoggerObject.UniqueStatusId.ErrorGeneralExternalReferenceNotFound, Configuration.Properties.Resources.ErrorCreationOfCfgTermFailed, hasNoBackupFormula);
 
-            bool hasNoBackupFormula2 = string.IsNullOrEmpty(this.BackupFormula2) && errCode2 == 0xE0F80382U;
+            bool hasNoBackupFormula2 = string.IsNullOrEmpty(this.BackupFormula2) && errCode2 == FormulaWorkspaceOwner.ErrorReferenceNotFound;
             retval |= ManageErrorStatus(LoggerObject.UniqueStatusId.ErrorGeneralExternalReferenceNotFound, Configuration.Properties.Resources.ErrorCreationOfCfgTermFailed, hasNoBackupFormula2);
             #endregion
 

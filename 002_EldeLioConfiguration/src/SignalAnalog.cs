@@ -65,7 +65,7 @@ namespace EldeLio
         {
             var channelList = MalNode.MalSystem.GetChannelList().Where(x => x.Extension is SignalAnalog || x.Extension is SignalThermo).ToList();
 
-            for (ushort chnum = ChannelNumber; chnum < 60000; chnum++)
+            for (ushort chnum = ChannelNumber; chnum < (ushort)ChannelNumberLimit.Max; chnum++)
             {
                 var isUsed = channelList.Any(x => !((SignalCustom)x.Extension).InitializeChannelNumber && chnum == ((SignalCustom)x.Extension).ChannelNumber);
                 var secondHwChIsUsed = channelList.Any(x => chnum - 1 == ((SignalCustom)x.Extension).ChannelNumber && ((IMalSignal)x).SensorMode == SensorMode.MAL_SENSOR_OPERATION_MODE_COUNTER_UP_DOWN);

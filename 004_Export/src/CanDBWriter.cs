@@ -222,7 +222,7 @@ namespace CALVETIX.Export.CanDB
         {
             //Limitation of the max. number of Value Tables because of restrictions of CANvils CAN Manager
             //and a restriction of the used PARSER API
-            int numberOfEntriesForRange = scaling.IsRangeScaling ? Math.Min(scaling.Count, 5000) : scaling.Count;
+            int numberOfEntriesForRange = scaling.IsRangeScaling ? Math.Min(scaling.Count, CanDbOutputHelpers.VALUETAB_RANGE_UPPER_LIMIT) : scaling.Count;
             if (numberOfEntriesForRange < scaling.Count)
             {
                 LogMessageHandler.AddMessage(
