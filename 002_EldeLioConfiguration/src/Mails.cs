@@ -22,7 +22,7 @@ namespace EldeLio
 
         public void PatchAfterLoad(int major, int minor, int revision)
         {
-            // #907
+            // version 15: the old mail nodes become "Mail" nodes
             if (major == 15)
             {
                 foreach (IMalNode oldMailNode in MalNode.ChildMalNodeList.Where(x=>x.TypeId == "31434145-0022-0008-3143-414520202020").ToList())

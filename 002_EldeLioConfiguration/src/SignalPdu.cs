@@ -20,7 +20,7 @@ namespace EldeLio
                 // Used for Gateway Export. Checks if the Gateway options: "Option_UseNamespace" and "Option_FinalUseNamespace"
                 // is false. In case it's false, we don´t need to return the namespace path. The same happens if you dont have
                 // a ConnectorEth node as parent, that once you activate the check box: "Use Namespace for SOME/IP and SOME/IP-PduΣ"
-                // in MIMOSA's general options, a error (bug 11462) occurs.
+                // in MIMOSA's general options, an error occurs.
                 if (!Option_UseNamespace || Pdu == null || Socket == null || Ecu == null || ConnectorNode == null)
                 {
                     return string.Empty;

@@ -113,9 +113,9 @@ namespace EldeLio
 						((Script)script.Extension).UpdateScript(true, false);
 
 
-					// In an older version bug g_102 was fixed. It happened that links of a script were attached 
+					// In an older version a bug was fixed. It happened that links of a script were attached 
 					// at a trigger group but the parameter "attachToGroup" was not set properly.
-					// As bug g_102 existed since Version 3.9, there could also be script links in simulations 
+					// As this bug existed since Version 3.9, there could also be script links in simulations 
 					// which have a faulty parameter. The parameter is only interpreted when the configuration is set as main configuration,
 					// so it would not hurt simulations and it is not clear if it is faulty at all.
 					// To keep it also clean for not connected configurations, we perform the check only once when they are open in the workspace.

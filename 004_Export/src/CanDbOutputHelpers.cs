@@ -26,7 +26,7 @@ namespace CALVETIX.Export.CanDB
 
         /// <summary>
         /// Returns the CAN msg identifier string value by adding the msg 
-        /// extended Id, when the msg is marked as extended CAN msg [PDM886300]
+        /// extended Id, when the msg is marked as extended CAN msg
         /// </summary>
         /// <param name="msg"></param>
         /// <returns></returns>
