@@ -286,7 +286,7 @@ namespace EldeLio
             {
                 iw.WriteParameter("discardifempty", MalNode.ParentMalNode, DatalogParameterType.Bool);
 
-                ((DatasetFileFormatBase)MalNode.ParentExtension).DoExportFileTrigger(iw);
+                (MalNode.ParentExtension as DatasetFileFormatBase)?.DoExportFileTrigger(iw);
             }
 
             var activeSignals = MalNode.MalSystem.GetActiveChannelList();

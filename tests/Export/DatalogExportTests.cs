@@ -221,6 +221,24 @@ namespace EldeLio.Tests.Export
                 "        <group>\r\n          name='Group'\r\n          sampletype=periodic\r\n          samplerate=10\r\n          <signal>\r\n            name='EngineSpeed'\r\n",
                 "      <trace>\r\n        name='Trace 1'\r\n        datafile='MDF'\r\n", "        <bus>\r\n          bustype=can\r\n          chnum=1\r\n",
                 "  </dataset>\r\n</datasets>\r\n");
+
+            // a timelog directly below the dataset: an ATFX file of its own, with the dataset's file settings
+            cfg = Export(Can01 + Dataset.Replace(@"<node typeName=""Dataset FileFormat MDF4.1"" name=""MDF"">", @"<parameter name=""datafilecreation"" type=""byte"">0</parameter>
+          <parameter name=""datafilecreationonlimit"" type=""bool"">true</parameter>
+          <parameter name=""datafilesize"" type=""double"">100</parameter>
+          <parameter name=""datafiledataformat"" type=""byte"">1</parameter>
+          <parameter name=""discardifempty"" type=""bool"">true</parameter>
+          <node typeName=""Timelog"" name=""ATFX"">
+            <node typeName=""TimelogSignalGroup"" name=""Fast"">
+              <node typeName=""TimelogSignalGroupChannelLink"" name=""EngineSpeed"">
+                <parameter name=""LinkedChannel"" type=""string"">CAN 01/Database/Vehicle/Free running/EngineData/EngineSpeed</parameter>
+              </node>
+            </node>
+          </node>
+          <node typeName=""Dataset FileFormat MDF4.1"" name=""MDF"">"));
+
+            AssertInOrder(cfg, "      <timelog>\r\n        name='Dataset 1'\r\n        datafileformat=atfx\r\n        datafilecreation=ondatasetbegin\r\n",
+                "        datafiledataformat=double\r\n        discardifempty=1\r\n        <group>\r\n          name='Fast'\r\n");
         }
 
         [Test, Timeout(60000)]
