@@ -196,24 +196,25 @@ namespace EldeLio
                             MalNode.SetParameter(deviceNameXChosen, xetkStringList[index].DeviceName);
                         }
 
+                        // Each device keeps its place in the lists: a device without files leaves its entry empty
+                        if (index > 0)
+                        {
+                            cpu_desc += ",";
+                            cpu_type += ",";
+                            xetkCfg += ",";
+                        }
+
                         if (!string.IsNullOrEmpty(xetkStringList[index].CpuDescriptionXml) && !string.IsNullOrEmpty(xetkStringList[index].CpuTypeXml) && !string.IsNullOrEmpty(xetkStringList[index].XetkCfg))
                         {
-                            if (!string.IsNullOrEmpty(cpu_desc))
-                            {
-                                cpu_desc += ",";
-                                cpu_type += ",";
-                                xetkCfg += ",";
-                            }
-
                             cpu_desc += xetkStringList[index].CpuDescriptionXml;
                             cpu_type += xetkStringList[index].CpuTypeXml;
                             xetkCfg += xetkStringList[index].XetkCfg;
                         }
                     }
 
-                    MalNode.SetParameter("xetkFilesCsvCpuDesc", cpu_desc);
-                    MalNode.SetParameter("xetkFilesCsvCpuType", cpu_type);
-                    MalNode.SetParameter("xetkFilesCsvConfig", xetkCfg);
+                    MalNode.SetParameter("xetkFilesCsvCpuDesc", cpu_desc.TrimEnd(','));
+                    MalNode.SetParameter("xetkFilesCsvCpuType", cpu_type.TrimEnd(','));
+                    MalNode.SetParameter("xetkFilesCsvConfig", xetkCfg.TrimEnd(','));
 
                     RemoveXetkPreviousWarnings();
                     
@@ -300,7 +301,7 @@ namespace EldeLio
 
             for (int i = 0; i < fileNames.Count; i++)
             {
-                if (vars.Contains(i))
+                if (vars.Contains(i) && !string.IsNullOrEmpty(fileNames[i]))
                 {
                     var sanitizedName = Path.GetFileName(fileNames[i]);
 
@@ -354,9 +355,9 @@ namespace EldeLio
             var hasDuplicateFileNames = CheckDuplicateFileNames();
             ManageWarningStatus(UniqueStatusId.WarningXetkFileNameDeviceTypeDuplicates, Resources.WarningXetkFileNameDeviceTypeDuplicates, hasDuplicateFileNames);
 
-            var multipleNames = XetkCpuDescriptionFilesList.Any(x => XetkCpuDescriptionFilesList.Count(y => x == y) > 1) ||
-                                XetkCpuTypeFilesList.Any(x => XetkCpuTypeFilesList.Count(y => x == y) > 1) ||
-                                XetkScriptConfigFilesList.Any(x => XetkScriptConfigFilesList.Count(y => x == y) > 1);
+            var multipleNames = XetkCpuDescriptionFilesList.Any(x => !string.IsNullOrEmpty(x) && XetkCpuDescriptionFilesList.Count(y => x == y) > 1) ||
+                                XetkCpuTypeFilesList.Any(x => !string.IsNullOrEmpty(x) && XetkCpuTypeFilesList.Count(y => x == y) > 1) ||
+                                XetkScriptConfigFilesList.Any(x => !string.IsNullOrEmpty(x) && XetkScriptConfigFilesList.Count(y => x == y) > 1);
 
             ManageWarningStatus(UniqueStatusId.WarningXetkFileMultipleUsed, Resources.WarningXetkFileMultipleUsed, multipleNames);
 
@@ -733,7 +734,8 @@ namespace EldeLio
         {
             get
             {
-                return XetkCpuDescriptionCsvFiles.Split(new[] { csvSeparator }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                var csvFiles = XetkCpuDescriptionCsvFiles;
+                return string.IsNullOrEmpty(csvFiles) ? new List<string>() : csvFiles.Split(new[] { csvSeparator }, StringSplitOptions.None).ToList();
             }
 
             set
@@ -788,7 +790,8 @@ namespace EldeLio
         {
             get
             {
-                return XetkCpuTypeCsvFiles.Split(new[] { csvSeparator }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                var csvFiles = XetkCpuTypeCsvFiles;
+                return string.IsNullOrEmpty(csvFiles) ? new List<string>() : csvFiles.Split(new[] { csvSeparator }, StringSplitOptions.None).ToList();
             }
 
             set
@@ -846,7 +849,8 @@ namespace EldeLio
         {
             get
             {
-                return XetkScriptConfigCsvFiles.Split(new[] { csvSeparator }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                var csvFiles = XetkScriptConfigCsvFiles;
+                return string.IsNullOrEmpty(csvFiles) ? new List<string>() : csvFiles.Split(new[] { csvSeparator }, StringSplitOptions.None).ToList();
             }
 
             set

@@ -35,7 +35,8 @@ namespace EldeLio.Tests.Read
             <node typeName=""CanProtocolXcp"" name=""XCP"">
               <parameter name=""xetkScriptName"" type=""string"">xetk_lua</parameter>
               <parameter name=""xetkScriptBase64"" type=""string"">G0x1YQ==</parameter>
-              <parameter name=""xetkFilesCsvCpuDesc"" type=""string"">{TestDirectory}/cpu.xml</parameter>
+              <parameter name=""xetkDevice2Name"" type=""string"">XETK-S30.0C</parameter>
+              <parameter name=""xetkFilesCsvCpuDesc"" type=""string"">,{TestDirectory}/cpu.xml</parameter>
             </node>
           </node>
         </node>
@@ -102,7 +103,7 @@ namespace EldeLio.Tests.Read
             StringAssert.Contains("  luascript='xetk_lua'\r\n", File.ReadAllText(cfg));
             Assert.That(File.ReadAllText(cfg), Is.EqualTo(Entry(first, "deviceconf/datalog/datalog.cfg")));
             Assert.That(Entry(next, "descriptionfiles/vehicle.dbc"), Is.EqualTo("VERSION \"\"\r\n"));
-            Assert.That(Entry(next, "userfiles/Engine_cpu.xml"), Is.EqualTo("<cpu/>"));
+            Assert.That(Entry(next, "userfiles/Engine_XETK-S30.0C_cpu.xml"), Is.EqualTo("<cpu/>"));
         }
 
         [Test]
