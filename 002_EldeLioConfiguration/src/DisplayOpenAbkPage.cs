@@ -98,7 +98,7 @@ namespace EldeLio {
                     return string.Empty;
                 }
                 foreach (IMalNode node in nodes) {
-                    result = AddSignalsTagByCsv(fileName);
+                    result = ((DisplayOpenAbkPage)node.Extension).AddSignalsTagByCsv(fileName);
                     if (!string.IsNullOrEmpty(result)) {
                         break;
                     }
