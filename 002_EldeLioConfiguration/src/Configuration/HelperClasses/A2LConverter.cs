@@ -750,7 +750,7 @@ namespace EldeLio.Configuration.HelperClasses
         /// Call A2LConverter.exe with given params to decompress a .cfginclude or CCMI.
         /// Either an malNode, which point to a valid Ecu or none, must be passed.
         /// </summary>
-        /// <param name="malNode">The mal Node, where the import was triggered. Optional.</param>
+        /// <param name="malNode">The mal Node, where the import was triggered. Optional; a CCMI output needs it.</param>
         /// <param name="inputFile">The input file.</param>
         /// <param name="outputFile">The resulting output file.</param>
         /// <param name="suppressDialogs">Flag, whether the call to the a2l-converter will suppress the results dialog.
@@ -773,7 +773,7 @@ namespace EldeLio.Configuration.HelperClasses
                 return GetEmptyResult(A2LConverterCommand.Decompress);
             }
 
-            if (inputType == FileType.Unknown || outputType == FileType.Unknown)
+            if (inputType == FileType.Unknown || outputType == FileType.Unknown || (outputType == FileType.PlainCcmi && malNode == null))
             {
                 return GetEmptyResult(A2LConverterCommand.Decompress);
             }
